@@ -1,0 +1,15 @@
+using Game.Config;
+using DraroTia.Business;
+using DraroTia;
+using Swift;
+using UnityEngine;
+using UnityEngine.Networking;
+using ILRuntime.Runtime.CLRBinding;
+using MiniJSON;
+
+/// <summary>
+/// MonoBehaviour with no members, so attaching it adds no behaviour.
+/// </summary>
+public class HotFixMgr : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+using Game.Config;
+using Swift.Lib;
+using DraroTia;
+using Swift;
+
+//红点Checker
+public class rpChecker
+{
+}
