@@ -223,7 +223,7 @@ namespace Swift.Lib {
             return Remove(item);
         }
 
-        IEnumerator<KeyValuePair<string, object>> IEnumerable<KeyValuePair<string, object>>.GetEnumerator() {
+        public IEnumerator<KeyValuePair<string, object>> GetEnumerator() {
             return ((IEnumerable<KeyValuePair<string, object>>)data).GetEnumerator();
         }
         System.Collections.IDictionaryEnumerator IDictionary.GetEnumerator() {

@@ -1,0 +1,221 @@
+// Stand-in for the Unity engine (UnityEngine.dll): asset bundles, their manifest, Hash128, WWW and
+// the Android Java bridge. A stand-in bundle is a zip file: each entry is a TextAsset named after
+// it, and an entry "AssetBundleManifest" (lines "bundle hash dep1,dep2") is the bundle manifest.
+// WWW and UnityWebRequest do real file and HTTP reads. The Java bridge is a plain stand-in: there
+// is no Java VM, calls return defaults.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public struct Hash128
+    {
+        readonly string hex;
+        Hash128(string hex) { this.hex = hex ?? ""; }
+        public static Hash128 Parse(string hashString) { return new Hash128(hashString); }
+        public bool isValid { get { return !string.IsNullOrEmpty(hex); } }
+        public override string ToString() { return hex ?? ""; }
+        public static bool operator ==(Hash128 a, Hash128 b) { return a.ToString() == b.ToString(); }
+        public static bool operator !=(Hash128 a, Hash128 b) { return !(a == b); }
+        public override bool Equals(object o) { return o is Hash128 h && h == this; }
+        public override int GetHashCode() { return ToString().GetHashCode(); }
+    }
+
+    public class AssetBundleManifest : Object
+    {
+        internal readonly Dictionary<string, KeyValuePair<string, string[]>> bundles = new Dictionary<string, KeyValuePair<string, string[]>>();
+        public string[] GetAllAssetBundles() { return new List<string>(bundles.Keys).ToArray(); }
+        public Hash128 GetAssetBundleHash(string assetBundleName)
+        {
+            KeyValuePair<string, string[]> e;
+            return Hash128.Parse(bundles.TryGetValue(assetBundleName, out e) ? e.Key : "");
+        }
+        public string[] GetAllDependencies(string assetBundleName)
+        {
+            KeyValuePair<string, string[]> e;
+            return bundles.TryGetValue(assetBundleName, out e) ? e.Value : new string[0];
+        }
+        public string[] GetDirectDependencies(string assetBundleName) { return GetAllDependencies(assetBundleName); }
+    }
+
+    public class AssetBundleRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+        public Object[] allAssets { get; internal set; }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle { get; internal set; }
+    }
+
+    public class AssetBundle : Object
+    {
+        readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+        static readonly List<AssetBundle> loaded = new List<AssetBundle>();
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
+        }
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) }; }
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            try
+            {
+                var bundle = new AssetBundle();
+                using (var zip = new ZipArchive(new MemoryStream(binary), ZipArchiveMode.Read))
+                    foreach (ZipArchiveEntry e in zip.Entries)
+                    {
+                        var ms = new MemoryStream();
+                        using (Stream s = e.Open()) s.CopyTo(ms);
+                        bundle.assets[e.FullName] = e.FullName == "AssetBundleManifest" ? ParseManifest(ms.ToArray()) : new TextAsset(ms.ToArray()) { name = Path.GetFileNameWithoutExtension(e.FullName) };
+                    }
+                loaded.Add(bundle);
+                return bundle;
+            }
+            catch (InvalidDataException)
+            {
+                return null;
+            }
+        }
+        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) }; }
+
+        static AssetBundleManifest ParseManifest(byte[] data)
+        {
+            var m = new AssetBundleManifest { name = "AssetBundleManifest" };
+            foreach (string line in Encoding.UTF8.GetString(data).Split('\n'))
+            {
+                string[] parts = line.Trim().Split(' ');
+                if (parts.Length < 2) continue;
+                string[] deps = parts.Length > 2 && parts[2].Length > 0 ? parts[2].Split(',') : new string[0];
+                m.bundles[parts[0]] = new KeyValuePair<string, string[]>(parts[1], deps);
+            }
+            return m;
+        }
+
+        public bool isStreamedSceneAssetBundle { get { return false; } }
+        public bool Contains(string name) { return Find(name) != null; }
+        public string[] GetAllAssetNames() { return new List<string>(assets.Keys).ToArray(); }
+
+        Object Find(string name)
+        {
+            Object o;
+            if (assets.TryGetValue(name, out o)) return o;
+            foreach (KeyValuePair<string, Object> p in assets)
+                if (string.Equals(Path.GetFileNameWithoutExtension(p.Key), name, StringComparison.OrdinalIgnoreCase)) return p.Value;
+            return null;
+        }
+
+        public Object LoadAsset(string name) { return Find(name); }
+        public Object LoadAsset(string name, Type type) { Object o = Find(name); return o != null && type.IsInstanceOfType(o) ? o : null; }
+        public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
+        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name, type) }; }
+        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
+        public Object[] LoadAllAssets() { return new List<Object>(assets.Values).ToArray(); }
+        public Object[] LoadAllAssets(Type type)
+        {
+            var list = new List<Object>();
+            foreach (Object o in assets.Values) if (type.IsInstanceOfType(o)) list.Add(o);
+            return list.ToArray();
+        }
+        public AssetBundleRequest LoadAllAssetsAsync(Type type) { return new AssetBundleRequest { allAssets = LoadAllAssets(type) }; }
+        public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); assets.Clear(); }
+        public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (AssetBundle b in loaded.ToArray()) b.Unload(unloadAllObjects); }
+    }
+
+    /// <summary>Reads a file:// URL, a jar:file://…!/entry URL into a zip, or an http(s) URL, in the background.</summary>
+    public class WWW : IDisposable
+    {
+        readonly Task<byte[]> task;
+        string failure;
+        AssetBundle bundle;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            task = Task.Run(() => Net.Fetch(url));
+        }
+
+        public string url { get; private set; }
+        public bool isDone { get { return task.IsCompleted; } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public string error
+        {
+            get
+            {
+                if (!isDone) return null;
+                if (task.IsFaulted) failure = failure ?? (task.Exception.InnerException ?? task.Exception).Message;
+                return failure;
+            }
+        }
+        public byte[] bytes { get { return isDone && !task.IsFaulted ? task.Result : null; } }
+        public string text { get { byte[] b = bytes; return b == null ? "" : Encoding.UTF8.GetString(b); } }
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                if (bundle == null && bytes != null) bundle = AssetBundle.LoadFromMemory(bytes);
+                return bundle;
+            }
+        }
+        public Texture2D texture { get { return new Texture2D(2, 2); } }
+        public void Dispose() { }
+    }
+
+    internal static class Net
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        internal static byte[] Fetch(string url, int timeoutSeconds = 0)
+        {
+            if (url.StartsWith("jar:file://"))
+            {
+                string rest = url.Substring("jar:file://".Length);
+                int bang = rest.IndexOf("!/");
+                using (var zip = ZipFile.OpenRead(rest.Substring(0, bang)))
+                {
+                    ZipArchiveEntry e = zip.GetEntry(rest.Substring(bang + 2));
+                    if (e == null) throw new FileNotFoundException("not found: " + url);
+                    var ms = new MemoryStream();
+                    using (Stream s = e.Open()) s.CopyTo(ms);
+                    return ms.ToArray();
+                }
+            }
+            if (url.StartsWith("file://")) return File.ReadAllBytes(url.Substring("file://".Length));
+            if (!url.Contains("://")) return File.ReadAllBytes(url);
+            using (var cts = new System.Threading.CancellationTokenSource(timeoutSeconds > 0 ? timeoutSeconds * 1000 : System.Threading.Timeout.Infinite))
+            {
+                HttpResponseMessage resp = http.GetAsync(url, cts.Token).Result;
+                if (!resp.IsSuccessStatusCode) throw new HttpRequestException("HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase, null, resp.StatusCode);
+                return resp.Content.ReadAsByteArrayAsync().Result;
+            }
+        }
+    }
+
+    /// <summary>The Java bridge of an Android build. There is no Java VM here: calls record nothing and return defaults.</summary>
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public string className { get; private set; }
+        public void Call(string methodName, params object[] args) { }
+        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public void CallStatic(string methodName, params object[] args) { }
+        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+        public T Get<T>(string fieldName) { return default(T); }
+        public void Set<T>(string fieldName, T val) { }
+        public T GetStatic<T>(string fieldName) { return default(T); }
+        public void SetStatic<T>(string fieldName, T val) { }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}
