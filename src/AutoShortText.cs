@@ -3,9 +3,6 @@ using UnityEngine.UI;
 
 using System;
 using UnityEngine;
-using Swift.Logger;
-using Swift.Lib.Parsing;
-using Swift.CommonLib;
 using Swift.Lib;
 using Swift;
 

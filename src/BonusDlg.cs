@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UI.Controls;
 using Swift.Lib;
 using Game.Config;
 using UnityEngine.UI;

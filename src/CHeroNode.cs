@@ -38,13 +38,13 @@ public class CHeroNode : CNode
             act = new CAct(ctrl.EnterTime);
             // Each act waits the template's animation time before calling onComplete, so the
             // node's timings follow the prefab.
-            actDic.Add((int)BPAct.Enter, act);
+            actDic.Add((int)HeroActType.Enter, act);
             act = new CAct(ctrl.AttackTime);
-            actDic.Add((int)BPAct.Attack, act);
+            actDic.Add((int)HeroActType.Attack, act);
             act = new CAct(ctrl.InhurtTime);
-            actDic.Add((int)BPAct.GetHurt, act);
+            actDic.Add((int)HeroActType.Inhurt, act);
             act = new CAct(ctrl.HealTime);
-            actDic.Add((int)BPAct.GetHeal, act);
+            actDic.Add((int)HeroActType.Heal, act);
         }
     }
 
@@ -113,22 +113,22 @@ public class CHeroNode : CNode
     {
         // onComplete goes both to the timed act and to the hero control, so a caller may be
         // notified twice.
-        DoAct((int)BPAct.Enter, onComplete);
+        DoAct((int)HeroActType.Enter, onComplete);
         heroCtrls[curOrder].Enter(onComplete);
     }
     public void DoAttack(Action onComplete)
     {
-        DoAct((int)BPAct.Attack, onComplete);
+        DoAct((int)HeroActType.Attack, onComplete);
         heroCtrls[curOrder].DoAttack(onComplete);
     }
     public void DoHeal(Action onComplete,int val)
     {
-        DoAct((int)BPAct.GetHeal, onComplete);
+        DoAct((int)HeroActType.Heal, onComplete);
         heroCtrls[curOrder].GetHeal(val, onComplete);
     }
     public void DoHurt(Action onComplete,int dmg)
     {
-        DoAct((int)BPAct.GetHurt, onComplete);
+        DoAct((int)HeroActType.Inhurt, onComplete);
         heroCtrls[curOrder].GetHurt(dmg,onComplete);
     }
 

@@ -149,12 +149,12 @@ public class ChallengeDlg : MonoBehaviour {
 	/// </summary>
 	void OnEnable () {
 		// Regist sync event
-		IDirtyObject.RegisterSyncRoutine ((uint)SyncThreadType.MAIN, GetInstanceID().ToString(), OnSyncPlayerData);
+		IDirtyObject.RegisterSyncRoutine (SyncConst.PLAYER, GetInstanceID().ToString(), OnSyncPlayerData);
 		ShowInfos ();
 	}
 
 	void OnDisable () {
-		IDirtyObject.UnregisterSyncRoutine ((uint)SyncThreadType.MAIN, GetInstanceID().ToString());
+		IDirtyObject.UnregisterSyncRoutine (SyncConst.PLAYER, GetInstanceID().ToString());
 	}
 
 	void OnSyncPlayerData (IDirtyObject o, Dbase db, Dbase df) {

@@ -1,5 +1,4 @@
 using DraroTia;
-using Ixvera.MainProtocol;
 
 /// <summary>
 /// One subclass per currency, identified by FuncType. Check returns an empty string when the player

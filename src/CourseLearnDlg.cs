@@ -65,7 +65,7 @@ public class CourseLearnDlg : MonoBehaviour
         foreach (KeyValuePair<string, object> kvp in db)
         {
             //未学习的课程
-            if ((int)kvp.Value != (int)CourseState.Learned)
+            if ((int)kvp.Value != CourseStateDefine.YES)
             {
                 cid = int.Parse(kvp.Key);
                 info = ConfigMgr.Instance.GetCourseInfo(cid);

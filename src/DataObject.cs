@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Swift;
 using Swift.Lib;
-using Syrino.Log;
 
 /// <summary>
 /// Keyed record whose writes are collected in dirtyFields until Sync hands them to the registered

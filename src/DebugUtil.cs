@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ILRuntime.CLR.TypeSystem;
-using ILRuntime.CLR.Method;
 
 class DebugUtil
 {

@@ -301,7 +301,7 @@ public class DlgBishi : MonoBehaviour
         {
             GameObject go = DlgMgr.Instance.ShowDlg("GuideDlg", DlgGroup.Middle, null);
             GuideDlg gd = go.GetComponent<GuideDlg>();
-            gd.SetData((int)GuideMgr.eGuide.MainLine);
+            gd.SetData((int)GuideId.MainLine);
             RedPointHelper.Instance.SetKnown("EnterMainStage");
         }
     }
@@ -323,7 +323,7 @@ public class DlgBishi : MonoBehaviour
         {
             GameObject go = DlgMgr.Instance.ShowDlg("GuideDlg", DlgGroup.Middle, null);
             GuideDlg gd = go.GetComponent<GuideDlg>();
-            gd.SetData((int)GuideMgr.eGuide.Tower);
+            gd.SetData((int)GuideId.Tower);
             RedPointHelper.Instance.SetKnown("EnterTower");
         }
     }
@@ -343,7 +343,7 @@ public class DlgBishi : MonoBehaviour
         {
             GameObject go = DlgMgr.Instance.ShowDlg("GuideDlg", DlgGroup.Middle, null);
             GuideDlg gd = go.GetComponent<GuideDlg>();
-            gd.SetData((int)GuideMgr.eGuide.Trial);
+            gd.SetData((int)GuideId.Trial);
             RedPointHelper.Instance.SetKnown("EnterTrial");
         }
     }

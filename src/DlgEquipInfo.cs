@@ -81,7 +81,7 @@ public class DlgEquipInfo : MonoBehaviour {
   /// This shows an owned equipment instance looked up by token. The index is handed to the replace
   /// and take-off callbacks, and the token goes to enhance and compose.
   /// </summary>
-  public void SetData(string token, int index,
+  public void SetData(string token, int index = 0,
     bool hasEnhancefunc = false,
     bool hasUpDownfunc = false,
     bool hasComposefunc = false

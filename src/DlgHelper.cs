@@ -1,13 +1,10 @@
 using UnityEngine.UI;
 using Game;
 using Swift.Lib;
-using Swift.CommonLib;
 using Swift.Lib;
 using Game.Config;
 using DraroTia;
 using Swift;
-using Province;
-using Swift.Logger;
 
 using UnityEngine;
 

@@ -124,7 +124,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
     /// canEx is stored but nothing shown here reads it; dragging is gated only by the unlock checks
     /// in InitDrag.
     /// </summary>
-    public void SetData(Hero h, Action<int, string> SetSkillEvent, bool canEx = true)
+    public void SetData(Hero h, Action<int, string> SetSkillEvent = null, bool canEx = true)
     {
         hero = h;
         OnSetSkillEvent = SetSkillEvent;

@@ -6,7 +6,6 @@ using DraroTia.Business;
 using DraroTia.Battle;
 using Game.Config;
 using Swift.Lib;
-using Swift.Tool;
 using System.Collections.Generic;
 
 /// <summary>

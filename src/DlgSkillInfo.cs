@@ -141,7 +141,7 @@ public class DlgSkillInfo : MonoBehaviour
     /// <summary>
     /// Maps a concrete skill id to its group and grade, which are used as the level.
     /// </summary>
-    public void SetData_ID(int skillid, int index, bool hasFunc = false)
+    public void SetData_ID(int skillid, int index = 0, bool hasFunc = false)
     {
         SkillInfo sinfo = ConfigMgr.Instance.GetSkillInfo(skillid);
         this.SetData(sinfo.group, index, sinfo.grade, hasFunc);

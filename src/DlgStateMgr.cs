@@ -28,6 +28,14 @@ public class DlgStateMgr
     public static DlgStateMgr Instance = new DlgStateMgr();
 
     /// <summary>
+    /// The kinds of window a state belongs to: Select is the main screen's selected tab (MainDlgState).
+    /// </summary>
+    public static class enumWinType
+    {
+        public const int Select = 1;
+    }
+
+    /// <summary>
     /// The key is unique only while the state value is 0-99. For example, (1, 2) gives 102.
     /// </summary>
     private int GetKey(int id, int state)

@@ -3,7 +3,6 @@ using Swift;
 using Swift.Lib;
 using UnityEngine;
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
@@ -73,7 +72,7 @@ public class EventSystemManager
     /// An unknown id does nothing. Count is read again on every pass, so a listener added during
     /// dispatch still runs in the same dispatch.
     /// </summary>
-    public void Execute(string eventId, Dbase db)
+    public void Execute(string eventId, Dbase db = null)
     {
         List<EventListener> callers;
         if (listeners.TryGetValue(eventId, out callers))

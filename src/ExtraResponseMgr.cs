@@ -13,9 +13,9 @@ public class ExtraResponseMgr
     protected ExtraResponseMgr()
     {
         // Every ExtraResponse type the server sends must be registered here.
-        extraResponseDic.Add((int)EmExtraResponseType.ER_RefreshPlayerMultiData,
+        extraResponseDic.Add(ExtraResponseIds.RefreshMultiData,
             ER_RefreshPlayerMultiData);
-        extraResponseDic.Add((int)EmExtraResponseType.ER_RefreshPlayerSimpleData,
+        extraResponseDic.Add(ExtraResponseIds.RefreshSimpleData,
             ER_RefreshPlayerSimpleData);
     }
 

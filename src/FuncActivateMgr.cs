@@ -1,4 +1,3 @@
-using Game.Gs;
 using DraroTia;
 using DraroTia.Business;
 using Swift;
@@ -182,8 +181,8 @@ public class FuncActivateMgr
     {
         PlayerData player = PlayerMgr.Instance.Player;
         int age = player.Profile.Age;
-        int cells = player.Profile.Cells;
-        int sections = player.Profile.Sections;
+        Dbase cells = player.Profile.Cells;
+        Dbase sections = player.Profile.Sections;
 
         // 获取配置
         Game.Config.SystemUnlockInfo info = Game.Config.ConfigMgr.Instance.GetSystemUnlockInfo(dlgID);

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using ProjectS.Game.MainDlgs;
 using Swift.Lib;
 
 /// <summary>
@@ -539,9 +538,7 @@ public class GameSession
                     // 保存重要的登录信息
                     var loginData = PlayerMgr.Instance.LoginData;
                     loginData.Set ("account", reLoginRequest.Account);
-                    // Stored under "tkt", while the relogin reads "ticket", so the next relogin
-                    // still reads the old value.
-                    loginData.Set ("tkt", reLoginRequest.Ticket);
+                    loginData.Set ("ticket", reLoginRequest.Ticket);
                     loginData.Set ("lsIp", reLoginRequest.LSIp);
                     loginData.Set ("lsPort", reLoginRequest.LSPort);
                     loginData.Set ("guid", reLoginRequest.Guid);

@@ -338,7 +338,7 @@ public class GongfaDlg : MonoBehaviour
     else
     {
       CurMaterial = 0;
-      imgMaterial.sprite = IconMgr.GetBonus(((int)enumLootType.ElderBrother).ToString());
+      imgMaterial.sprite = IconMgr.GetBonus(BonusType.GongfaPoint.ToString());
       imgFrame.sprite = IconMgr.GetComFrame("3");
       curCount = PlayerMgr.Instance.Player.GrowProfile.GongfaPoint;
       needCount = epInfo.gongfa_point;
@@ -439,7 +439,7 @@ public class GongfaDlg : MonoBehaviour
     }
     else
     {
-      LootTypeInfo lootInfo = ConfigMgr.Instance.GetLootTypeInfo((int)enumLootType.ElderBrother);
+      LootTypeInfo lootInfo = ConfigMgr.Instance.GetLootTypeInfo(BonusType.GongfaPoint);
       if (lootInfo == null)
       {
         return;

@@ -4,8 +4,6 @@ using DraroTia;
 using Swift;
 using UnityEngine;
 using UnityEngine.Networking;
-using ILRuntime.Runtime.CLRBinding;
-using MiniJSON;
 
 /// <summary>
 /// MonoBehaviour with no members, so attaching it adds no behaviour.

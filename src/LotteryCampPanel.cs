@@ -33,13 +33,13 @@ public class LotteryCampPanel : MonoBehaviour
     {
         // The instance ID keys the registration, so each panel instance gets its own callback and
         // OnDisable removes exactly this one.
-        IDirtyObject.RegisterSyncRoutine((int)DirtyObjType.PlayerProfile, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine(SyncConst.PLAYER, GetInstanceID().ToString(), OnSyncPlayerData);
         ShowInfo();
     }
 
     void OnDisable()
     {
-        IDirtyObject.UnregisterSyncRoutine((int)DirtyObjType.PlayerProfile, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine(SyncConst.PLAYER, GetInstanceID().ToString());
     }
 
     void OnSyncPlayerData(IDirtyObject d, Dbase db, Dbase dirtyFields)

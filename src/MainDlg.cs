@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using Game.Config;
 using DraroTia;
 using Swift;
@@ -184,14 +183,14 @@ public class MainDlg : MonoBehaviour
         this.LockBtn(this.btnFight);
         this.LockBtn(this.btnHero);
         this.LockBtn(this.btnHome);
-        FuncActivateMgr.Instance.RegisterFunc(this.btnChat.gameObject, FuncProvider.Chat);
+        FuncActivateMgr.Instance.RegisterFunc(this.btnChat.gameObject, FuncActivateMgr.Age_Chat);
 
         // change state
-        SystemUnlockMgr.Instance.RegisterFunc(FuncProvider.Shop, OnShopUnlock);
-        SystemUnlockMgr.Instance.RegisterFunc(FuncProvider.Package, OnPackUnlock);
-        SystemUnlockMgr.Instance.RegisterFunc(FuncProvider.Map, OnMapUnlock);
-        SystemUnlockMgr.Instance.RegisterFunc(FuncProvider.Hero, OnHeroUnlock);
-        SystemUnlockMgr.Instance.RegisterFunc(FuncProvider.Home, OnHomeUnlock);
+        SystemUnlockMgr.Instance.RegisterFunc(DlgID.DlgShop, OnShopUnlock);
+        SystemUnlockMgr.Instance.RegisterFunc(DlgID.DlgPack, OnPackUnlock);
+        SystemUnlockMgr.Instance.RegisterFunc(DlgID.DlgMap, OnMapUnlock);
+        SystemUnlockMgr.Instance.RegisterFunc(DlgID.DlgHero, OnHeroUnlock);
+        SystemUnlockMgr.Instance.RegisterFunc(DlgID.DlgHome, OnHomeUnlock);
     }
 
     /// <summary>
@@ -292,7 +291,7 @@ public class MainDlg : MonoBehaviour
 
     private void OnHeroBtn()
     {
-        if (!FuncActivateMgr.Instance.CheckFuncActive(FuncProvider.Hero, true))
+        if (!FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgHero, true))
         {
             return;
         }
@@ -303,14 +302,14 @@ public class MainDlg : MonoBehaviour
             dlg.SetData(PlayerMgr.Instance.Player.HeroMgr.GetHeroToken(), true, true);
         }
         RedPointHelper.Instance.SetKnown("HeroKnown");
-        RedPointMgr.Instance.Perform(FuncProvider.Hero, null);
+        RedPointMgr.Instance.Perform(DlgID.DlgHero, null);
 
         // 激活系统解锁
-        if (!SystemUnlockMgr.Instance.CheckKnown(FuncProvider.Hero))
+        if (!SystemUnlockMgr.Instance.CheckKnown(DlgID.DlgHero))
         {
-            SystemUnlockMgr.Instance.SetKnown(FuncProvider.Hero);
+            SystemUnlockMgr.Instance.SetKnown(DlgID.DlgHero);
             // 箭头提示未解锁系统
-            SystemUnlockMgr.Instance.ShowFuncArrow(FuncProvider.Hero);
+            SystemUnlockMgr.Instance.ShowFuncArrow(DlgID.DlgHero);
         }
 
         // 1 through 6 match the order of the JumpMgr ids. Chat does not report a state.
@@ -319,7 +318,7 @@ public class MainDlg : MonoBehaviour
 
     private void OnShopBtn()
     {
-        if (!FuncActivateMgr.Instance.CheckFuncActive(FuncProvider.Shop, true))
+        if (!FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgShop, true))
         {
             return;
         }
@@ -337,16 +336,16 @@ public class MainDlg : MonoBehaviour
             RedPointHelper.Instance.SetKnown("marketKnown");
             // Stamps the daily market red point so it stays off until its next period.
             RedPointHelper.Instance.SetTime("marketdaily");
-            RedPointMgr.Instance.Perform(FuncProvider.Shop, null);
+            RedPointMgr.Instance.Perform(DlgID.DlgShop, null);
             RedPointMgr.Instance.Perform("ShopDlg", null);
         }
 
         // 激活系统解锁
-        if (!SystemUnlockMgr.Instance.CheckKnown(FuncProvider.Shop))
+        if (!SystemUnlockMgr.Instance.CheckKnown(DlgID.DlgShop))
         {
-            SystemUnlockMgr.Instance.SetKnown(FuncProvider.Shop);
+            SystemUnlockMgr.Instance.SetKnown(DlgID.DlgShop);
             // 箭头提示未解锁系统
-            SystemUnlockMgr.Instance.ShowFuncArrow(FuncProvider.Shop);
+            SystemUnlockMgr.Instance.ShowFuncArrow(DlgID.DlgShop);
         }
 
         UpdateDlgState(2);
@@ -384,7 +383,7 @@ public class MainDlg : MonoBehaviour
 
     private void OnFightBtn()
     {
-        if (!FuncActivateMgr.Instance.CheckFuncActive(FuncProvider.Map, true))
+        if (!FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgMap, true))
         {
             return;
         }
@@ -401,21 +400,21 @@ public class MainDlg : MonoBehaviour
         {
             RedPointHelper.Instance.SetKnown("WanderKnown");
             RedPointHelper.Instance.SetTime("ChallengeDaily");
-            RedPointMgr.Instance.Perform(FuncProvider.Map, null);
+            RedPointMgr.Instance.Perform(DlgID.DlgMap, null);
         }
 
         // 激活系统解锁
-        if (!SystemUnlockMgr.Instance.CheckKnown(FuncProvider.Map))
+        if (!SystemUnlockMgr.Instance.CheckKnown(DlgID.DlgMap))
         {
-            SystemUnlockMgr.Instance.SetKnown(FuncProvider.Map);
+            SystemUnlockMgr.Instance.SetKnown(DlgID.DlgMap);
             // 箭头提示未解锁系统
-            SystemUnlockMgr.Instance.ShowFuncArrow(FuncProvider.Map);
+            SystemUnlockMgr.Instance.ShowFuncArrow(DlgID.DlgMap);
         }
     }
 
     private void OnBagBtn()
     {
-        if (!FuncActivateMgr.Instance.CheckFuncActive(FuncProvider.Package, true))
+        if (!FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgPack, true))
         {
             return;
         }
@@ -430,28 +429,28 @@ public class MainDlg : MonoBehaviour
         RedPointHelper.Instance.HideRedPoint(this.btnBag.transform);
 
         // 激活系统解锁
-        if (!SystemUnlockMgr.Instance.CheckKnown(FuncProvider.Package))
+        if (!SystemUnlockMgr.Instance.CheckKnown(DlgID.DlgPack))
         {
-            SystemUnlockMgr.Instance.SetKnown(FuncProvider.Package);
+            SystemUnlockMgr.Instance.SetKnown(DlgID.DlgPack);
             // 箭头提示未解锁系统
-            SystemUnlockMgr.Instance.ShowFuncArrow(FuncProvider.Package);
+            SystemUnlockMgr.Instance.ShowFuncArrow(DlgID.DlgPack);
         }
         UpdateDlgState(5);
     }
 
     private void OnHomeBtn()
     {
-        if (!FuncActivateMgr.Instance.CheckFuncActive(FuncProvider.Home, true))
+        if (!FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgHome, true))
         {
             return;
         }
 
         // 激活系统解锁
-        if (!SystemUnlockMgr.Instance.CheckKnown(FuncProvider.Home))
+        if (!SystemUnlockMgr.Instance.CheckKnown(DlgID.DlgHome))
         {
-            SystemUnlockMgr.Instance.SetKnown(FuncProvider.Home);
+            SystemUnlockMgr.Instance.SetKnown(DlgID.DlgHome);
             // 箭头提示未解锁系统
-            SystemUnlockMgr.Instance.ShowFuncArrow(FuncProvider.Home);
+            SystemUnlockMgr.Instance.ShowFuncArrow(DlgID.DlgHome);
         }
 
         // Unlike the other tabs, home handles the unlock-known step before it switches tab
@@ -463,7 +462,7 @@ public class MainDlg : MonoBehaviour
         {
             dlg.SetData();
         }
-        RedPointMgr.Instance.Perform(FuncProvider.Home, null);
+        RedPointMgr.Instance.Perform(DlgID.DlgHome, null);
         UpdateDlgState(6);
     }
 
@@ -796,7 +795,7 @@ LanguageMgr.Instance.GetText("MAINDLG_463", "  练虚合道                     
     }
 
     /// <summary>
-    /// Reports the new tab as the active DELIVER state and clears the previous one. Repeating the
+    /// Reports the new tab as the selected-tab state and clears the previous one. Repeating the
     /// current state is skipped, and the first call has nothing to clear.
     /// </summary>
     private void UpdateDlgState(int state)
@@ -805,9 +804,9 @@ LanguageMgr.Instance.GetText("MAINDLG_463", "  练虚合道                     
         if (state == curState) return;
         if (curState != -1)
         {
-            DlgStateMgr.Instance.SetDlgState(DlgState.DELIVER, curState, false);
+            DlgStateMgr.Instance.SetDlgState(DlgStateMgr.enumWinType.Select, curState, false);
         }
-        DlgStateMgr.Instance.SetDlgState(DlgState.DELIVER, state, true);
+        DlgStateMgr.Instance.SetDlgState(DlgStateMgr.enumWinType.Select, state, true);
         curState = state;
     }
 }

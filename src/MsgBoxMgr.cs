@@ -25,13 +25,13 @@ public class MsgBoxMgr : SingleInstance<MsgBoxMgr>
         gameObject.GetComponent<Animation>().Play();
     }
 
-    public void ShowOKMessage(string title, string msg, Action action)
+    public void ShowOKMessage(string title, string msg, Action action = null)
     {
         GameObject obj = DlgMgr.Instance.ShowDlg("NormalConfirmDlg", DlgGroup.Top);
         obj.GetComponent<ConfirmDlg>().SetData_Confirm(title, msg, action);
     }
 
-    public void ShowOKCancelMessage(string title, string msg, Action action_OK, Action action_Cancel, string leftStr = "", string rightStr = "")
+    public void ShowOKCancelMessage(string title, string msg, Action action_OK, Action action_Cancel = null, string leftStr = "", string rightStr = "")
     {
         GameObject obj = DlgMgr.Instance.ShowDlg("NormalConfirmDlg", DlgGroup.Top);
         obj.GetComponent<ConfirmDlg>().SetData_Choice(title, msg, action_OK, action_Cancel, leftStr, rightStr);

@@ -6,7 +6,7 @@ using Game.Config;
 using Swift;
 using Swift.Server;
 using DraroTia;
-using DG.Tweening;
+using Ixvera.Gs;
 
 public class NeiliDlg : MonoBehaviour
 {
@@ -174,8 +174,8 @@ public class NeiliDlg : MonoBehaviour
                 // skipped.
                 if (d is DraroTia.Stuff)
                 {
-                    DraroTia.Stuff st = (DraroTia.Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(((DraroTia.DataObject)d).Index);
-                    if (st.stInfo.type != (int)GS2U3D.EStuffType.NEILI)
+                    DraroTia.Stuff st = (DraroTia.Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(((DataObject)d).Index);
+                    if (st.stInfo.type != ItemTypeDefine.Drug)
                     {
                         return;
                     }
@@ -310,8 +310,8 @@ public class NeiliDlg : MonoBehaviour
         goDrugPanel.gameObject.SetActive(false);
         goTiaoxiPanel.gameObject.SetActive(false);
 
-        SystemUnlockMgr.Instance.RegisterFunc((int)EUnlockFuncID.NEILIDRUGPANEL, OnDrugUnlock);
-        SystemUnlockMgr.Instance.RegisterFunc((int)EUnlockFuncID.NEILITIAOXIPANEL, OnTiaoxiUnlock);
+        SystemUnlockMgr.Instance.RegisterFunc(DlgID.DrugPanel, OnDrugUnlock);
+        SystemUnlockMgr.Instance.RegisterFunc(DlgID.TiaoXiPanel, OnTiaoxiUnlock);
     }
 
     private void OnDrugUnlock()
@@ -581,7 +581,7 @@ public class NeiliDlg : MonoBehaviour
         foreach (Stuff st in player.StuffMgr.Values)
         {
             // Only NEILI items whose level_id is at or below the current level are listed.
-            if (st.stInfo.type == (int)GS2U3D.EStuffType.NEILI
+            if (st.stInfo.type == ItemTypeDefine.Drug
                 && st.stInfo.level_id <= ninfo.level_id)
             {
                 appdrugs.Add(st);
@@ -613,7 +613,7 @@ public class NeiliDlg : MonoBehaviour
 
     private void OnBtnInfo()
     {
-        DlgMgr.Instance.ShowDlg("RuleDlg", DlgGroup.Middle).GetComponent<RuleDlg>().SetData((int)UnionDefineID.Neili);
+        DlgMgr.Instance.ShowDlg("RuleDlg", DlgGroup.Middle).GetComponent<RuleDlg>().SetData(RuleType.Neili);
     }
 
     private void OnBtnUpLevel()
@@ -659,17 +659,17 @@ public class NeiliDlg : MonoBehaviour
         {
             this.BreakOut();
         }
-        else if (FuncActivateMgr.Instance.CheckFuncActive((int)EUnlockFuncID.NEILITIAOXIPANEL, false) && 
+        else if (FuncActivateMgr.Instance.CheckFuncActive(DlgID.TiaoXiPanel, false) && 
                  (player.Profile.TiaoxiTimes > 0) && next.break_type != 0/* is not upgrade */)
         {
             MsgBoxMgr.Instance.ShowOKCancelMessage(LanguageMgr.Instance.GetText("NEILIDLG_483", "提示"), LanguageMgr.Instance.GetText("NEILIDLG_484", "冥想次数尚未用完，是否继续？"), new System.Action(BreakOut));
         }
-        else if (FuncActivateMgr.Instance.CheckFuncActive((int)EUnlockFuncID.NEILIDRUGPANEL, false) && 
+        else if (FuncActivateMgr.Instance.CheckFuncActive(DlgID.DrugPanel, false) && 
                 (player.Profile.DrugTimes > 0) && next.break_type != 0/* is not upgrade */)
         {
             MsgBoxMgr.Instance.ShowOKCancelMessage(LanguageMgr.Instance.GetText("NEILIDLG_483", "提示"), LanguageMgr.Instance.GetText("NEILIDLG_492", "服药次数尚未用完，是否继续？"), new System.Action(BreakOut));
         }
-        else if (FuncActivateMgr.Instance.CheckFuncActive((int)EUnlockFuncID.MONEY, false) &&
+        else if (FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgMoney, false) &&
                  (player.Profile.MoneyShopRefreshTimes > 0) && next.break_type == 2)
         {
             MsgBoxMgr.Instance.ShowOKCancelMessage(LanguageMgr.Instance.GetText("NEILIDLG_483", "提示"), LanguageMgr.Instance.GetText("NEILIDLG_553", "商店进货次数尚未用完，是否继续？\n（内力升阶后重置商店进货次数）"), new System.Action(BreakOut),
@@ -695,7 +695,7 @@ public class NeiliDlg : MonoBehaviour
             // 显示内力升阶提示
             DlgMgr.Instance.ShowDlg("NeiliLevelUpTip", DlgGroup.Middle).GetComponent<NeiliLevelUpTip>().SetData(PlayerMgr.Instance.Player.Profile.NeiliID);
             // 尝试更新升阶红点
-            RedPointMgr.Instance.Perform(GS2U3D.EUnlockFuncID.GONGFU);
+            RedPointMgr.Instance.Perform(DlgID.DlgWugong);
 
             // Reaching NeiliID 2 opens guide 9 after the level-up tip.
             if (PlayerMgr.Instance.Player.Profile.NeiliID == 2)

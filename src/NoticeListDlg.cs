@@ -45,12 +45,12 @@ public class NoticeListDlg : MonoBehaviour
         btnDeleteAllNotice.onClick.AddListener(OnBtnDelete);
         // Keyed by instance id so each live dialog keeps its own sync registration; OnDestroy
         // removes it under the same key.
-        IDirtyObject.RegisterSyncRoutine(EntityType.Pd, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine(SyncConst.PLAYER, GetInstanceID().ToString(), OnSyncPlayerData);
     }
 
 	void OnDestroy()
     {
-		IDirtyObject.UnregisterSyncRoutine(EntityType.Pd, GetInstanceID().ToString());
+		IDirtyObject.UnregisterSyncRoutine(SyncConst.PLAYER, GetInstanceID().ToString());
 	}
 
 

@@ -73,9 +73,9 @@ public class PackDlg : MonoBehaviour
     /// </summary>
     private void JumpRegister()
     {
-        JumpMgr.Instance.Register((int)PackFun.ALL, () => { tgAll.isOn = true; });
-        JumpMgr.Instance.Register((int)PackFun.ITEMS, () => { tgItems.isOn = true; });
-        JumpMgr.Instance.Register((int)PackFun.EQUIP, () => { tgEquip.isOn = true; });
+        JumpMgr.Instance.Register(DlgID.DlgAllpack, () => { tgAll.isOn = true; });
+        JumpMgr.Instance.Register(DlgID.DlgItems, () => { tgItems.isOn = true; });
+        JumpMgr.Instance.Register(DlgID.DlgEquip, () => { tgEquip.isOn = true; });
     }
 
     /// <summary>

@@ -269,7 +269,7 @@ public class PlanDlg : MonoBehaviour
     {
         int comp = 0;
         // The branch is picked by a's category alone, so b is treated the same way.
-        if (a.category == (int)CourseCategory.Skill)
+        if (a.category == CourseCataDefine.Skill)
         {
             comp = a.sort.CompareTo(b.sort);
             if (comp == 0)
@@ -419,7 +419,7 @@ public class PlanDlg : MonoBehaviour
         CourseInfo c = ConfigMgr.Instance.GetCourseInfo(cid);
         int rewardId = 0;
         btnSkillInfo.gameObject.SetActive(false);
-        if (c.category == (int)CourseCategory.Skill)
+        if (c.category == CourseCataDefine.Skill)
         {
             var sk = PlayerMgr.Instance.Player.SkillMgr.GetSkill_gid(c.para);
             if (sk == null)
@@ -676,7 +676,7 @@ public class PlanDlg : MonoBehaviour
         {
             return;
         }
-        if (info.category == (int)CourseCategory.Skill)
+        if (info.category == CourseCataDefine.Skill)
         {
             var sk = PlayerMgr.Instance.Player.SkillMgr.GetSkill_gid(info.para);
             if (sk == null)

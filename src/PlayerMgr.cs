@@ -1,11 +1,7 @@
-using Html5;
 using Ixvera;
 using Swift;
 using Swift.Lib;
-using Upgrade;
-using DraroTia.NetProtocol;
 using DraroTia;
-using Game.Gs;
 
 public class PlayerMgr
 {

@@ -52,7 +52,7 @@ public class RankUpItemCtrl : MonoBehaviour
     /// <summary>
     /// A null token keeps the last token, so a later call can change only the state.
     /// </summary>
-    public void SetData(string token, ComposeState state, Action<RankUpItemCtrl> clickevent)
+    public void SetData(string token, ComposeState state, Action<RankUpItemCtrl> clickevent = null)
     {
         if (token != null)
         {

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using DraroTia;
 using DraroTia.Business;
 using Dbase = Swift.Lib.Dbase;
-using Assets.ClientScripts.Scripts.Model;
 using Swift;
 
 /// <summary>

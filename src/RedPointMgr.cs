@@ -101,7 +101,7 @@ public class RedPointMgr : IRedPointMgr
     /// Runs one checker and shows its result on the dialog. Any exception is logged and reported as
     /// false, so one bad checker cannot break a listener.
     /// </summary>
-    public bool Perform(int id, Swift.Lib.Dbase db)
+    public bool Perform(int id, Swift.Lib.Dbase db = null)
     {
         try
         {
@@ -126,7 +126,7 @@ public class RedPointMgr : IRedPointMgr
     /// Runs every checker whose config names this prefab. It returns true if at least one shows a
     /// badge, and all matching checkers still run.
     /// </summary>
-    public bool Perform(string prefabName, Swift.Lib.Dbase db)
+    public bool Perform(string prefabName, Swift.Lib.Dbase db = null)
     {
         bool ret = false;
         foreach (var item in dicCheckList)

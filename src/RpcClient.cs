@@ -8,6 +8,18 @@ using System;
 /// so that instance must exist first, and Dispose must be called to unsubscribe.
 /// </summary>
 public class RpcClient {
+    /// <summary>
+    /// Values of a reply's "errType": 1 the request timed out, 2 the network failed, 3 the server
+    /// failed to serve it, 4 the request was in error, 5 a simulated disconnect.
+    /// </summary>
+    public enum ErrType {
+        EEnd = 1,
+        EIOError = 2,
+        EServiceError = 3,
+        ERequestError = 4,
+        ESimuDisconnect = 5,
+    }
+
     public RpcConnection Conn {
         get;
         protected set;

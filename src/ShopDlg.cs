@@ -134,7 +134,7 @@ public class ShopDlg : MonoBehaviour
         RedPointMgr.Instance.Register("ShopDlg", this.transform);
         // Profile listeners are attached and detached by OnShopSelected as the main-menu shop tab
         // is selected, not here.
-        DlgStateMgr.Instance.AddListener(DlgStateMgr.enumWinType.Select, (int)MainUIDlg.SelectTag.TAG_2, OnShopSelected);
+        DlgStateMgr.Instance.AddListener(DlgStateMgr.enumWinType.Select, MainDlgState.shop, OnShopSelected);
     }
 
     void OnDestroy()

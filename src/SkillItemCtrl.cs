@@ -50,7 +50,7 @@ public class SkillItemCtrl : MonoBehaviour
         txtCost = ctrls.GetCtrlComponent<Text>("cost");
     }
 
-    public void SetData_ID(int skillid, Action<int> clickevent)
+    public void SetData_ID(int skillid, Action<int> clickevent = null)
     {
         // The mode must be set here, because OnBtnFrameClick chooses which callback and key to use
         // from it.
@@ -82,7 +82,7 @@ public class SkillItemCtrl : MonoBehaviour
         }
     }
 
-    public void SetData_Tmp(int tmp_id, int level, Action<int> clickevent)
+    public void SetData_Tmp(int tmp_id, int level, Action<int> clickevent = null)
     {
         CurMode = Mode_Tmp;
 
@@ -116,7 +116,7 @@ public class SkillItemCtrl : MonoBehaviour
         }
     }
 
-    public void SetData_Ins(string ins_token, int level, Action<string> clickevent)
+    public void SetData_Ins(string ins_token, int level, Action<string> clickevent = null)
     {
         CurMode = Mode_Ins;
         token = ins_token;

@@ -1,5 +1,4 @@
 using Game.Config;
-using Lib.Statistics;
 using DraroTia.Business;
 using DraroTia;
 using System.Collections.Generic;
@@ -41,7 +40,7 @@ public class SkillTreeDlg : MonoBehaviour
 
         // The instance ID keys the sync routine, so the same ID must be passed to
         // UnregisterSyncRoutine in OnDestroy.
-        IDirtyObject.RegisterSyncRoutine(IDirtyObject.TableType.Other, this.GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine(SyncConst.PLAYER, this.GetInstanceID().ToString(), OnSyncPlayerData);
 
         // Rebuilds on any change to the "skf" value; no matching removal of this listener is
         // shown.
@@ -50,7 +49,7 @@ public class SkillTreeDlg : MonoBehaviour
 
     void OnDestroy()
     {
-        IDirtyObject.UnregisterSyncRoutine(IDirtyObject.TableType.Other, this.GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine(SyncConst.PLAYER, this.GetInstanceID().ToString());
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Game.Config;
 using DraroTia.Business;
 using DraroTia;

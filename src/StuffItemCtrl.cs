@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DraroTia;
+using Game.Config;
 using Swift;
 
 /// <summary>
@@ -107,7 +108,7 @@ public class StuffItemCtrl : MonoBehaviour
     /// <summary>
     /// showRank is ignored and rank display stays off.
     /// </summary>
-    public void SetData_Ins(string ins_token, Action<StuffItemCtrl> clickevent, bool showCount, bool showStars, bool showRank = false)
+    public void SetData_Ins(string ins_token, Action<StuffItemCtrl> clickevent = null, bool showCount = true, bool showStars = true, bool showRank = false)
     {
         token = ins_token;
 
@@ -216,7 +217,7 @@ public class StuffItemCtrl : MonoBehaviour
         
     }
 
-    public void SetData_Tmp(int tmp_id, int count, Action<StuffItemCtrl> clickevent, bool showRank = false, int level = 0)
+    public void SetData_Tmp(int tmp_id, int count = 1, Action<StuffItemCtrl> clickevent = null, bool showRank = false, int level = 0)
     {
         // Template mode clears the token, so stuffToken reads empty.
         token = string.Empty;

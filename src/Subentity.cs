@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Swift.Lib;//需要使用命名空间
-using Syrino.Log;
 
 //SubEntity用于记录在一些差量更新时频繁变化的内容，使用者可视情况直接继承SubEntity并提供自己的类接口。
 //SubEntity发生变化（set）时，自动通知其owner标记为脏，由ownner负责更新路由树。

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Game.Config;
 using DraroTia;
 using Swift.Lib;
-using Swift.Common;
 using DraroTia.Business;
 
 /// <summary>

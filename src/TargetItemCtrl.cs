@@ -6,7 +6,6 @@ using Game.Config;
 using DraroTia;
 using Swift;
 using Swift.Lib;
-using Swift.Common;
 using DraroTia.Business;
 
 /// <summary>
@@ -139,13 +138,12 @@ public class TargetItemCtrl : MonoBehaviour
             // the target that was clicked, even if ShowInfo changes epid in the meantime.
             GameSession.Instance.SendAsyn(3920, db, delegate (Dbase res)
             {
-                // The success check reads the request db and not the response res.
-                if (Swift.Server.RpcResponseUtil.IsSuccessAll(db)) {
+                if (Swift.Server.RpcResponseUtil.IsSuccessAll(res)) {
                     ShowRewardTip(id);
                     ShowInfo();
                 }
                 else {
-                    SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(Swift.Server.RpcResponseUtil.Desc(db));
+                    SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(Swift.Server.RpcResponseUtil.Desc(res));
                 }
             });
         }

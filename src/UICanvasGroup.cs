@@ -19,7 +19,7 @@ public class UICanvasGroup : MonoBehaviour
         DlgMgr.Instance.MiddleCanvas = MiddleCanvas.transform;
         DlgMgr.Instance.TopCanvas = TopCanvas.transform;
 
-        JumpMgr.Instance.Register((int)JumpID.ClearDlg, ClearDlg);
+        JumpMgr.Instance.Register(DlgID.DlgMain, ClearDlg);
     }
 
     void ClearDlg()

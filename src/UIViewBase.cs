@@ -1,4 +1,3 @@
-using CybeLia;
 
 using System;
 using System.Collections.Generic;

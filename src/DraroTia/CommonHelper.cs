@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Swift;
 using Game;
-using String = Swift.String;
-using Path = Swift.Path;
 
 namespace DraroTia
 {

@@ -107,27 +107,27 @@ namespace DraroTia
 		/// </summary>
 		public int AFK_Money
 		{
-			get { return  Game.Config.ConfigHelper.GetTUInfo((int)TUType.Money,this.Build_MoneyLevel).product_num;}
+			get { return  Game.Config.ConfigHelper.GetTUInfo(Game.Config.TentCateDefine.Money,this.Build_MoneyLevel).product_num;}
 		}
 		
 		public int AFK_Gem
 		{
-			get { return Game.Config.ConfigHelper.GetTUInfo((int)TUType.Gem , this.Build_GoldLevel).product_num; }
+			get { return Game.Config.ConfigHelper.GetTUInfo(Game.Config.TentCateDefine.Gold , this.Build_GoldLevel).product_num; }
 		}
 
 		public int AFK_DisbandCoin
 		{
-			get { return Game.Config.ConfigHelper.GetTUInfo((int)TUType.Discoin , this.Build_DisbandCoinLevel).product_num; }
+			get { return Game.Config.ConfigHelper.GetTUInfo(Game.Config.TentCateDefine.Disband , this.Build_DisbandCoinLevel).product_num; }
 			
 		}
 		public int AFK_GongfaPoint
 		{		
-			get { return Game.Config.ConfigHelper.GetTUInfo((int)TUType.GfPoint , this.Build_GfPointLevel).product_num; }
+			get { return Game.Config.ConfigHelper.GetTUInfo(Game.Config.TentCateDefine.GfPoint , this.Build_GfPointLevel).product_num; }
 			
 		}
 		public int AFK_Bread
 		{
-			get { return Game.Config.ConfigHelper.GetTUInfo((int)TUType.Bread , this.Build_BreadLevel).product_num; }
+			get { return Game.Config.ConfigHelper.GetTUInfo(Game.Config.TentCateDefine.Bread , this.Build_BreadLevel).product_num; }
 
 		}
 
@@ -241,7 +241,7 @@ namespace DraroTia
 			Dbase expect = ExpectList.QueryDbase(epID.ToString());
 			expect.SetInt("s", state);
 			// Entering CAN_REWARD records the current time under t, replacing any earlier one.
-			if(state == (int)ExpectState.CAN_REWARD)
+			if(state == Game.Config.ExpectStateDefine.Done)
 			{
 				// 服务器记录完成时间
 				if(expect.ContainsKey("t"))
@@ -272,7 +272,7 @@ namespace DraroTia
 		{
 			if (ExpectList.ContainsKey(epID.ToString()))
 				return ExpectList.QueryDbase(epID.ToString()).QueryInt("s");
-			return (int)ExpectState.UN_OPEN;
+			return Game.Config.ExpectStateDefine.Lock;
 		}
 		
 		public long GetExpectATime(int epID)
@@ -298,7 +298,7 @@ namespace DraroTia
 			foreach(int id in Game.Config.ConfigMgr.Instance.GetExpectInfos().Keys)
 			{
 				int state = GetExpectState(id);
-				if(state == (int)ExpectState.GOING || state == (int)ExpectState.CAN_REWARD)
+				if(state == Game.Config.ExpectStateDefine.Unlock || state == Game.Config.ExpectStateDefine.Done)
 				{
 					ret = Math.Min(ret, id);
 				}
@@ -492,15 +492,15 @@ namespace DraroTia
 			// Unknown categories return -1.
 			switch(category)
 			{
-				case (int)TUType.Money:
+				case Game.Config.TentCateDefine.Money:
 				return this.Build_MoneyLevel;
-				case (int)TUType.Gem:
+				case Game.Config.TentCateDefine.Gold:
 				return this.Build_GoldLevel;
-				case (int)TUType.Discoin:
+				case Game.Config.TentCateDefine.Disband:
 				return this.Build_DisbandCoinLevel;
-				case (int)TUType.GfPoint:
+				case Game.Config.TentCateDefine.GfPoint:
 				return this.Build_GfPointLevel;
-				case (int)TUType.Bread:
+				case Game.Config.TentCateDefine.Bread:
 				return this.Build_BreadLevel;
                     
 			}
@@ -513,15 +513,15 @@ namespace DraroTia
 		{
 			switch(category)
 			{
-				case (int)TUType.Money:
+				case Game.Config.TentCateDefine.Money:
 				return this.Build_MoneyLimit;
-				case (int)TUType.Gem:
+				case Game.Config.TentCateDefine.Gold:
 				return this.Build_GoldLimit;
-				case (int)TUType.Discoin:
+				case Game.Config.TentCateDefine.Disband:
 				return this.Build_DisbandCoinLimit;
-				case (int)TUType.GfPoint:
+				case Game.Config.TentCateDefine.GfPoint:
 				return this.Build_GfPointLimit;
-				case (int)TUType.Bread:
+				case Game.Config.TentCateDefine.Bread:
 				return this.Build_BreadLimit;
                     
 			}
@@ -536,19 +536,19 @@ namespace DraroTia
 			// Unknown categories change nothing; each level is floored at 0.
 			switch(category)
 			{
-				case (int)TUType.Money:
+				case Game.Config.TentCateDefine.Money:
 				this.ChangeBuild_MoneyLevel(differ);
                     break;
-				case (int)TUType.Gem:
+				case Game.Config.TentCateDefine.Gold:
 					ChangeBuild_GoldLevel(differ);
                     break;
-				case (int)TUType.Discoin:
+				case Game.Config.TentCateDefine.Disband:
 					ChangeBuild_DisbandCoinLevel(differ);
                     break;
-				case (int)TUType.GfPoint:
+				case Game.Config.TentCateDefine.GfPoint:
 					ChangeBuild_GfPointLevel(differ);
                     break;
-				case (int)TUType.Bread:
+				case Game.Config.TentCateDefine.Bread:
 					ChangeBuild_BreadLevel(differ);
                     break;
 

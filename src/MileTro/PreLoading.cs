@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Swift;
-using Swift.Download;
 
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -47,6 +47,12 @@ namespace UnityEngine
         }
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
         public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
+        public Color[] GetPixels() { return Array.ConvertAll(pixels, c => (Color)c); }
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
+        }
         public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
         public void ReadPixels(Rect source, int destX, int destY) { }

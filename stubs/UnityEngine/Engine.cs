@@ -311,6 +311,16 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
+            Type type = value.GetType();
+            if (type.IsSerializable && !type.IsPrimitive && !type.IsEnum && type.Assembly != typeof(object).Assembly)
+            {
+                // A [Serializable] class or struct of the game is serialized by value, references inside remapped.
+                object copy = Activator.CreateInstance(type, true);
+                foreach (FieldInfo f in type.GetFields(AnyInstance))
+                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null))
+                        f.SetValue(copy, CopyValue(f.GetValue(value), map));
+                return copy;
+            }
             return value;
         }
     }

@@ -62,6 +62,7 @@ namespace UnityEngine.EventSystems
         public GameObject rawPointerPress { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
+        public Camera pressEventCamera { get; set; }
         public List<GameObject> hovered { get; } = new List<GameObject>();
     }
 

@@ -1,7 +1,6 @@
 using Game.Config;
 using Game.Packet;
 using Game.Packet.proto;
-using Game.UI;
 using DraroTia.Battle;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -583,7 +582,7 @@ namespace DraroTia.Battle
                     {
                         //普通攻击播放攻击动画
                         //报击中,结算技伤害
-                        Hurt(enemy, (int)EDamageSource.NORMAL_ATTACK, (int)EDamageType.NORMAL_ATTACK, hurtval);
+                        Hurt(enemy, (int)EDamageSource.NORMAL_ATTACK, DamageTypeDefine.A, hurtval);
                         //普攻攻击方回能
                         EarnEnergy(me, 100, 1);
                         EarnEnergy(me, me.attackenergyadd, 1);
@@ -761,20 +760,14 @@ namespace DraroTia.Battle
         //判断是否有指定的buff
         public bool HasBuff(BattleHeroData hero, int bufftypeid)
         {
-            List<Buff> blist = buffmgr.GetBuffByType(hero, bufftypeid);
-            return (blist != null && blist.Count > 0);
+            return buffmgr.GetBuffById(hero, bufftypeid) != null;
         }
 
         public int GetBuffTimes(BattleHeroData hero, int bufftypeid)
         {
-            List<Buff> blist = buffmgr.GetBuffByType(hero, bufftypeid);
-            if (blist != null && blist.Count > 0)
-            {
-                // This returns the multiple of the first buff of that type, or 0 when there is
-                // none.
-                return blist[0].multiple;
-            }
-            return 0;
+            Buff b = buffmgr.GetBuffById(hero, bufftypeid);
+            // This returns the multiple of the buff with that id, or 0 when there is none.
+            return b != null ? b.multiple : 0;
         }
 
         //获目标取调整值

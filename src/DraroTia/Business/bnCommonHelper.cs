@@ -1,7 +1,4 @@
 using Game.Config;
-using Game.Data;
-using Game.Message;
-using Game.Renderer;
 using DraroTia;
 using Swift.Lib;
 using Swift;
@@ -775,7 +772,7 @@ namespace DraroTia.Business
             // Every condition in the group must be past Inactive. An empty group counts as active.
             for (int i = 0; i < cList.Count; i++)
             {
-                if (player.GrowProfile.GetCondState(cList[i].id) == (int)GrowProcessState.Inactive)
+                if (player.GrowProfile.GetCondState(cList[i].id) == CondStateDefine.NO)
                 {
                     return false;
                 }

@@ -918,7 +918,7 @@ namespace Game.Config
         /// </summary>
         /// <param name="floor"></param>
         /// <returns></returns>
-        public static int GetFirstPointOnFloor(int grade, int floor)
+        public static int GetFirstPointOnFloor(int grade, int floor = 0)
         {
             foreach(var gfef in ConfigMgr.Instance.GetGongfaEffectInfos().Values)
             {

@@ -1,3 +1,4 @@
+using Base.Network;
 using Swift;
 using UnityEngine;
 
@@ -23,14 +24,15 @@ namespace ProjectS.Game
         }
 
         /// <summary>
-        /// If the string does not parse, the clock falls back to the local TimeUtils.NowSecond.
+        /// If the string does not parse, the clock falls back to the local TimeUtils.NowS().
         /// </summary>
         public void SetServerTime(string strtime)
         {
             if (!long.TryParse(strtime, out ServerNow))
-                this.ServerNow = TimeUtils.NowSecond;
+                this.ServerNow = TimeUtils.NowS();
             
-            // Every call starts another timer, and earlier timer IDs are overwritten.
+            // The timer of an earlier call is stopped, so the clock keeps one tick a second.
+            Stop();
             Start();
         }
 

@@ -1,4 +1,3 @@
-using Device;
 using Swift.Lib;
 using System;
 using System.IO;

@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The engine's part: makes the first scene's objects, prints the log, runs a number of frames
+/// (the first argument, 100 by default), prints what was loaded, then quits.
+/// </summary>
+static class Program
+{
+    static void Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : 100;
+        Application.logMessageReceived += (text, stack, type) =>
+            Console.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + stack : ""));
+
+        // The first scene, in its order: boot, network, the UI canvases, the login screen.
+        SceneObject(typeof(StartUp));
+        SceneObject(typeof(NetworkBehaviour));
+        SceneObject(typeof(NetMessageHandler));
+        SceneObject(typeof(UICanvasGroup));
+        SceneObject(typeof(DlgLogin));
+
+        for (int i = 0; i < frames; i++)
+            Engine.Frame();
+
+        foreach (MethodInfo get in typeof(Game.Config.ConfigMgr).GetMethods())
+        {
+            if (get.Name.StartsWith("Get") && get.Name.EndsWith("Infos") && Game.Config.ConfigMgr.Instance != null)
+            {
+                var table = (ICollection)get.Invoke(Game.Config.ConfigMgr.Instance, null);
+                Console.WriteLine("{0}: {1}", get.Name.Substring(3), table == null ? "not loaded" : table.Count + " rows");
+            }
+        }
+        Console.WriteLine("{0} frames run, login server {1}", Time.frameCount, GlobalConst.LoginIp);
+        Engine.Quit();
+    }
+
+    /// <summary>
+    /// A scene object carrying one component, with a blank child object for each widget, canvas
+    /// or object its inspector fields hold; it wakes once they are set, as a loaded scene does.
+    /// </summary>
+    static void SceneObject(Type type)
+    {
+        var go = new GameObject(type.Name);
+        go.SetActive(false);
+        Component component = go.AddComponent(type);
+        foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (field.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(field.FieldType))
+                continue;
+            var child = new GameObject(field.Name);
+            child.transform.SetParent(go.transform, false);
+            field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)child : child.AddComponent(field.FieldType));
+        }
+        go.SetActive(true);
+    }
+}

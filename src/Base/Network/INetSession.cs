@@ -1,0 +1,9 @@
+namespace Base.Network
+{
+    /// <summary>
+    /// One open connection, as the session's events name their sender.
+    /// </summary>
+    public interface INetSession
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Field names of the chat messages, used through ToString().
+/// </summary>
+public enum ProtoKey
+{
+    msglist,
+    name,
+    msg,
+}

@@ -1,0 +1,9 @@
+// Stands in for the TalkingData game-analytics SDK's account kinds.
+
+/// <summary>
+/// Kind of the analytics account.
+/// </summary>
+public enum AccountType
+{
+    TYPE1,
+}
