@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The engine's part: makes the first scene's objects, prints the log, runs a number of frames
-/// (the first argument, 100 by default), prints what was loaded, then quits.
+/// (the first argument, 100 by default), logs in when given a login server's address (the second
+/// argument, ip:port), prints what was loaded, then quits.
 /// </summary>
 static class Program
 {
@@ -25,6 +26,10 @@ static class Program
         for (int i = 0; i < frames; i++)
             Engine.Frame();
 
+        // Given a server's address (second argument, ip:port), log in as a player would.
+        if (args.Length > 1)
+            LogIn(args[1]);
+
         foreach (MethodInfo get in typeof(Game.Config.ConfigMgr).GetMethods())
         {
             if (get.Name.StartsWith("Get") && get.Name.EndsWith("Infos") && Game.Config.ConfigMgr.Instance != null)
@@ -35,6 +40,28 @@ static class Program
         }
         Console.WriteLine("{0} frames run, login server {1}", Time.frameCount, GlobalConst.LoginIp);
         Engine.Quit();
+    }
+
+    /// <summary>
+    /// Clicks the login button (giving it its label) and runs frames in real time until the
+    /// session with the game server is made, 10 s at most.
+    /// </summary>
+    static void LogIn(string address)
+    {
+        string[] parts = address.Split(':');
+        GlobalConst.LoginIp = parts[0];
+        Global.LoginPort = int.Parse(parts[1]);
+        DlgLogin login = UnityEngine.Object.FindObjectOfType<DlgLogin>();
+        new GameObject("Text").AddComponent<UnityEngine.UI.Text>().transform.SetParent(login.btnLogin.transform, false);
+        login.btnLogin.onClick.Invoke();
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (GameSession.Instance == null && watch.Elapsed.TotalSeconds < 10)
+        {
+            Engine.Frame();
+            System.Threading.Thread.Sleep(10);
+        }
+        Console.WriteLine(GameSession.Instance == null ? "login failed"
+            : "logged in: player " + PlayerMgr.Instance.Player.Profile.Name + ", GameSession made");
     }
 
     /// <summary>

@@ -165,8 +165,7 @@ public class ABUtil
 			}
 			else if(cachingAB.hash != kvp.Value.hash)
             {
-				// The cached node is returned with its old hash; callers must take the new hash
-				// from diff.
+				cachingAB.hash = kvp.Value.hash;
 				cachingAB.tempTag = 1;
 				temp.Add(cachingAB);
             }

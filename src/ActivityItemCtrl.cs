@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using LitJson;
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
 using DraroTia;
 using Swift;
 using Swift.Server;
-using SwiftClient.Client.Lib;
 using Game.Config;
 using DraroTia.Business;
 

@@ -1,4 +1,3 @@
-using LitJson;
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using Swift.Lib;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UI.Controls;
 using UnityEngine;
 using UnityEngine.UI;
 

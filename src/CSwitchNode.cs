@@ -1,6 +1,5 @@
 using System;
 using Swift.Lib;
-using UI.Controls;
 using UnityEngine;
 using UnityEngine.UI;
 

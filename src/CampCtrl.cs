@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Game.Config;
 using Swift.Lib;
-using UI.Controls;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -39,6 +39,7 @@ public class StageType
 {
     public const int Main = 1;
     public const int Tower = 2;
+    public const int Special = 4;
 }
 
 public class BonusType

@@ -149,7 +149,7 @@ public class DlgEquipInfo : MonoBehaviour {
   /// This shows a config item with no owned instance. Only the buy button can appear, and it passes
   /// back the item id and tag.
   /// </summary>
-  public void SetData_Tmp(int itemId, string itemtag, bool canBuy, Action<int, string> OnBuy,
+  public void SetData_Tmp(int itemId, string itemtag = "", bool canBuy = false, Action<int, string> OnBuy = null,
     bool canGet = true, int level = 0) {
     eid = itemId;
     itag = itemtag;

@@ -21,6 +21,7 @@ public class DlgHeroInfo : MonoBehaviour
     private Button btnTest;
     private Image imgDrawing;
     private Button btnSkillInfo;
+    private Button btnUpLevel;
     private DlgHeroInfo_Equip dlgEquip;
     private DlgHeroInfo_Skill dlgSkill;
 
@@ -43,6 +44,8 @@ public class DlgHeroInfo : MonoBehaviour
         imgDrawing = uictrl.GetCtrlComponent<Image>("Drawing");
         btnSkillInfo = uictrl.GetCtrlComponent<Button>("btnSkillInfo");
         btnSkillInfo.onClick.AddListener(OnBtnSkillInfo);
+        btnUpLevel = uictrl.GetCtrlComponent<Button>("btnUpLevel");
+        btnUpLevel.onClick.AddListener(OnBtnUpLevel);
         btnInfo.onClick.AddListener(OnBtnInfo);
         btnCDKey.onClick.AddListener(OnBtnCDKey);
         btnTest.onClick.AddListener(OnBtnTest);
@@ -108,11 +111,12 @@ public class DlgHeroInfo : MonoBehaviour
     }
 
     /// <summary>
-    /// canUplevel and canSwitch are accepted but never read here.
+    /// canUplevel shows the level-up button; canSwitch is accepted but never read here.
     /// </summary>
     public void SetData(string htoken, bool canUplevel = true, bool canSwitch = true)
     {
         token = htoken;
+        btnUpLevel.gameObject.SetActive(canUplevel);
         ShowInfo();
     }
 
@@ -319,6 +323,31 @@ public class DlgHeroInfo : MonoBehaviour
     {
         AttributeDetails dlg = DlgMgr.Instance.ShowDlg("AttributeDetails").GetComponent<AttributeDetails>();
         dlg.SetData();
+    }
+
+    /// <summary>
+    /// 升级：确认框（消耗、战力提升）确认后发送 3100，成功后刷新属性并显示升级提示
+    /// </summary>
+    void OnBtnUpLevel()
+    {
+        DlgHeroUpLvlConfirm dlg = DlgMgr.Instance.ShowDlg("Hero/DlgHeroUpLvlConfirm").GetComponent<DlgHeroUpLvlConfirm>();
+        dlg.SetData(token, () =>
+        {
+            Dbase args = new Dbase();
+            args.Add("token", token);
+            GameSession.Instance.SendAsyn(3100, args, UpLevel_Callback);
+        });
+    }
+
+    private void UpLevel_Callback(Dbase res)
+    {
+        if (!RpcResponseUtil.IsSuccessAll(res))
+        {
+            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+            return;
+        }
+        ShowInfo(true);
+        DlgMgr.Instance.ShowDlg("Hero/DlgHeroUpLevelTip").GetComponent<DlgHeroUpLevelTip>().SetData(token);
     }
 
     void OnBtnSign()

@@ -123,7 +123,7 @@ public class DlgItemInfo : MonoBehaviour
     /// <summary>
     /// Unlike the other two setters, this keeps OnDropEvent as it was; only the button is hidden.
     /// </summary>
-    public void SetData_Info(int itemid, string itemtag)
+    public void SetData_Info(int itemid, string itemtag = "")
     {
         id = itemid;
         num = 0;

@@ -6,6 +6,7 @@ using ProjectS.Game;
 using Swift;
 using Swift.Lib;
 using Swift.Server;
+using Swift.Data.Log;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

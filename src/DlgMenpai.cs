@@ -105,7 +105,7 @@ public class DlgMenpai : MonoBehaviour {
   }
 
   private void DealResearchEnable() {
-    if (PlayerMgr.Instance.Player.Profile.MainStage >= Game.Config.GlobalConst.ResearchUnlock) {
+    if (PlayerMgr.Instance.Player.Profile.MainStage >= GlobalConst.ResearchUnlock) {
       btnJoinResearch.gameObject.SetActive(true);
     } else {
       btnJoinResearch.gameObject.SetActive(false);

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Swift.Lib;
 using Swift.Server;
-using static GameDef;
 
 /// <summary>
 /// Dialog for batch merging: the player ticks equipment categories and the chosen sub-type list
@@ -99,7 +98,7 @@ public class ItemComposeQuicklyDlg : MonoBehaviour
         PlayerData playerData = PlayerMgr.Instance.Player;
         foreach (int subType in lstType)
         {
-            Dictionary<int, int> tmp = bnCommonHelper.GetPlayerStuff(playerData, 100, subType, false);
+            List<Stuff> tmp = bnCommonHelper.GetPlayerStuff(playerData, 100, subType, false);
             List<int> lst = bnCommonHelper.GetComposeGroupInStuffs(tmp);
             foreach (int group in lst)
             {

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using static GameDef;
 
 /// <summary>
 /// Upgrade screen: pick one main item, then cost_num - 1 identical copies as material, and send the

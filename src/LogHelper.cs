@@ -46,7 +46,8 @@ public static class LogHelper
     {
         if (showing)
             return;
-        Write("[" + type + "]", string.IsNullOrEmpty(stackTrace) ? condition : condition + "\n" + stackTrace);
+        bool withStack = type == LogType.Error || type == LogType.Exception;
+        Write("[" + type + "]", withStack ? condition + "\n" + stackTrace : condition);
     }
 
     private static void Write(string tag, object msg)

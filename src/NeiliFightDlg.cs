@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Game.Config;
 using ProjectS.Game;
 using Swift.Lib;
-using UI.Controls;
 using UnityEngine;
 using UnityEngine.UI;
 

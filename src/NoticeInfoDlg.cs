@@ -1,4 +1,3 @@
-using Client;
 using DraroTia;
 using DraroTia.Business;
 using Swift;

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Game.Config;
-using Game.Sound;
-using Game.UI;
 using DraroTia.Business;
 using DraroTia;
 using Swift;
 using Swift.Lib;
 using Swift.Server;
-using Logger = Log.Logger;
+using Swift.Data.Log;
 using UnityEngine;
 using UnityEngine.UI;
 

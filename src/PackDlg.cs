@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Game.Config;
-using Game.Sound;
-using Game.UI;
-using Game.Utility;
 using DraroTia;
 using Swift.Lib;
 using Swift.Server;
-using Logger = Log.Logger;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -190,7 +186,7 @@ public class PackDlg : MonoBehaviour
 
     private void OnItemClick(StuffItemCtrl ctrl)
     {
-        Item_Config cfg = ConfigMgr.Instance.GetItemInfo(ctrl.stuffID);
+        ItemInfo cfg = ConfigMgr.Instance.GetItemInfo(ctrl.stuffID);
         // Type 100 items open the equipment panel with compose; all others open the item panel
         // with use, batch use and drop.
         if(cfg.type == 100)

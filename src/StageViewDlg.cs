@@ -6,7 +6,6 @@ using Game.Config;
 using DraroTia.Battle;
 using Swift;
 using Swift.Lib;
-using Swift.Common;
 using DraroTia;
 using DraroTia.Business;
 

@@ -1,12 +1,10 @@
 using Game.Config;
-using LitJson;
 using DraroTia;
 using DraroTia.Business;
 using Newtonsoft.Json;
 using Swift;
 using Swift.Lib;
 using Swift.Server;
-using SwiftClient.Client.Lib;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -5,10 +5,8 @@ using Swift;
 using System.Collections.Generic;
 using Game.Config;
 using Swift.Server;
-using Connection.Rpc.ZuoQi;
 using DraroTia.Business;
 using Connection.Rpc.Touch;
-using Swift.CommonLib;
 
 public class TrialDlg : MonoBehaviour
 {

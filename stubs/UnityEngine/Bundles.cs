@@ -59,9 +59,14 @@ namespace UnityEngine
         readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly List<AssetBundle> loaded = new List<AssetBundle>();
 
+        /// <summary>Also reads a bundle inside the Android package, by its streamingAssetsPath URL or as "&lt;apk&gt;!assets/…", as the engine does.</summary>
         public static AssetBundle LoadFromFile(string path)
         {
-            return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
+            int bang = path.IndexOf("!assets/");
+            if (bang > 0 && !path.StartsWith("jar:")) path = "jar:file://" + path.Substring(0, bang) + "!/" + path.Substring(bang + 1);
+            if (!path.StartsWith("jar:")) return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
+            try { return LoadFromMemory(Net.Fetch(path)); }
+            catch (IOException) { return null; }
         }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) }; }
         public static AssetBundle LoadFromMemory(byte[] binary)

@@ -99,6 +99,7 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         Vector3 euler;
+        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; euler = Vector3.zero; }
         public static Quaternion identity { get { return new Quaternion { w = 1 }; } }
         public static Quaternion Euler(Vector3 e) { var q = identity; q.euler = e; return q; }
         public static Quaternion Euler(float x, float y, float z) { return Euler(new Vector3(x, y, z)); }

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// PLACEHOLDER so the build compiles: the screen is missing from src and is being written from its callers.
+/// </summary>
+public class TentDlg : MonoBehaviour
+{
+    public void SetData()
+    {
+    }
+}
