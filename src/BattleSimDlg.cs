@@ -67,6 +67,13 @@ public class BattleSimDlg : MonoBehaviour
         {
             if (isOn) state = 1;
         });
+
+        btnSave = uicp.GetCtrlComponent<Button>("btnSave");
+        btnClear = uicp.GetCtrlComponent<Button>("btnClear");
+        btnCancel = uicp.GetCtrlComponent<Button>("btnCancel");
+        btnBattle = uicp.GetCtrlComponent<Button>("btnBattle");
+        btnSave.onClick.AddListener(OnBtnSave);
+        btnCancel.onClick.AddListener(() => gameObject.SetActive(false));
     }
 
     /// <summary>

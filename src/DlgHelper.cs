@@ -42,8 +42,20 @@ public class DlgHelper
         }
     }
 
+    /// <summary>
+    /// Opens a main-line stage as its map grid does, with the grid whose levels hold the stage.
+    /// </summary>
     public static void EnterMainLevel(StageInfo info, bool skip = false)
     {
+        int cid = 0;
+        foreach (MapGridInfo grid in ConfigMgr.Instance.GetMapGridInfos().Values)
+        {
+            if (ConfigHelper.GetCellLevels(grid.id).Contains(info.id))
+            {
+                cid = grid.id;
+            }
+        }
+        ExploreMgr.Instance.MainLineLevel(cid, info.id, skip);
     }
 
     public static void ChangeColor(Graphic obj, string strCol)

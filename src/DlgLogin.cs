@@ -24,7 +24,7 @@ public class DlgLogin : MonoBehaviour
 	public InputField ipfTempID;
 
 	public Button btnTest;
-    BattleDlg battleDlg;
+    public BattleDlg battleDlg;
 
     #region 名字处理
 

@@ -28,11 +28,12 @@ public class DlgStateMgr
     public static DlgStateMgr Instance = new DlgStateMgr();
 
     /// <summary>
-    /// The kinds of window a state belongs to: Select is the main screen's selected tab (MainDlgState).
+    /// The kinds of window a state belongs to: Select is the main screen's selected tab (MainDlgState),
+    /// the 0 that DlgPractice, DlgHeroInfo and MapDlg listen on.
     /// </summary>
     public static class enumWinType
     {
-        public const int Select = 1;
+        public const int Select = 0;
     }
 
     /// <summary>

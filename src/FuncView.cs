@@ -1,10 +1,11 @@
 namespace Swift.Lib
 {
     /// <summary>
-    /// Feature ids the views hand to FuncActivateMgr; the idle income is the AFK feature.
+    /// Features as FuncActivateMgr.RegisterFunc takes them: the age a view opens at. The idle
+    /// (offline) income opens at the AFK age.
     /// </summary>
     public enum FuncView
     {
-        eFuncViewOnlineReward = DlgID.DlgAFK,
+        eFuncViewOnlineReward = FuncActivateMgr.Age_AFK,
     }
 }

@@ -394,6 +394,7 @@ public class MapDlg : MonoBehaviour
 
     private void OnBtnGet()
     {
+        DlgMgr.Instance.ShowDlg("AFKDlg", DlgGroup.Middle, null);
     }
 
     private void OnBtnEnter()

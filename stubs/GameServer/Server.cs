@@ -3,6 +3,7 @@
 // other request with an empty success body; it holds no game rules.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -177,6 +178,8 @@ namespace GameServer
             Dbase player = new Dbase("profile", profile);
             foreach (string part in PlayerParts)
                 player.Add(part, new Dbase());
+            // A new player has answered none of the initial questions yet.
+            player.QueryDbase("growprofile").Add("ic", Enumerable.Repeat(-1, (int)DraroTia.InnerCmd.Answer.EnumEnd).ToArray());
             return player;
         }
 

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using GameServer;
 using Swift;
+using Swift.Lib;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,7 @@ namespace Tests.Net
             {
                 Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out");
                 MainLooper.Instance.Scan();
+                Global.ScheduleTimer();
                 Engine.Frame();
                 Thread.Sleep(5);
             }
@@ -53,8 +55,34 @@ namespace Tests.Net
             return client;
         }
 
+        /// <summary>
+        /// Runs AsynLoginRequest against the server until it ends.
+        /// </summary>
+        public AsynLoginRequest Login(string account, string name)
+        {
+            bool ended = false;
+            AsynLoginRequest request = new AsynLoginRequest(account, "127.0.0.1", Server.Port, name, r => ended = true);
+            request.Start();
+            Pump(() => ended);
+            return request;
+        }
+
+        /// <summary>
+        /// Logs in and opens the session on the login's connection, as DlgLogin does.
+        /// </summary>
+        public GameSession OpenSession(string account)
+        {
+            AsynLoginRequest request = Login(account, "Hero");
+            Assert.Equal(AsynLoginRequest.SUCC, request.LoginResult);
+            PlayerMgr.Instance.LoginData = new Dbase("account", request.Account, "ticket", request.Ticket, "guid", request.Guid,
+                "lsIp", request.LSIp, "lsPort", request.LSPort);
+            return new GameSession(request.CurClient);
+        }
+
         public void Dispose()
         {
+            if (GameSession.Instance != null)
+                GameSession.Instance.Dispose();
             Server.Stop();
             ResetStatics();
         }

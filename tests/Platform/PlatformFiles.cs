@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
@@ -12,7 +13,8 @@ namespace Tests.Platform
     /// <summary>
     /// The package and data folder this area's tests run in. ClientUtil and GFile read those paths
     /// once, at first use, so one pair serves the whole run; each instance sets them, packs the
-    /// given entries as the package's assets and puts the engine's paths back when disposed.
+    /// shipped package plus the given assets, loads the tables as the game's start does (the
+    /// texts come from them) and puts the engine's paths and the tables back when disposed.
     /// </summary>
     sealed class PlatformFiles : IDisposable
     {
@@ -22,23 +24,38 @@ namespace Tests.Platform
 
         readonly string savedData = Application.dataPath;
         readonly string savedPersistent = Application.persistentDataPath;
+        readonly Game.Config.ConfigMgr savedConfig = Game.Config.ConfigMgr.Instance;
 
         static PlatformFiles()
         {
+            Directory.CreateDirectory(Root);
             AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(Root, true);
         }
 
         public PlatformFiles(params (string path, byte[] data)[] assets)
         {
-            Directory.CreateDirectory(Root);
             // A new file each time: GFile keeps the package it opened first.
             string tmp = Apk + ".tmp";
-            File.WriteAllBytes(tmp, Zip(Array.ConvertAll(assets, a => ("assets/" + a.path, a.data))));
+            var entries = new List<(string, byte[])>();
+            using (ZipArchive shipped = ZipFile.OpenRead(savedData))
+                foreach (ZipArchiveEntry e in shipped.Entries)
+                    using (var ms = new MemoryStream())
+                    using (Stream s = e.Open())
+                    {
+                        s.CopyTo(ms);
+                        entries.Add((e.FullName, ms.ToArray()));
+                    }
+            entries.AddRange(Array.ConvertAll(assets, a => ("assets/" + a.path, a.data)));
+            File.WriteAllBytes(tmp, Zip(entries.ToArray()));
             File.Move(tmp, Apk, true);
             Application.dataPath = Apk;
             Application.persistentDataPath = Persistent;
             if (Directory.Exists(ClientUtil.LocalPatchPath))
                 Directory.Delete(ClientUtil.LocalPatchPath, true);
+            MileTro.ResourceMgr.Instance.InitApk();
+            GlobalConst.LoadConstDb();
+            Game.Config.ConfigMgr.Instance = new Game.Config.ConfigMgr();
+            Game.Config.ConfigMgr.Instance.Init();
         }
 
         public void Dispose()
@@ -46,6 +63,7 @@ namespace Tests.Platform
             Engine.Reset();
             Application.dataPath = savedData;
             Application.persistentDataPath = savedPersistent;
+            Game.Config.ConfigMgr.Instance = savedConfig;
         }
 
         /// <summary>A stand-in asset bundle holding text assets.</summary>

@@ -1,8 +1,9 @@
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
-using static Tests.Practice.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Practice
 {
@@ -12,9 +13,9 @@ namespace Tests.Practice
     [Collection("Engine")]
     public class CourseTests
     {
-        static Game Open(int cond1)
+        static Client Open(int cond1)
         {
-            Game g = new Game();
+            Client g = new Client();
             GameObject item = D("goItem", typeof(CourseItem), typeof(Image), typeof(Button), T("txtName"), T("txtDesc"), B("btnLearn", T("Txt")), T("txtNum"), B("btnJump"), T("txtProgress"));
             Put("CourseLearnDlg", D("CourseLearnDlg", typeof(CourseLearnDlg), N("tfList"), item, B("btnClose")));
             Put("CourseLookTipDlg", D("CourseLookTipDlg", typeof(CourseTipDlg), T("txtName"), T("txtTitle"), N("tfList"), T("goItem"), I("imgBg")));
@@ -35,9 +36,9 @@ namespace Tests.Practice
         [Fact]
         public void ACourseIsLearnedFromTheListAndItsRewardsAreShown()
         {
-            using (Game g = Open(1))
+            using (Client g = Open(1))
             {
-                g.Reply = (id, a) => Game.Update("playerP", new Dbase("course", new Dbase("1", 1)));
+                g.Reply = (id, a) => Client.Update("playerP", new Dbase("course", new Dbase("1", 1)));
                 GameObject list = Get<Transform>(Show(), "tfList").gameObject;
                 CourseItem item = list.GetComponentInChildren<CourseItem>();
                 Assert.False(Get<Button>(item.gameObject, "btnJump").gameObject.activeSelf);
@@ -47,14 +48,14 @@ namespace Tests.Practice
                 Assert.Null(list.GetComponentInChildren<CourseItem>());
                 GameObject tip = DlgMgr.Instance.FindDlg("CourseLookTipDlg");
                 Assert.True(Get<Text>(tip, "txtTitle").gameObject.activeSelf);
-                Assert.Equal(global::Game.Config.ConfigMgr.Instance.GetCourseInfo(1).name, Get<Text>(tip, "txtName").text);
+                Assert.Equal(Game.Config.ConfigMgr.Instance.GetCourseInfo(1).name, Get<Text>(tip, "txtName").text);
             }
         }
 
         [Fact]
         public void ACourseWithConditionsLeftShowsThemInsteadOfLearning()
         {
-            using (Game g = Open(0))
+            using (Client g = Open(0))
             {
                 CourseItem item = Show().GetComponentInChildren<CourseItem>();
                 Assert.False(Get<Button>(item.gameObject, "btnLearn").gameObject.activeSelf);

@@ -2,8 +2,9 @@ using Swift.Lib;
 using Swift.Server;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
-using static Tests.Practice.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Practice
 {
@@ -14,9 +15,9 @@ namespace Tests.Practice
     [Collection("Engine")]
     public class ExpectTests
     {
-        static Game Open(int state)
+        static Client Open(int state)
         {
-            Game g = new Game();
+            Client g = new Client();
             Put("ExpectDlg", D("ExpectDlg", typeof(ExpectDlg), N("tfList"), D("goItem", typeof(ExpectItem), typeof(Image), typeof(Button), T("txtName"), T("txtDesc"),
                 B("btnReceive"), N("goTime"), T("txtTime")), T("txtExpect"), B("btnClose")));
             Put("Ctrl/TargetBrief", D("TargetBrief", typeof(TargetItemCtrl), T("txtTip"), T("txtComplete"), T("txtProgress"), N("sldProgress", typeof(Slider)),
@@ -39,9 +40,9 @@ namespace Tests.Practice
         [Fact]
         public void ADoneGoalIsClaimedFromTheGoalList()
         {
-            using (Game g = Open(2))
+            using (Client g = Open(2))
             {
-                g.Reply = (id, a) => Game.Update("growP", new Dbase("eplist", new Dbase("1", new Dbase("s", 3))));
+                g.Reply = (id, a) => Client.Update("growP", new Dbase("eplist", new Dbase("1", new Dbase("s", 3))));
                 GameObject dlg = DlgMgr.Instance.ShowDlg("ExpectDlg");
                 dlg.GetComponent<ExpectDlg>().SetData();
                 Transform list = Get<Transform>(dlg, "tfList");
@@ -56,7 +57,7 @@ namespace Tests.Practice
         [Fact]
         public void TheTargetBriefClaimsByTheRepliesVerdict()
         {
-            using (Game g = Open(2))
+            using (Client g = Open(2))
             {
                 g.Reply = (id, a) => RpcResponseUtil.CommonError("expired");
                 GameObject brief = Brief();
@@ -76,7 +77,7 @@ namespace Tests.Practice
         [Fact]
         public void AGoalUnderWayOpensItsProgressAndRewards()
         {
-            using (Game g = Open(1))
+            using (Client g = Open(1))
             {
                 Click(Brief(), "btnReceive");
                 GameObject info = DlgMgr.Instance.FindDlg("TargetInfoDlg");

@@ -3,8 +3,9 @@ using Swift.Lib;
 using Swift.Server;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
-using static Tests.Practice.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Practice
 {
@@ -41,9 +42,9 @@ namespace Tests.Practice
         /// The player at this progress of technique 1, with condition 1 met, 5 technique points
         /// and one scroll.
         /// </summary>
-        static Game Open(int progress)
+        static Client Open(int progress)
         {
-            Game g = new Game();
+            Client g = new Client();
             PutScreens();
             g.Give("growP", new Dbase("gf", new Dbase("1", progress), "gfp", 5, "cond", new int[] { 0, 1 }));
             g.Give("stuffP", new Dbase("s1", new Dbase("token", "s1", "id", 3201, "count", 1)));
@@ -77,9 +78,9 @@ namespace Tests.Practice
         [Fact]
         public void ATechniqueIsActivatedFromItsDialogAndTheKeyEffectIsShown()
         {
-            using (Game g = Open(0))
+            using (Client g = Open(0))
             {
-                g.Reply = (id, a) => Game.Update("growP", new Dbase("gf", new Dbase("1", 1)));
+                g.Reply = (id, a) => Client.Update("growP", new Dbase("gf", new Dbase("1", 1)));
                 GameObject list = ShowList();
                 Assert.True(Shown(Item(list), "goActivateTip"));
                 Click(Item(list), "goInactive");
@@ -90,7 +91,7 @@ namespace Tests.Practice
                 Assert.Equal(1, g.Sent(MsgID.CMD_GONGFA_ACTIVATE).QueryInt("gfid"));
                 GameObject tip = DlgMgr.Instance.FindDlg("GongfaUpgradeTipDlg");
                 Assert.True(tip.activeSelf);
-                Assert.Contains(global::Game.Config.ConfigMgr.Instance.GetGongfaKeyPInfo(2).effect_desc, Get<Text>(tip, "txtDesc").text);
+                Assert.Contains(Game.Config.ConfigMgr.Instance.GetGongfaKeyPInfo(2).effect_desc, Get<Text>(tip, "txtDesc").text);
                 Assert.True(Shown(dlg, "btnUpgrade"));
                 Assert.Equal("5 / 1", Get<Text>(dlg, "txtCount").text);
                 Assert.True(Shown(Item(list), "goActive"));
@@ -100,7 +101,7 @@ namespace Tests.Practice
         [Fact]
         public void TheNextPointDecidesTheButtonAndWhatItCosts()
         {
-            using (Game g = Open(2))
+            using (Client g = Open(2))
             {
                 g.Give("growP", new Dbase("gfp", 0));
                 GameObject dlg = ShowGongfa();
@@ -123,7 +124,7 @@ namespace Tests.Practice
         [Fact]
         public void ARefusedStepShowsTheServersWordAndLeavesTheProgress()
         {
-            using (Game g = Open(1))
+            using (Client g = Open(1))
             {
                 g.Reply = (id, a) => RpcResponseUtil.CommonError("no points");
                 Click(ShowGongfa(), "btnUpgrade");

@@ -3,8 +3,9 @@ using Swift.Lib;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
-using static Tests.Practice.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Practice
 {
@@ -32,9 +33,9 @@ namespace Tests.Practice
         /// A player at inner force 2 with this exp, breathing and drug uses and items 3030; the
         /// drug and breathing panels open with condition 1.
         /// </summary>
-        static Game Open(int exp, int uses, int items)
+        static Client Open(int exp, int uses, int items)
         {
-            Game g = new Game();
+            Client g = new Client();
             PutScreens();
             g.Give("growP", new Dbase("cond", new int[] { 0, 1 }));
             g.Give("playerP", new Dbase("neili", 2, "nlexp", exp, "txtimes", uses, "fytimes", uses, "age", 20));
@@ -58,9 +59,9 @@ namespace Tests.Practice
         [Fact]
         public void FullExpBreaksOutThroughTheItemConfirmAndShowsTheNewLevel()
         {
-            using (Game g = Open(200, 0, 1))
+            using (Client g = Open(200, 0, 1))
             {
-                g.Reply = (id, a) => Game.Update("playerP", new Dbase("neili", 3, "nlexp", 0));
+                g.Reply = (id, a) => Client.Update("playerP", new Dbase("neili", 3, "nlexp", 0));
                 GameObject dlg = Show();
                 Click(dlg, "btnUpSubLevel");
                 GameObject confirm = DlgMgr.Instance.FindDlg("NeiliLevelUpConfirmDlg");
@@ -71,7 +72,7 @@ namespace Tests.Practice
                 Assert.False(confirm.activeSelf);
                 GameObject tip = DlgMgr.Instance.FindDlg("NeiliLevelUpTip");
                 Assert.True(tip.activeSelf);
-                Assert.Equal(global::Game.Config.ConfigMgr.Instance.GetNeiliInfo(3).add_prop_desc, Get<Text>(tip, "txtGrow").text);
+                Assert.Equal(Game.Config.ConfigMgr.Instance.GetNeiliInfo(3).add_prop_desc, Get<Text>(tip, "txtGrow").text);
                 Assert.False(Get<Button>(dlg, "btnUpSubLevel").gameObject.activeSelf);
             }
         }
@@ -79,7 +80,7 @@ namespace Tests.Practice
         [Fact]
         public void ABreakOutShortOfItemsIsRefusedBeforeTheServer()
         {
-            using (Game g = Open(200, 0, 0))
+            using (Client g = Open(200, 0, 0))
             {
                 Click(Show(), "btnUpSubLevel");
                 Click(DlgMgr.Instance.FindDlg("NeiliLevelUpConfirmDlg"), "btnBreakOut");
@@ -93,7 +94,7 @@ namespace Tests.Practice
         [Fact]
         public void ADrugIsTakenFromTheDrugList()
         {
-            using (Game g = Open(0, 5, 2))
+            using (Client g = Open(0, 5, 2))
             {
                 g.Reply = (id, a) => new Dbase("exp", 30);
                 GameObject dlg = Show();
@@ -109,7 +110,7 @@ namespace Tests.Practice
         [Fact]
         public void BreathingIsSentOnlyWhenTheRingIsHeldFull()
         {
-            using (Game g = Open(0, 3, 0))
+            using (Client g = Open(0, 3, 0))
             {
                 g.Reply = (id, a) => new Dbase("exp", 30);
                 GameObject dlg = Show();
@@ -130,7 +131,7 @@ namespace Tests.Practice
         [Fact]
         public void QuickBreathingIsOfferedWithABreathPill()
         {
-            using (Game g = Open(0, 3, 0))
+            using (Client g = Open(0, 3, 0))
             {
                 Assert.False(Get<Button>(Show(), "btnBreathQuick").gameObject.activeSelf);
                 g.Give("stuffP", new Dbase("s2", new Dbase("token", "s2", "id", 99999, "count", 1)));

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
-using static Tests.Practice.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Practice
 {
@@ -29,9 +30,9 @@ namespace Tests.Practice
             return bar;
         }
 
-        static Game Open(int fatigue)
+        static Client Open(int fatigue)
         {
-            Game g = new Game();
+            Client g = new Client();
             List<object> slots = new List<object>();
             for (int i = 0; i < 6; i++)
                 slots.Add(Item(i.ToString()));
@@ -66,7 +67,7 @@ namespace Tests.Practice
         [Fact]
         public void SixPicksAreCarriedOutAndTheirTotalsShown()
         {
-            using (Game g = Open(0))
+            using (Client g = Open(0))
             {
                 RedPointHelper.Instance.SetKnown("UpgradeSkill");
                 g.Reply = (id, a) => new Dbase("sk", new List<int> { 2001 });
@@ -93,7 +94,7 @@ namespace Tests.Practice
         [Fact]
         public void AtTheFatigueLimitThePlanOffersAPotionInstead()
         {
-            using (Game g = Open(100))
+            using (Client g = Open(100))
             {
                 g.Give("stuffP", new Dbase("s1", new Dbase("token", "s1", "id", 3034, "count", 5)));
                 g.Reply = (id, a) => new Dbase("result", new Dbase[0]);
@@ -116,7 +117,7 @@ namespace Tests.Practice
         [Fact]
         public void SavedPicksComeBackASlotClickDropsOneAndFewerThanSixAreNotSent()
         {
-            using (Game g = Open(0))
+            using (Client g = Open(0))
             {
                 PlayerPrefs.SetString("course", "1,1");
                 GameObject dlg = Show();

@@ -3,8 +3,9 @@ using Swift.Lib;
 using Swift.Server;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
-using static Tests.Practice.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Practice
 {
@@ -50,9 +51,9 @@ namespace Tests.Practice
         /// Floor 1 (skill groups 20, 21) is open; floor 2 (group 22) waits above it and needs
         /// condition 1, floor 3 (group 23) needs floor 2 first.
         /// </summary>
-        static Game Open(int cond1)
+        static Client Open(int cond1)
         {
-            Game g = new Game();
+            Client g = new Client();
             PutScreens();
             ConfigMgr.Instance.GetSkillTreeFloorInfos().Add(2, new SkillTreeFloorInfo { floor = 2, condition = 1 });
             ConfigMgr.Instance.GetSkillTreeFloorInfos().Add(3, new SkillTreeFloorInfo { floor = 3 });
@@ -78,9 +79,9 @@ namespace Tests.Practice
         [Fact]
         public void TheNextFloorIsUnlockedFromItsActivateButton()
         {
-            using (Game g = Open(1))
+            using (Client g = Open(1))
             {
-                g.Reply = (id, a) => id == MsgID.CMD_SKILL_ACTIVATEFLOOR ? Game.Update("growP", new Dbase("skf", new Dbase("1", 1, "2", 1, "3", 0))) : null;
+                g.Reply = (id, a) => id == MsgID.CMD_SKILL_ACTIVATEFLOOR ? Client.Update("growP", new Dbase("skf", new Dbase("1", 1, "2", 1, "3", 0))) : null;
                 GameObject tree = ShowTree();
                 Click(FloorRow(tree, 2), "btnactivate");
                 GameObject unlock = DlgMgr.Instance.FindDlg("SkillUnlockDlg");
@@ -96,7 +97,7 @@ namespace Tests.Practice
         [Fact]
         public void ASkillOfAnOpenFloorIsLearnedFromItsInfoDialog()
         {
-            using (Game g = Open(1))
+            using (Client g = Open(1))
             {
                 GameObject tree = ShowTree();
                 GameObject skill = Get<Transform>(FloorRow(tree, 1), "container").GetChild(0).gameObject;
@@ -113,7 +114,7 @@ namespace Tests.Practice
         [Fact]
         public void OnlyTheFloorAboveTheOpenOnesOffersUnlockingAndOnlyWithItsConditionsMet()
         {
-            using (Game g = Open(0))
+            using (Client g = Open(0))
             {
                 GameObject tree = ShowTree();
                 Assert.False(Get<Button>(FloorRow(tree, 1), "btnactivate").gameObject.activeSelf);
@@ -134,7 +135,7 @@ namespace Tests.Practice
         [Fact]
         public void ARefusedUnlockKeepsTheDialogAndShowsTheServersWord()
         {
-            using (Game g = Open(1))
+            using (Client g = Open(1))
             {
                 g.Reply = (id, a) => RpcResponseUtil.CommonError("not yet");
                 Click(FloorRow(ShowTree(), 2), "btnactivate");
@@ -151,7 +152,7 @@ namespace Tests.Practice
         [Fact]
         public void TheSkillListShowsTheOwnSkillsAndANewOneUntilItIsOpened()
         {
-            using (Game g = Open(1))
+            using (Client g = Open(1))
             {
                 g.Give("skillP", new Dbase("k1", new Dbase("token", "k1", "gid", 21, "lvl", 1), "k2", new Dbase("token", "k2", "gid", 20, "lvl", 1),
                     "k3", new Dbase("token", "k3", "gid", 22, "lvl", 1, "priv", true)));

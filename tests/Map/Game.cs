@@ -4,19 +4,20 @@ using System.IO;
 using Swift.Lib;
 using Tests.Net;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-namespace Tests.Practice
+namespace Tests.Map
 {
     /// <summary>
-    /// A logged-in game: the tables loaded, the stand-in server on a loopback port, a player made
-    /// by the project's own login, and every game request the server gets kept with its args.
-    /// Reply decides the answer to a request (null: the server's own empty success).
+    /// A logged-in game for the map and combat screens: the tables and battle scripts loaded, the
+    /// stand-in server on a loopback port, a player made by the project's own login, and the game
+    /// requests the server gets, with their args. Reply answers a request (null: empty success).
     /// </summary>
     sealed class Game : IDisposable
     {
         readonly string savedPath = Application.persistentDataPath;
-        readonly string dir = Path.Combine(Path.GetTempPath(), "practice-" + Guid.NewGuid().ToString("N"));
+        readonly string dir = Path.Combine(Path.GetTempPath(), "map-" + Guid.NewGuid().ToString("N"));
         public readonly NetHarness Net;
         public readonly List<KeyValuePair<ushort, Dbase>> Requests = new List<KeyValuePair<ushort, Dbase>>();
         public Func<ushort, Dbase, Dbase> Reply = (id, args) => null;
@@ -29,6 +30,7 @@ namespace Tests.Practice
             GlobalConst.LoadConstDb();
             global::Game.Config.ConfigMgr.Instance = new global::Game.Config.ConfigMgr();
             global::Game.Config.ConfigMgr.Instance.Init();
+            ScriptMgr.Instance.Init();
             Net.Server.OnRequest = (id, args) =>
             {
                 if (args == null || !args.ContainsKey("_p1"))
@@ -38,8 +40,7 @@ namespace Tests.Practice
                     Requests.Add(new KeyValuePair<ushort, Dbase>(id, a));
                 return Reply(id, a);
             };
-            AsynLoginRequest login = null;
-            login = new AsynLoginRequest("h9", "127.0.0.1", Net.Server.Port, "h9", r => { });
+            AsynLoginRequest login = new AsynLoginRequest("h11", "127.0.0.1", Net.Server.Port, "h11", r => { });
             login.Start();
             Net.Pump(() => login.LoginResult != AsynLoginRequest.PROCESSING);
             Assert.Equal(AsynLoginRequest.SUCC, login.LoginResult);
@@ -48,64 +49,23 @@ namespace Tests.Practice
             SystemUnlockMgr.Instance.Init();
             RedPointMgr.Instance.Init();
 
-            // The scene's icon manager, with empty atlases.
             string[] atlases = { "Buff", "Skill", "Item", "Bonus", "HeroNum", "HeroFrame", "ComFrame", "Camp", "Rankbg", "RankIcon", "Probability", "Hero", "Npc", "Trial", "SkillTag", "Drawing", "Building" };
             object[] parts = new object[atlases.Length + 1];
             parts[0] = typeof(IconMgr);
             for (int i = 0; i < atlases.Length; i++)
                 parts[i + 1] = Ui.N(atlases[i], typeof(SpriteAtlas));
             Ui.D("IconMgr", parts).SetActive(true);
-            Ui.Put("NoticePopup", Ui.N("NoticePopup", typeof(Animation), Ui.N("Content", Ui.N("Bg", Ui.T("Text")))));
-            GameObject box = Ui.N("NormalConfirmDlg", Ui.T("title"), Ui.T("content"), Ui.B("ok"), Ui.B("cancel"), Ui.N("input", typeof(UnityEngine.UI.InputField)));
-            ConfirmDlg confirm = box.AddComponent<ConfirmDlg>();
-            confirm.txtTitle = box.transform.Find("title").GetComponent<UnityEngine.UI.Text>();
-            confirm.txtContent = box.transform.Find("content").GetComponent<UnityEngine.UI.Text>();
-            confirm.btnConfirm = box.transform.Find("ok").GetComponent<UnityEngine.UI.Button>();
-            confirm.btnCancel = box.transform.Find("cancel").GetComponent<UnityEngine.UI.Button>();
-            confirm.inputField = box.transform.Find("input").GetComponent<UnityEngine.UI.InputField>();
-            Ui.Put("NormalConfirmDlg", box);
+            Ui.Put("NoticePopup", Ui.N("NoticePopup", typeof(Animation), Ui.N("Content", Ui.N("Bg", Ui.N("Text", typeof(Text))))));
         }
 
-        /// <summary>
-        /// The message of the open message box (MsgBoxMgr.ShowOKMessage and the like), or null.
-        /// </summary>
-        public string Box
-        {
-            get
-            {
-                GameObject box = DlgMgr.Instance.FindDlg("NormalConfirmDlg");
-                return box == null || !box.activeSelf ? null : box.GetComponent<ConfirmDlg>().txtContent.text;
-            }
-        }
-
-        /// <summary>
-        /// The text of the last passing tip (MsgBoxMgr.ShowTipMessage), or null.
-        /// </summary>
+        /// <summary>The text of the last passing tip (MsgBoxMgr.ShowTipMessage), or null.</summary>
         public string Tip
         {
             get
             {
                 GameObject tip = DlgMgr.Instance.FindDlg("NoticePopup");
-                return tip == null ? null : tip.transform.Find("Content/Bg/Text").GetComponent<UnityEngine.UI.Text>().text;
+                return tip == null ? null : tip.transform.Find("Content/Bg/Text").GetComponent<Text>().text;
             }
-        }
-
-        /// <summary>
-        /// A success reply whose extraResponse refreshes one part of the player (rKey growP,
-        /// playerP, ...), as the server sends changes.
-        /// </summary>
-        public static Dbase Update(string rKey, Dbase rInfo)
-        {
-            return new Dbase("extraResponse", new[] { new Dbase("erId", 1, "para1", new Dbase("rKey", rKey, "rInfo", rInfo)) });
-        }
-
-        /// <summary>
-        /// Changes one part of the player as a server update does.
-        /// </summary>
-        public void Give(string rKey, Dbase rInfo)
-        {
-            Player.Refresh(new Dbase("rKey", rKey, "rInfo", rInfo));
-            Player.FlushDirtyObject();
         }
 
         public DraroTia.PlayerData Player
@@ -113,9 +73,16 @@ namespace Tests.Practice
             get { return PlayerMgr.Instance.Player; }
         }
 
+        /// <summary>Changes one part of the player as a server update does.</summary>
+        public void Give(string rKey, Dbase rInfo)
+        {
+            Player.Refresh(new Dbase("rKey", rKey, "rInfo", rInfo));
+            Player.FlushDirtyObject();
+        }
+
         /// <summary>
-        /// Runs frames until the server has had a game request with this id, then until its reply
-        /// has been handled; returns the request's args.
+        /// Runs frames until the server has had a request with this id and its reply is handled;
+        /// returns the request's args.
         /// </summary>
         public Dbase Sent(ushort id)
         {

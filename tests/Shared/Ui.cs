@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace Tests.Practice
+namespace Tests.Shared
 {
     /// <summary>
     /// Builds screens as their prefabs hold them. N makes an object from parts: a Type is added as

@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using Swift.Lib;
+using Tests.Shared;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.Shared.Ui;
+
+namespace Tests.Items
+{
+    /// <summary>
+    /// The bag with a stack of five soups (item 3030: type 6, usable).
+    /// </summary>
+    [Collection("Engine")]
+    public class BagTests
+    {
+        static Client Open()
+        {
+            Client g = Screens.Login("stuffP", Screens.Stuffs("s1", 3030, 5));
+            Put("Ctrl/StuffItem", Screens.StuffItem());
+            Put("PackDlg", D("PackDlg", typeof(PackDlg), N("tfContainer"), N("tgItems", typeof(Toggle)), N("tgEquip", typeof(Toggle)), N("tgAll", typeof(Toggle)),
+                B("btnBack"), B("btnBatchCompose"), T("txtCapacity")));
+            Put("CommonInfo/DlgItemInfo", D("DlgItemInfo", typeof(DlgItemInfo), B("btnclose"), Screens.StuffItem("icon"), T("txtname"), T("txtnum"), T("txttype"), T("txtrank"),
+                T("txtguide"), B("btnbuy"), B("btnuse"), B("btnbatchuse"), B("btnget"), B("btndrop"), I("bg"),
+                D("condition", typeof(ConditionPanelCtrl), T("txtTitle"), N("goItem"), T("txtUnlock"), N("tfContainer"))));
+            DlgMgr.Instance.ShowDlg("PackDlg", DlgGroup.Bottom).GetComponent<PackDlg>().SetData();
+            g.Net.Run(0.1);
+            return g;
+        }
+
+        /// <summary>Taps the tile of the stack in the bag and returns the item panel it opens.</summary>
+        static GameObject Tap()
+        {
+            GameObject pack = DlgMgr.Instance.FindDlg("PackDlg");
+            Click(Get<Transform>(pack, "tfContainer").GetComponentInChildren<StuffItemCtrl>().gameObject, "frame");
+            return DlgMgr.Instance.FindDlg("CommonInfo/DlgItemInfo");
+        }
+
+        [Fact]
+        public void AnItemIsUsedFromTheBagAndItsRewardShown()
+        {
+            using (Client g = Open())
+            {
+                Assert.Equal("1/300", Get<Text>(DlgMgr.Instance.FindDlg("PackDlg"), "txtCapacity").text);
+                g.Reply = (id, a) =>
+                {
+                    Dbase r = Client.Update("stuffP", Screens.Stuffs("s1", 3030, 4));
+                    r.Add("token", "s1");
+                    r.Add("result", new List<Dbase> { new Dbase("type", 3, "para", 0, "count", 50) });
+                    return r;
+                };
+                Click(Tap(), "btnuse");
+
+                Assert.Equal("s1", g.Sent(3350).QueryString("token"));
+                Assert.Single(DlgMgr.Instance.FindDlg("BonusDlg").GetComponentsInChildren<BonusCtrl>());
+                Assert.Equal("4 / 0", Get<Text>(DlgMgr.Instance.FindDlg("CommonInfo/DlgItemInfo"), "txtnum").text);
+            }
+        }
+
+        [Fact]
+        public void ADroppedStackLeavesTheBag()
+        {
+            using (Client g = Open())
+            {
+                g.Reply = (id, a) =>
+                {
+                    Dbase r = Client.Update("stuffP", new Dbase("s1", null));
+                    r.Add("token", "s1");
+                    return r;
+                };
+                Click(Tap(), "btndrop");
+                DlgMgr.Instance.FindDlg("NormalConfirmDlg").GetComponent<ConfirmDlg>().btnConfirm.onClick.Invoke();
+
+                Assert.Equal("s1", g.Sent(3352).QueryString("token"));
+                Assert.False(DlgMgr.Instance.FindDlg("CommonInfo/DlgItemInfo").activeSelf);
+                g.Net.Run(0.1);
+                Assert.Null(Get<Transform>(DlgMgr.Instance.FindDlg("PackDlg"), "tfContainer").GetComponentInChildren<StuffItemCtrl>());
+            }
+        }
+    }
+}

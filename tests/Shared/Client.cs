@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Swift.Lib;
+using Tests.Net;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Shared
+{
+    /// <summary>
+    /// A logged-in game: the tables loaded, the stand-in server on a loopback port, a player made
+    /// by the project's own login, and every game request the server gets kept with its args.
+    /// Reply decides the answer to a request (null: the server's own empty success).
+    /// </summary>
+    sealed class Client : IDisposable
+    {
+        readonly string savedPath = Application.persistentDataPath;
+        readonly string dir = Path.Combine(Path.GetTempPath(), "practice-" + Guid.NewGuid().ToString("N"));
+        public readonly NetHarness Net;
+        public readonly List<KeyValuePair<ushort, Dbase>> Requests = new List<KeyValuePair<ushort, Dbase>>();
+        public Func<ushort, Dbase, Dbase> Reply = (id, args) => null;
+
+        public Client()
+        {
+            Application.persistentDataPath = Directory.CreateDirectory(dir).FullName;
+            Net = new NetHarness();
+            MileTro.ResourceMgr.Instance.InitApk();
+            GlobalConst.LoadConstDb();
+            Game.Config.ConfigMgr.Instance = new Game.Config.ConfigMgr();
+            Game.Config.ConfigMgr.Instance.Init();
+            Net.Server.OnRequest = (id, args) =>
+            {
+                if (args == null || !args.ContainsKey("_p1"))
+                    return null;
+                Dbase a = args.QueryDbase("args");
+                lock (Requests)
+                    Requests.Add(new KeyValuePair<ushort, Dbase>(id, a));
+                return Reply(id, a);
+            };
+            AsynLoginRequest login = new AsynLoginRequest("h9", "127.0.0.1", Net.Server.Port, "h9", r => { });
+            login.Start();
+            Net.Pump(() => login.LoginResult != AsynLoginRequest.PROCESSING);
+            Assert.Equal(AsynLoginRequest.SUCC, login.LoginResult);
+            new GameSession(login.CurClient);
+            FuncActivateMgr.Instance.Init();
+            SystemUnlockMgr.Instance.Init();
+            RedPointMgr.Instance.Init();
+
+            // The scene's icon manager, with empty atlases.
+            string[] atlases = { "Buff", "Skill", "Item", "Bonus", "HeroNum", "HeroFrame", "ComFrame", "Camp", "Rankbg", "RankIcon", "Probability", "Hero", "Npc", "Trial", "SkillTag", "Drawing", "Building" };
+            object[] parts = new object[atlases.Length + 1];
+            parts[0] = typeof(IconMgr);
+            for (int i = 0; i < atlases.Length; i++)
+                parts[i + 1] = Ui.N(atlases[i], typeof(SpriteAtlas));
+            Ui.D("IconMgr", parts).SetActive(true);
+            Ui.Put("NoticePopup", Ui.N("NoticePopup", typeof(Animation), Ui.N("Content", Ui.N("Bg", Ui.T("Text")))));
+            GameObject box = Ui.N("NormalConfirmDlg", Ui.T("title"), Ui.T("content"), Ui.B("ok", Ui.T("Text")), Ui.B("cancel", Ui.T("Text")), Ui.N("input", typeof(UnityEngine.UI.InputField)));
+            ConfirmDlg confirm = box.AddComponent<ConfirmDlg>();
+            confirm.txtTitle = box.transform.Find("title").GetComponent<UnityEngine.UI.Text>();
+            confirm.txtContent = box.transform.Find("content").GetComponent<UnityEngine.UI.Text>();
+            confirm.btnConfirm = box.transform.Find("ok").GetComponent<UnityEngine.UI.Button>();
+            confirm.btnCancel = box.transform.Find("cancel").GetComponent<UnityEngine.UI.Button>();
+            confirm.inputField = box.transform.Find("input").GetComponent<UnityEngine.UI.InputField>();
+            Ui.Put("NormalConfirmDlg", box);
+        }
+
+        /// <summary>
+        /// The message of the open message box (MsgBoxMgr.ShowOKMessage and the like), or null.
+        /// </summary>
+        public string Box
+        {
+            get
+            {
+                GameObject box = DlgMgr.Instance.FindDlg("NormalConfirmDlg");
+                return box == null || !box.activeSelf ? null : box.GetComponent<ConfirmDlg>().txtContent.text;
+            }
+        }
+
+        /// <summary>
+        /// The text of the last passing tip (MsgBoxMgr.ShowTipMessage), or null.
+        /// </summary>
+        public string Tip
+        {
+            get
+            {
+                GameObject tip = DlgMgr.Instance.FindDlg("NoticePopup");
+                return tip == null ? null : tip.transform.Find("Content/Bg/Text").GetComponent<UnityEngine.UI.Text>().text;
+            }
+        }
+
+        /// <summary>
+        /// A success reply whose extraResponse refreshes one part of the player (rKey growP,
+        /// playerP, ...), as the server sends changes.
+        /// </summary>
+        public static Dbase Update(string rKey, Dbase rInfo)
+        {
+            return new Dbase("extraResponse", new[] { new Dbase("erId", 1, "para1", new Dbase("rKey", rKey, "rInfo", rInfo)) });
+        }
+
+        /// <summary>
+        /// Changes one part of the player as a server update does.
+        /// </summary>
+        public void Give(string rKey, Dbase rInfo)
+        {
+            Player.Refresh(new Dbase("rKey", rKey, "rInfo", rInfo));
+            Player.FlushDirtyObject();
+        }
+
+        public DraroTia.PlayerData Player
+        {
+            get { return PlayerMgr.Instance.Player; }
+        }
+
+        /// <summary>
+        /// Runs frames until the server has had a game request with this id, then until its reply
+        /// has been handled; returns the request's args.
+        /// </summary>
+        public Dbase Sent(ushort id)
+        {
+            Dbase args = null;
+            Net.Pump(() =>
+            {
+                lock (Requests)
+                    foreach (KeyValuePair<ushort, Dbase> r in Requests)
+                        if (r.Key == id)
+                            args = r.Value ?? new Dbase();
+                return args != null;
+            });
+            Net.Run(0.2);
+            return args;
+        }
+
+        public void Dispose()
+        {
+            GameSession.Instance.Dispose();
+            DlgMgr.Instance.Destroy();
+            Net.Dispose();
+            PlayerPrefs.DeleteAll();
+            Application.persistentDataPath = savedPath;
+            Directory.Delete(dir, true);
+        }
+    }
+}

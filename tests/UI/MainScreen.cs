@@ -1,0 +1,91 @@
+using Swift.Lib;
+using Tests.Shared;
+using UnityEngine;
+using static Tests.Shared.Ui;
+
+namespace Tests.UI
+{
+    /// <summary>
+    /// The game after login as the scene holds it: the canvases (UICanvasGroup) and the main screen
+    /// (Prefabs/MainDlg) shown and started. Tab buttons sit under "Bottom" with the object names the
+    /// red-point and arrow tables give (btnMap, btnPack for the fight and bag tabs).
+    /// </summary>
+    sealed class MainScreen : System.IDisposable
+    {
+        public readonly Client Game;
+        public readonly GameObject Dlg;
+
+        public MainScreen(int age)
+        {
+            JumpMgr.Instance = new JumpMgr();
+            DlgStateMgr.Instance.Init();
+            Game = new Client();
+            Game.Give("playerP", new Dbase("age", age));
+            Game.Give("growP", new Dbase("cond", new int[3]));
+
+            GameObject canvases = N("Canvas", N("Bottom", typeof(Canvas)), N("CurBottom", typeof(Canvas)), N("Normal", typeof(Canvas)), N("Middle", typeof(Canvas)), N("Top", typeof(Canvas)));
+            UICanvasGroup group = canvases.AddComponent<UICanvasGroup>();
+            group.BottomCanvas = canvases.transform.Find("Bottom").GetComponent<Canvas>();
+            group.CurBottomCanvas = canvases.transform.Find("CurBottom").GetComponent<Canvas>();
+            group.NormalCanvas = canvases.transform.Find("Normal").GetComponent<Canvas>();
+            group.MiddleCanvas = canvases.transform.Find("Middle").GetComponent<Canvas>();
+            group.TopCanvas = canvases.transform.Find("Top").GetComponent<Canvas>();
+            canvases.SetActive(true);
+
+            GameObject main = D("MainDlg", typeof(MainDlg), N("topbar", T("txtAge"), T("txtMoney"), T("txtGem"), T("txtScore"), T("txtQQ"), N("level", T("txtLevel"))),
+                N("Bottom", Tab("btnHero"), Tab("btnShop"), Tab("btnPractice"), Tab("btnMap"), Tab("btnPack"), Tab("btnChat"), Tab("btnHome")));
+            Name(main, "txtAge", "topbar/txtAge", "txtMoney", "topbar/txtMoney", "txtGem", "topbar/txtGem", "txtScore", "topbar/txtScore", "txtQQ", "topbar/txtQQ",
+                "txtLevel", "topbar/level/txtLevel", "btnHero", "Bottom/btnHero", "btnShop", "Bottom/btnShop", "btnPractice", "Bottom/btnPractice",
+                "btnFight", "Bottom/btnMap", "btnBag", "Bottom/btnPack", "btnChat", "Bottom/btnChat", "btnHome", "Bottom/btnHome");
+            Put("MainDlg", main);
+            Dlg = DlgMgr.Instance.ShowDlg("MainDlg", DlgGroup.Normal);
+            Engine.Frame();
+        }
+
+        static GameObject Tab(string name)
+        {
+            return B(name, N("Selected"), N("NotSelected", T("Text")), Off(N("lock")));
+        }
+
+        /// <summary>
+        /// Adds nested controls to the screen's UICtrlPair: name, path pairs.
+        /// </summary>
+        static void Name(GameObject go, params string[] namePaths)
+        {
+            UICtrlPair pair = go.GetComponent<UICtrlPair>();
+            System.Collections.Generic.List<UICtrlPair.CtrlPair> ctrls = new System.Collections.Generic.List<UICtrlPair.CtrlPair>(pair.ctrls);
+            for (int i = 0; i < namePaths.Length; i += 2)
+                ctrls.Add(new UICtrlPair.CtrlPair { name = namePaths[i], ctrl = go.transform.Find(namePaths[i + 1]).gameObject });
+            pair.ctrls = ctrls.ToArray();
+        }
+
+        public GameObject Ctrl(string name)
+        {
+            return Dlg.GetComponent<UICtrlPair>().GetCtrl(name);
+        }
+
+        public bool Selected(string tab)
+        {
+            return Ctrl(tab).transform.Find("Selected").gameObject.activeSelf;
+        }
+
+        public bool Locked(string tab)
+        {
+            return Ctrl(tab).transform.Find("lock").gameObject.activeSelf;
+        }
+
+        /// <summary>
+        /// The screen of that name if DlgMgr shows it.
+        /// </summary>
+        public static bool Shown(string name)
+        {
+            GameObject go = DlgMgr.Instance.FindDlg(name);
+            return go != null && go.activeInHierarchy;
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+}
