@@ -185,7 +185,7 @@ public class NoticeListDlg : MonoBehaviour
         {
             if (RpcResponseUtil.IsSuccessAll(args))
             {
-                List<Dbase> result = args.QueryDbaseList("lstBonus");
+                List<Dbase> result = args.QueryDbaseList("bonusLst");
                 if (result.Count > 0)
                 {
                     MsgBoxMgr.Instance.ShowTipMessage(bnRewardHelper.GetRewardStr(result));

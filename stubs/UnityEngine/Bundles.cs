@@ -203,18 +203,19 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The Java bridge of an Android build. There is no Java VM here: calls record nothing and return defaults.</summary>
+    /// <summary>The Java bridge of an Android build. There is no Java VM here: calls record nothing and return defaults; a call typed to give a Java object gives a blank one.</summary>
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public string className { get; private set; }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public T Call<T>(string methodName, params object[] args) { return Result<T>(methodName); }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-        public T Get<T>(string fieldName) { return default(T); }
+        public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(methodName); }
+        public T Get<T>(string fieldName) { return Result<T>(fieldName); }
         public void Set<T>(string fieldName, T val) { }
-        public T GetStatic<T>(string fieldName) { return default(T); }
+        public T GetStatic<T>(string fieldName) { return Result<T>(fieldName); }
+        static T Result<T>(string name) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default(T); }
         public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
     }

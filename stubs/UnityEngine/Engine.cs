@@ -218,6 +218,7 @@ namespace UnityEngine
             if (srcGo == null)
             {
                 var copy = (Object)memberwiseClone.Invoke(original, null);
+                if (copy is Texture2D tex) tex.SetPixels32(tex.GetPixels32());
                 copy.name = original.name;
                 return copy;
             }

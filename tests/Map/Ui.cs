@@ -6,7 +6,7 @@ namespace Tests.Map
 {
     /// <summary>
     /// Builds screens as their prefabs hold them, inactive so no script wakes early. N makes an
-    /// object: a Type part is added as a component, a GameObject part becomes a child. D does the
+    /// object: a Type part is added as a component, a GameObject part (or array of them) becomes a child. D does the
     /// same and lists every child in a UICtrlPair under its name.
     /// </summary>
     static class Ui
@@ -18,7 +18,13 @@ namespace Tests.Map
             foreach (object part in parts)
             {
                 GameObject child = part as GameObject;
-                if (child != null)
+                if (part is GameObject[])
+                    foreach (GameObject c in (GameObject[])part)
+                    {
+                        c.transform.SetParent(go.transform, false);
+                        c.SetActive(true);
+                    }
+                else if (child != null)
                 {
                     child.transform.SetParent(go.transform, false);
                     child.SetActive(true);
@@ -52,21 +58,12 @@ namespace Tests.Map
 
         public static GameObject[] B(params string[] names)
         {
-            return Array.ConvertAll(names, n => N(n, typeof(Image), typeof(Button)));
-        }
-
-        /// <summary>The parts lists flattened, so T(...) and B(...) can sit among single parts.</summary>
-        public static object[] P(params object[] parts)
-        {
-            var all = new System.Collections.Generic.List<object>();
-            foreach (object part in parts)
+            return Array.ConvertAll(names, n =>
             {
-                if (part is GameObject[])
-                    all.AddRange((GameObject[])part);
-                else
-                    all.Add(part);
-            }
-            return all.ToArray();
+                GameObject go = N(n, typeof(Image), typeof(Button));
+                go.GetComponent<Button>().targetGraphic = go.GetComponent<Image>();
+                return go;
+            });
         }
 
         /// <summary>Places a screen at Prefabs/path, where DlgMgr loads it.</summary>

@@ -32,7 +32,7 @@ namespace Tests.Net
             {
                 c.Net.Server.OnRequest = (id, args) =>
                     id == MsgID.CMD_PLAYER_LOGIN ? RpcResponseUtil.CommonError(StringConstUtil.SERVER_IS_IN_MAINTAIN) : null;
-                GlobalConst.LoginIp = "127.0.0.1";
+                int port = Global.LoginPort;
                 Global.LoginPort = c.Net.Server.Port;
                 GameObject go = Ui.N("DlgLogin", Ui.B("login", Ui.T("Text")), Ui.B("name"), Ui.B("test"), Ui.B("age"),
                     Ui.N("myName", typeof(InputField)), Ui.N("tempId", typeof(InputField)));
@@ -48,6 +48,7 @@ namespace Tests.Net
 
                 dlg.btnLogin.onClick.Invoke();
                 c.Net.Pump(() => c.Tip != null);
+                Global.LoginPort = port;
 
                 Assert.Equal(StringConstUtil.SERVER_IS_IN_MAINTAIN, c.Tip);
                 Assert.True(dlg.btnLogin.interactable);

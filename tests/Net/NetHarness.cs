@@ -83,6 +83,7 @@ namespace Tests.Net
         {
             if (GameSession.Instance != null)
                 GameSession.Instance.Dispose();
+            PlayerMgr.Instance.LoginData = new Dbase();
             Server.Stop();
             ResetStatics();
         }

@@ -51,6 +51,21 @@ namespace Tests.Net
         }
 
         [Fact]
+        public void RefreshAndExtraPushesChangeThePlayersData()
+        {
+            using (Client c = new Client())
+            {
+                Dbase gem = new Dbase("rKey", "playerP", "rInfo", new Dbase("gem", 5));
+                c.Net.Server.Push(MsgID.MSG_REFRESH_PLAYER, new Dbase("arr", new[] { gem }));
+                Dbase money = new Dbase("rKey", "playerP", "rInfo", new Dbase("money", 9));
+                c.Net.Server.Push(MsgID.MSG_EXTRA_PUSH, new Dbase("erId", 1, "para1", money));
+                c.Net.Pump(() => c.Player.Profile.Money == 9);
+
+                Assert.Equal(5, c.Player.Profile.Gem);
+            }
+        }
+
+        [Fact]
         public void AServiceErrorGoesToItsCallbackWithoutHooksAndTheQueueMovesOn()
         {
             using (Client c = new Client())

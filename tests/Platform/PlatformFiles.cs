@@ -19,7 +19,7 @@ namespace Tests.Platform
     sealed class PlatformFiles : IDisposable
     {
         static readonly string Root = Path.Combine(Path.GetTempPath(), "platform-" + Guid.NewGuid().ToString("N"));
-        public static readonly string Persistent = Path.Combine(Root, "persistent");
+        static readonly string Persistent = Path.Combine(Root, "persistent");
         static readonly string Apk = Path.Combine(Root, "game.apk");
 
         readonly string savedData = Application.dataPath;

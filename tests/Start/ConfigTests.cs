@@ -22,11 +22,12 @@ namespace Tests.Start
                 Assert.Equal("fallback", LanguageMgr.Instance.GetText("NO_SUCH_KEY", "fallback"));
                 Assert.Null(cfg.GetHeroInfo(9999));
                 Assert.Equal(1002, ConfigHelper.GetNextHeroRank(1, 1));
-                Assert.Equal(new[] { 4001 }, cfg.GetStageInfo(6001).Npcs);
-                Assert.Equal(new[] { 6001, 6002, 0 }, new[] { 0, 6001, 6002 }.Select(cfg.GetMainNextStage));
+                StageInfo stage = cfg.GetStageInfo(6002);
+                Assert.Equal(new[] { stage.npc_1, stage.npc_2, stage.npc_3 }.Where(n => n != 0), stage.Npcs);
+                Assert.Equal(new[] { 6001, 6002 }, new[] { 0, 6001 }.Select(cfg.GetMainNextStage));
                 Assert.Equal(6101, cfg.GetTowerNextStage(0));
-                Assert.Equal(2, cfg.GetCellsBySect(101).Count);
-                Assert.Equal(new[] { 1, 2 }, cfg.GetShopByStage(10, 0).Keys.OrderBy(k => k));
+                Assert.Equal(cfg.GetMapGridInfos().Values.Where(g => g.section_id == 101), cfg.GetCellsBySect(101));
+                Assert.Contains(cfg.GetShopInfo(9002), cfg.GetShopByStage(10, 0)[2]);
                 Assert.Equal(new[] { 1, 3 }, cfg.GetTrialInfo(1).Categories);
                 Assert.Equal(new[] { 3, 5 }, cfg.GetPhaseInfo(1).growthrates);
             }

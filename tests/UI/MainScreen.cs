@@ -15,12 +15,12 @@ namespace Tests.UI
         public readonly Client Game;
         public readonly GameObject Dlg;
 
-        public MainScreen(int age)
+        public MainScreen(int age, bool practice = false)
         {
             JumpMgr.Instance = new JumpMgr();
             DlgStateMgr.Instance.Init();
             Game = new Client();
-            Game.Give("playerP", new Dbase("age", age));
+            Game.Give("playerP", new Dbase("age", age, "phase", 2));
             Game.Give("growP", new Dbase("cond", new int[3]));
 
             GameObject canvases = N("Canvas", N("Bottom", typeof(Canvas)), N("CurBottom", typeof(Canvas)), N("Normal", typeof(Canvas)), N("Middle", typeof(Canvas)), N("Top", typeof(Canvas)));
@@ -38,8 +38,34 @@ namespace Tests.UI
                 "txtLevel", "topbar/level/txtLevel", "btnHero", "Bottom/btnHero", "btnShop", "Bottom/btnShop", "btnPractice", "Bottom/btnPractice",
                 "btnFight", "Bottom/btnMap", "btnBag", "Bottom/btnPack", "btnChat", "Bottom/btnChat", "btnHome", "Bottom/btnHome");
             Put("MainDlg", main);
+            if (practice)
+                PutPractice();
             Dlg = DlgMgr.Instance.ShowDlg("MainDlg", DlgGroup.Normal);
             Engine.Frame();
+        }
+
+        /// <summary>
+        /// Places the practice hub (Prefabs/DlgPractice), which the main screen opens at start; its
+        /// feature buttons sit under "Grid" named by their ids, as the red-point table gives them.
+        /// </summary>
+        public static void PutPractice()
+        {
+            GameObject fill = I("fill");
+            GameObject fatigue = N("sdFatigue", typeof(UnityEngine.UI.Slider), fill, T("progressTxt"));
+            fatigue.GetComponent<UnityEngine.UI.Slider>().fillRect = (RectTransform)fill.transform;
+            GameObject dlg = D("DlgPractice", typeof(DlgPractice), Prop("tfQiXueZiZhi"), Prop("tfGongJiZiZhi"), Prop("tfFangYuZiZhi"), Prop("tfBingQiZiZhi"),
+                Prop("tfWaiGongZiZhi"), Prop("tfNeiGongZiZhi"), N("tfProp"), fatigue, I("imgFatigueBg"), N("sdRunning", typeof(UnityEngine.UI.Slider)), T("txtName"),
+                T("txtPhase"), T("txtNextPhase"), I("imgDrawing"), T("txtFuncTip"), T("txtCycleTip"), B("btnNotice", T("Text")), B("btnJingMai"), B("btnInfo"), B("btnLearn"),
+                N("Grid", B("btn301", T("Text")), B("btn302", T("Text")), B("btn303", T("Text")), B("btn304", T("Text")), B("btn305", T("Text")), B("btn306"), B("btn307"),
+                    B("btn309", T("Text")), B("btn310", T("Text"))));
+            Name(dlg, "btnNeiLi", "Grid/btn301", "btnZhaoShi", "Grid/btn302", "btnXinFa", "Grid/btn303", "btnSign", "Grid/btn304", "btnGift", "Grid/btn305",
+                "btnExpect", "Grid/btn306", "btnPlan", "Grid/btn307", "btnCompose", "Grid/btn309", "btnRanking", "Grid/btn310");
+            Put("DlgPractice", dlg);
+        }
+
+        static GameObject Prop(string name)
+        {
+            return B(name, T("Tip"), I("icon"), T("Now"), T("cycle"));
         }
 
         static GameObject Tab(string name)

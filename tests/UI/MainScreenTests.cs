@@ -75,5 +75,17 @@ namespace Tests.UI
                 Assert.Equal(Game.Config.ConfigMgr.Instance.GetCondInfo(1).desc, m.Game.Tip);
             }
         }
+
+        [Fact]
+        public void ARedPointShowsForAnUnclaimedSignInDayAndHidesOnceItIsClaimed()
+        {
+            using (MainScreen m = new MainScreen(20, true))
+            {
+                Transform sign = DlgMgr.Instance.FindDlg("DlgPractice").transform.Find("Grid/btn304");
+                Assert.True(sign.Find("redpoint").gameObject.activeSelf);
+                m.Game.Give("playerP", new Dbase("sign", 1 << 1));
+                Assert.False(sign.Find("redpoint").gameObject.activeSelf);
+            }
+        }
     }
 }

@@ -5,7 +5,7 @@ namespace DraroTia.Battle
     /// </summary>
     public enum BATTLEEFFECT
     {
-        PLAYER_ATTACK = 10,
+        PLAYER_ATTACK = 1,
         PLAYER_SKILL = 2,
         PLAYER_BUFF = 3,
         PLAYER_UNBUFF = 4,

@@ -1,0 +1,70 @@
+using UnityEngine;
+using UnityEngine.UI;
+using static Tests.Map.Ui;
+
+namespace Tests.Map
+{
+    /// <summary>The battle screens and the list items they make, placed as their prefabs.</summary>
+    static class Screens
+    {
+        static GameObject Tw<T>(string name, params object[] parts) where T : UITweener
+        {
+            GameObject go = N(name, parts);
+            go.AddComponent<T>().duration = 0.05f;
+            return go;
+        }
+
+        static GameObject Camp(string name)
+        {
+            GameObject hero = D("HeroItem", N("LoseOb"), Tw<TweenAlpha>("EnterMask", typeof(Image)), Tw<TweenAlpha>("InHurtMask", typeof(Image)),
+                Tw<TweenPosition>("DmgTxt", typeof(Text)), N("OrderTxt", typeof(Text)), N("HeroPoint"));
+            for (int i = 0; i < 3; i++)
+                hero.AddComponent<TweenPosition>().duration = 0.05f;
+            hero.AddComponent<HeroCtrl>();
+            GameObject camp = N(name,
+                D("Hero", hero, N("MainPos"), N("SubPos1"), N("SubPos2"), typeof(CHeroNode)),
+                D("Skill", N("SkillLst"), N("tfContent"), Tw<TweenAlpha>("SkillEffect", typeof(Image)), Tw<TweenPosition>("SkillTxt", typeof(Text)), Tw<TweenAlpha>("Icon", typeof(Image)), typeof(CSkillNode)),
+                D("Energy", D("EnergyItem", N("FillImg", typeof(Image)), typeof(EnergyCtrl)), N("EnergyLst"), N("txtEnergy", typeof(Text)), N("goEnergy"), typeof(CEnergyNode)),
+                D("Buff", D("BuffItem", N("Icon", typeof(Image)), N("RoundTxt", typeof(Text)), N("MultipleTxt", typeof(Text)), typeof(BuffCtrl)), N("BuffLst"), typeof(CBuffNode)),
+                D("Life", D("HpBar", N("HpTxt", typeof(Text)), N("HpImg", typeof(Image)), typeof(HpCtrl)), typeof(CLifeNode)),
+                N("Quick", N("txtQuick", typeof(Text))));
+            // The skill text tween sits beside an alpha tween on the same text.
+            camp.transform.Find("Skill/SkillTxt").gameObject.AddComponent<TweenAlpha>().duration = 0.05f;
+            camp.transform.Find("Hero/HeroItem/DmgTxt").gameObject.AddComponent<TweenAlpha>().duration = 0.05f;
+            CampCtrl ctrl = camp.AddComponent<CampCtrl>();
+            ctrl.HeroNode = camp.transform.Find("Hero").GetComponent<CHeroNode>();
+            ctrl.SkillNode = camp.transform.Find("Skill").GetComponent<CSkillNode>();
+            ctrl.EnergyNode = camp.transform.Find("Energy").GetComponent<CEnergyNode>();
+            ctrl.BuffNode = camp.transform.Find("Buff").GetComponent<CBuffNode>();
+            ctrl.LifeNode = camp.transform.Find("Life").GetComponent<CLifeNode>();
+            ctrl.txtQuick = camp.transform.Find("Quick/txtQuick").GetComponent<Text>();
+            return camp;
+        }
+
+        static GameObject Skip()
+        {
+            return D("goSkip", B("btnSkip"), typeof(SkipCtrl));
+        }
+
+        /// <summary>BattleDlg, SummaryDlg with its win and lose panels, and the items they make.</summary>
+        public static void Battle()
+        {
+            Put("Ctrl/HeroItem", D("HeroItem", N("head", typeof(Image)), N("camp", typeof(Image)), B("frame"), T("level"),
+                N("Lock"), N("SelGreen"), N("SelYellow"), N("UpArrow"), N("PlusSign"), N("RankMax"), N("Highlight"), N("redpoint"), N("Chief"), typeof(HeroItemCtrl)));
+            Put("Ctrl/SkillItem", D("SkillItem", N("head", typeof(Image)), B("frame"), T("level", "cost"), N("redpoint"), N("cata", typeof(Image)), typeof(SkillItemCtrl)));
+            Put("Ctrl/SkillArrow", D("SkillArrow", N("Icon", typeof(Image)), typeof(SkillArrowCtrl)));
+            Put("Ctrl/BatHeroItem", D("BatHeroItem", T("LNameTxt", "RNameTxt", "txtNeili"), N("NumImg", typeof(Image)), N("LeaderImg", typeof(Image)), N("HeroPoint"), typeof(BatHeroItemCtrl)));
+            Put("Ctrl/ProgressItem", D("ProgressItem", N("txtTip", typeof(Text)), N("sldProgress", typeof(Slider)), typeof(ProgressItemCtrl)));
+            GameObject battle = D("BattleDlg", N("AmpRedP"), N("SkipRedP"), Camp("CampL"), Camp("CampR"),
+                D("SwitchNode", Tw<TweenPosition>("SwitchTxt", typeof(Text)), Tw<TweenAlpha>("SwitchBG", typeof(Image)), typeof(CSwitchNode)),
+                T("AmpTxt", "TipTxt", "RoundTxt", "BattleTxt"), N("iconLeft"), N("iconRight"), N("Mod"), B("AmpBtn"), N("SkipBtn", typeof(Image), typeof(Button), N("ban")), typeof(BattleDlg));
+            battle.transform.Find("SwitchNode/SwitchTxt").gameObject.AddComponent<TweenAlpha>().duration = 0.05f;
+            Put("BattleDlg", battle);
+            Put("SummaryDlg", D("SummaryDlg",
+                D("Win", T("txtcontinue", "txtBattleTip"), N("BonusLst"), N("bonusPanel"), B("NextBtn"), Skip(), typeof(WinPanel)),
+                D("Lose", N("RedP"), Skip(), T("txtContinue", "txtnl", "txtFullRoundTip"), N("npcLst"),
+                    B("AgainBtn", "btnjumpneili", "btnjumphero", "btnjumpequip", "btnjumpcompose", "btnjumpxinfa"), typeof(LosePanel)),
+                T("txtAfkTip"), B("btnBack"), typeof(SummaryDlg)));
+        }
+    }
+}
