@@ -75,7 +75,8 @@ static class Program
         Component component = go.AddComponent(type);
         foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
-            if (field.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(field.FieldType))
+            // Widgets and canvases only: a field holding one of the game's own screens stays empty.
+            if (field.FieldType != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == typeof(Component).Assembly))
                 continue;
             var child = new GameObject(field.Name);
             child.transform.SetParent(go.transform, false);

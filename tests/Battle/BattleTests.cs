@@ -40,17 +40,7 @@ namespace Tests.Battle
         /// <summary>A fighter record as the server sends an opponent for a duel.</summary>
         static Dbase Fighter(int id, int hp, int atk, int dfd, int quick, int nlid = 0, int nl = 0, int s1 = 0)
         {
-            Dbase db = new Dbase();
-            db.Add("id", id);
-            db.Add("name", "p" + id);
-            db.Add("hp", hp);
-            db.Add("atk", atk);
-            db.Add("dfd", dfd);
-            db.Add("quick", quick);
-            db.Add("nlid", nlid);
-            db.Add("nl", nl);
-            db.Add("s1", s1);
-            return db;
+            return new Dbase("id", id, "name", "p" + id, "hp", hp, "atk", atk, "dfd", dfd, "quick", quick, "nlid", nlid, "nl", nl, "s1", s1);
         }
 
         static List<Dbase> Seq(Dbase report, int fight, int round)
@@ -107,7 +97,7 @@ namespace Tests.Battle
             Dbase f0 = r.QueryDbase("f0");
             var events = Enumerable.Range(0, f0.QueryInt("rcnt")).SelectMany(i => Seq(r, 0, i)).ToList();
             Assert.Contains(events, e => e.QueryInt("type") == (int)BATTLEEFFECT.PLAYER_SKILL && e.QueryInt("skill") == 2001);
-            // Skill 2001 puts bleed on the enemy; skill 2101 guards its user.
+            // Skill 2001 puts bleed on the enemy.
             Assert.Contains(events, e => e.QueryInt("type") == (int)BATTLEEFFECT.PLAYER_BUFF && e.QueryInt("buff") == BuffID.Bleed && e.QueryInt("camp") == 2);
 
             // The first step, as BattleDlg plays it back and prints it: the faster left side attacks.

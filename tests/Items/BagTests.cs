@@ -14,9 +14,9 @@ namespace Tests.Items
     [Collection("Engine")]
     public class BagTests
     {
-        static Client Open()
+        static Client Open(int id = 3030)
         {
-            Client g = Screens.Login("stuffP", Screens.Stuffs("s1", 3030, 5));
+            Client g = Screens.Login("stuffP", Screens.Stuffs("s1", id, 5));
             Put("Ctrl/StuffItem", Screens.StuffItem());
             Put("PackDlg", D("PackDlg", typeof(PackDlg), N("tfContainer"), N("tgItems", typeof(Toggle)), N("tgEquip", typeof(Toggle)), N("tgAll", typeof(Toggle)),
                 B("btnBack"), B("btnBatchCompose"), T("txtCapacity")));
@@ -75,6 +75,22 @@ namespace Tests.Items
                 Assert.False(DlgMgr.Instance.FindDlg("CommonInfo/DlgItemInfo").activeSelf);
                 g.Net.Run(0.1);
                 Assert.Null(Get<Transform>(DlgMgr.Instance.FindDlg("PackDlg"), "tfContainer").GetComponentInChildren<StuffItemCtrl>());
+            }
+        }
+        [Fact]
+        public void AnItemsWaysToGetAreListed()
+        {
+            using (Client g = Open(3002))
+            {
+                Put("HowToGetDlg", D("HowToGetDlg", typeof(HowToGetDlg), I("icon"), I("frame"), T("name"), T("type"), T("num"), T("desc"), N("routeList"), I("bg"),
+                    Off(D("routeItem", typeof(RouteItem), T("destination"), T("desc"), B("btnGo")))));
+                GameObject info = Tap();
+                Assert.False(Get<Button>(info, "btnuse").gameObject.activeSelf);
+                Click(info, "btnget");
+
+                GameObject how = DlgMgr.Instance.FindDlg("HowToGetDlg");
+                Assert.Equal("5", Get<Text>(how, "num").text);
+                Assert.Equal(2, Get<Transform>(how, "routeList").GetComponentsInChildren<RouteItem>().Length);
             }
         }
     }

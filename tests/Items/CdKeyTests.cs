@@ -22,14 +22,7 @@ namespace Tests.Items
         /// </summary>
         static void Enter(string key)
         {
-            GameObject box = N("ExchangeCodeDlg", T("title"), T("content"), B("ok", T("Text")), B("cancel", T("Text")), N("input", typeof(InputField)));
-            CDKDlg dlg = box.AddComponent<CDKDlg>();
-            dlg.txtTitle = box.transform.Find("title").GetComponent<Text>();
-            dlg.txtContent = box.transform.Find("content").GetComponent<Text>();
-            dlg.btnConfirm = box.transform.Find("ok").GetComponent<Button>();
-            dlg.btnCancel = box.transform.Find("cancel").GetComponent<Button>();
-            dlg.inputField = box.transform.Find("input").GetComponent<InputField>();
-            Put("ExchangeCodeDlg", box);
+            Put("ExchangeCodeDlg", Client.ConfirmBox<CDKDlg>("ExchangeCodeDlg"));
             GameObject hero = new GameObject("DlgHeroInfo");
             hero.SetActive(false);
             typeof(DlgHeroInfo).GetMethod("OnBtnCDKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hero.AddComponent<DlgHeroInfo>(), null);

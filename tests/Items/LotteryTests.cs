@@ -99,5 +99,28 @@ namespace Tests.Items
                 Assert.True(Get<Transform>(dlg, "OnePanel").gameObject.activeSelf);
             }
         }
+        [Fact]
+        public void ThePoolIsSwitchedToAnotherFaction()
+        {
+            using (Client g = Screens.Login("playerP", new Dbase("lott", 1)))
+            {
+                System.Func<int, GameObject> faction = type =>
+                {
+                    GameObject item = D("Camp" + type, typeof(SwitchItemCtrl), B("GrayOb"), N("HighLightOb"), T("TimeTxt"));
+                    item.GetComponent<SwitchItemCtrl>().type = type;
+                    return item;
+                };
+                Put("LotterySwitchDlg", D("LotterySwitchDlg", typeof(LotterySwitchDlg), faction(1), faction(2), B("BackBtn")));
+                Click(Open(g), "SwitchBtn");
+                GameObject other = DlgMgr.Instance.FindDlg("LotterySwitchDlg").transform.Find("Camp2").gameObject;
+                Assert.False(Get<Transform>(other, "HighLightOb").gameObject.activeSelf);
+                g.Reply = (id, a) => Client.Update("playerP", new Dbase("lott", 2));
+                Click(other, "GrayOb");
+                DlgMgr.Instance.FindDlg("NormalConfirmDlg").GetComponent<ConfirmDlg>().btnConfirm.onClick.Invoke();
+
+                Assert.Equal(2, g.Sent(3002).QueryInt("type"));
+                Assert.True(Get<Transform>(other, "HighLightOb").gameObject.activeSelf);
+            }
+        }
     }
 }

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.Map
 {
     /// <summary>
-    /// A logged-in game for the map and combat screens: the tables and battle scripts loaded, the
+    /// A logged-in game for the map and combat screens: the scene's StartUp, the
     /// stand-in server on a loopback port, a player made by the project's own login, and the game
     /// requests the server gets, with their args. Reply answers a request (null: empty success).
     /// </summary>
@@ -26,11 +26,8 @@ namespace Tests.Map
         {
             Application.persistentDataPath = Directory.CreateDirectory(dir).FullName;
             Net = new NetHarness();
-            MileTro.ResourceMgr.Instance.InitApk();
-            GlobalConst.LoadConstDb();
-            global::Game.Config.ConfigMgr.Instance = new global::Game.Config.ConfigMgr();
-            global::Game.Config.ConfigMgr.Instance.Init();
-            ScriptMgr.Instance.Init();
+            // The scene's first object: it loads the tables and battle scripts and runs battle timings.
+            new GameObject("StartUp").AddComponent<StartUp>();
             Net.Server.OnRequest = (id, args) =>
             {
                 if (args == null || !args.ContainsKey("_p1"))
@@ -101,6 +98,7 @@ namespace Tests.Map
 
         public void Dispose()
         {
+            Application.logMessageReceived -= LogHelper.LogFromUnity;
             GameSession.Instance.Dispose();
             DlgMgr.Instance.Destroy();
             Net.Dispose();

@@ -46,18 +46,43 @@ namespace Tests.Map
             return D("goSkip", B("btnSkip"), typeof(SkipCtrl));
         }
 
+        static GameObject[] Icon()
+        {
+            return new[] { N("Frame", typeof(Image)), N("Icon", typeof(Image)), N("CntTxt", typeof(Text)) };
+        }
+
+        /// <summary>StageViewDlg: the stage preview with its three enemy name and skill slots.</summary>
+        public static void StageView()
+        {
+            GameObject names = N("namelist"), skills = N("skilllist");
+            for (int i = 0; i < 3; i++)
+            {
+                N(i.ToString(), typeof(Text)).transform.SetParent(names.transform, false);
+                N(i.ToString(), Skill("s1"), Skill("s2"), Skill("s3")).transform.SetParent(skills.transform, false);
+            }
+            Put("StageViewDlg", D("StageViewDlg", T("StageTxt", "NameTxt", "DescTxt", "txtwords", "txtContinue"), N("HeroLst"), N("BonusLst"), names, skills,
+                B("BattleBtn", "CloseBtn"), Skip(), typeof(StageViewDlg)));
+        }
+
+        static GameObject Skill(string name)
+        {
+            return D(name, N("head", typeof(Image)), B("frame"), T("level", "cost"), N("redpoint"), N("cata", typeof(Image)), typeof(SkillItemCtrl));
+        }
+
         /// <summary>BattleDlg, SummaryDlg with its win and lose panels, and the items they make.</summary>
         public static void Battle()
         {
             Put("Ctrl/HeroItem", D("HeroItem", N("head", typeof(Image)), N("camp", typeof(Image)), B("frame"), T("level"),
                 N("Lock"), N("SelGreen"), N("SelYellow"), N("UpArrow"), N("PlusSign"), N("RankMax"), N("Highlight"), N("redpoint"), N("Chief"), typeof(HeroItemCtrl)));
-            Put("Ctrl/SkillItem", D("SkillItem", N("head", typeof(Image)), B("frame"), T("level", "cost"), N("redpoint"), N("cata", typeof(Image)), typeof(SkillItemCtrl)));
+            Put("Ctrl/SkillItem", Skill("SkillItem"));
             Put("Ctrl/SkillArrow", D("SkillArrow", N("Icon", typeof(Image)), typeof(SkillArrowCtrl)));
             Put("Ctrl/BatHeroItem", D("BatHeroItem", T("LNameTxt", "RNameTxt", "txtNeili"), N("NumImg", typeof(Image)), N("LeaderImg", typeof(Image)), N("HeroPoint"), typeof(BatHeroItemCtrl)));
             Put("Ctrl/ProgressItem", D("ProgressItem", N("txtTip", typeof(Text)), N("sldProgress", typeof(Slider)), typeof(ProgressItemCtrl)));
+            Put("Ctrl/BonusItem", D("BonusItem", D("Coin", Icon(), typeof(BonusCoinCtrl)), D("Hero", T("CntTxt"), typeof(BonusHeroCtrl)),
+                D("Item", Icon(), T("txtTime"), typeof(BonusItemCtrl)), D("Equip", Icon(), N("goStar"), N("tfStar"), typeof(BonusEquipCtrl)), typeof(BonusCtrl)));
             GameObject battle = D("BattleDlg", N("AmpRedP"), N("SkipRedP"), Camp("CampL"), Camp("CampR"),
                 D("SwitchNode", Tw<TweenPosition>("SwitchTxt", typeof(Text)), Tw<TweenAlpha>("SwitchBG", typeof(Image)), typeof(CSwitchNode)),
-                T("AmpTxt", "TipTxt", "RoundTxt", "BattleTxt"), N("iconLeft"), N("iconRight"), N("Mod"), B("AmpBtn"), N("SkipBtn", typeof(Image), typeof(Button), N("ban")), typeof(BattleDlg));
+                T("AmpTxt", "TipTxt", "RoundTxt", "BattleTxt"), N("iconLeft"), N("iconRight"), N("Mod"), B("AmpBtn"), N("SkipBtn", typeof(Image), typeof(Button), N("ban"), T("Text")), typeof(BattleDlg));
             battle.transform.Find("SwitchNode/SwitchTxt").gameObject.AddComponent<TweenAlpha>().duration = 0.05f;
             Put("BattleDlg", battle);
             Put("SummaryDlg", D("SummaryDlg",

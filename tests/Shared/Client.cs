@@ -55,14 +55,22 @@ namespace Tests.Shared
                 parts[i + 1] = Ui.N(atlases[i], typeof(SpriteAtlas));
             Ui.D("IconMgr", parts).SetActive(true);
             Ui.Put("NoticePopup", Ui.N("NoticePopup", typeof(Animation), Ui.N("Content", Ui.N("Bg", Ui.T("Text")))));
-            GameObject box = Ui.N("NormalConfirmDlg", Ui.T("title"), Ui.T("content"), Ui.B("ok", Ui.T("Text")), Ui.B("cancel", Ui.T("Text")), Ui.N("input", typeof(UnityEngine.UI.InputField)));
-            ConfirmDlg confirm = box.AddComponent<ConfirmDlg>();
+            Ui.Put("NormalConfirmDlg", ConfirmBox<ConfirmDlg>("NormalConfirmDlg"));
+        }
+
+        /// <summary>
+        /// A message box (ConfirmDlg or a kind of it) as its prefab holds it, its fields set.
+        /// </summary>
+        public static GameObject ConfirmBox<T>(string name) where T : ConfirmDlg
+        {
+            GameObject box = Ui.N(name, Ui.T("title"), Ui.T("content"), Ui.B("ok", Ui.T("Text")), Ui.B("cancel", Ui.T("Text")), Ui.N("input", typeof(UnityEngine.UI.InputField)));
+            T confirm = box.AddComponent<T>();
             confirm.txtTitle = box.transform.Find("title").GetComponent<UnityEngine.UI.Text>();
             confirm.txtContent = box.transform.Find("content").GetComponent<UnityEngine.UI.Text>();
             confirm.btnConfirm = box.transform.Find("ok").GetComponent<UnityEngine.UI.Button>();
             confirm.btnCancel = box.transform.Find("cancel").GetComponent<UnityEngine.UI.Button>();
             confirm.inputField = box.transform.Find("input").GetComponent<UnityEngine.UI.InputField>();
-            Ui.Put("NormalConfirmDlg", box);
+            return box;
         }
 
         /// <summary>

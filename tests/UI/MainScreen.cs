@@ -25,11 +25,12 @@ namespace Tests.UI
 
             GameObject canvases = N("Canvas", N("Bottom", typeof(Canvas)), N("CurBottom", typeof(Canvas)), N("Normal", typeof(Canvas)), N("Middle", typeof(Canvas)), N("Top", typeof(Canvas)));
             UICanvasGroup group = canvases.AddComponent<UICanvasGroup>();
-            group.BottomCanvas = canvases.transform.Find("Bottom").GetComponent<Canvas>();
-            group.CurBottomCanvas = canvases.transform.Find("CurBottom").GetComponent<Canvas>();
-            group.NormalCanvas = canvases.transform.Find("Normal").GetComponent<Canvas>();
-            group.MiddleCanvas = canvases.transform.Find("Middle").GetComponent<Canvas>();
-            group.TopCanvas = canvases.transform.Find("Top").GetComponent<Canvas>();
+            Canvas[] layers = canvases.GetComponentsInChildren<Canvas>(true);
+            group.BottomCanvas = layers[0];
+            group.CurBottomCanvas = layers[1];
+            group.NormalCanvas = layers[2];
+            group.MiddleCanvas = layers[3];
+            group.TopCanvas = layers[4];
             canvases.SetActive(true);
 
             GameObject main = D("MainDlg", typeof(MainDlg), N("topbar", T("txtAge"), T("txtMoney"), T("txtGem"), T("txtScore"), T("txtQQ"), N("level", T("txtLevel"))),

@@ -48,23 +48,7 @@ namespace Tests.UI
         }
 
         [Fact]
-        public void ARouteRunsItsRegisteredStepsAndAnUnknownOneShowsItsError()
-        {
-            using (MainScreen m = new MainScreen(20))
-            {
-                GameObject tip = DlgMgr.Instance.ShowDlg("TipDlg");
-                JumpMgr.Instance.JumpTo(DlgRoute.DlgHero);
-                Assert.False(tip.activeSelf);
-                Assert.True(m.Selected("btnHero"));
-
-                JumpMgr.Instance.JumpTo("0&9");
-                Assert.Equal(LanguageMgr.Instance.GetText("JUMPMGR_26", "界面不存在或路径错误！"), m.Game.Tip);
-                Assert.True(m.Selected("btnHero"));
-            }
-        }
-
-        [Fact]
-        public void ARouteToALockedScreenStopsBeforeAnyStep()
+        public void ARouteRunsItsRegisteredStepsUnlessLockedAndAnUnknownOneShowsItsError()
         {
             using (MainScreen m = new MainScreen(20))
             {
@@ -73,6 +57,13 @@ namespace Tests.UI
                 Assert.True(tip.activeSelf);
                 Assert.False(MainScreen.Shown("PackDlg"));
                 Assert.Equal(Game.Config.ConfigMgr.Instance.GetCondInfo(1).desc, m.Game.Tip);
+
+                JumpMgr.Instance.JumpTo(DlgRoute.DlgHero);
+                Assert.False(tip.activeSelf);
+                Assert.True(m.Selected("btnHero"));
+
+                JumpMgr.Instance.JumpTo("0&9");
+                Assert.Equal(LanguageMgr.Instance.GetText("JUMPMGR_26", "界面不存在或路径错误！"), m.Game.Tip);
             }
         }
 

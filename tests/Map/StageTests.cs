@@ -1,0 +1,49 @@
+using Swift.Lib;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.Map.Ui;
+
+namespace Tests.Map
+{
+    /// <summary>Main-line stages: a stage node opens the preview, its fight plays back and the win is reported.</summary>
+    [Collection("Engine")]
+    public class StageTests
+    {
+        /// <summary>A player strong enough to win the shipped stages, with the battle screens placed.</summary>
+        internal static Game Fighter()
+        {
+            Game g = new Game();
+            g.Give("heroP", new Dbase("h0", new Dbase("token", "h0", "id", 1001, "level", 1, "role", true, "s1", "", "s2", "", "s3", "", "equip", new Dbase())));
+            g.Give("playerP", new Dbase("neili", 1, "qx", 100000, "gj", 5000, "fy", 100, "hit", 100, "cls", new Dbase()));
+            Screens.Battle();
+            return g;
+        }
+
+        [Fact]
+        public void StageNodeEntersItsGridStageAndReportsTheWin()
+        {
+            using (Game g = Fighter())
+            {
+                Screens.StageView();
+                GameObject node = D("StageItem", N("PassOb"), N("LockOb"), N("FightOb"), T("StageTxt", "NameTxt"), N("BossOb"), typeof(StageItemCtrl));
+                node.SetActive(true);
+                node.GetComponent<StageItemCtrl>().SetData(global::Game.Config.ConfigMgr.Instance.GetStageInfo(6001));
+                EventTriggerListener.Get(Get<Transform>(node, "FightOb").gameObject).onPointerClick.Invoke(new PointerEventData(null));
+
+                GameObject view = DlgMgr.Instance.FindDlg("StageViewDlg");
+                Assert.True(view.activeSelf);
+                Assert.Equal("Village Road", Get<Text>(view, "NameTxt").text);
+
+                g.Reply = (id, args) => id == 3750 ? new Dbase("bonusLst", new Dbase[0]) : null;
+                Click(view, "BattleBtn");
+                Dbase sent = g.Sent(3750);
+                Assert.Equal(6001, sent.QueryInt("stage"));
+                Assert.Equal(1, sent.QueryInt("type"));
+                Assert.Equal(10101, sent.QueryInt("cid"));
+                Assert.True(Get<Transform>(DlgMgr.Instance.FindDlg("SummaryDlg"), "Win").gameObject.activeSelf);
+            }
+        }
+    }
+}
