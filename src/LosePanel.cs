@@ -192,7 +192,7 @@ public class LosePanel : MonoBehaviour
                 NpcInfo npcInfo = ConfigMgr.Instance.GetNpcInfo(npcDb.QueryInt("id"));
                 go.transform.Find("Name").GetComponent<Text>().text = npcInfo.name;
                 float left = npcDb.QueryInt("left");
-                FightInfo fi = ConfigMgr.Instance.GetFightInfo(npcDb.QueryInt("id"));
+                FightInfo fi = ConfigMgr.Instance.GetFightInfo(npcInfo.fight_id);
                 // Float division gives a fractional percent: 350 left of 1000 HP shows 35.00%.
                 percent = left / fi.hp * 100;
             }

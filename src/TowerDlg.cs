@@ -41,6 +41,11 @@ public class TowerDlg : MonoBehaviour
     private void Refresh()
     {
         int nextTower = ConfigMgr.Instance.GetTowerNextStage(PlayerMgr.Instance.Player.Profile.TowerStage);
+        // Past the last floor there is no next stage (0): every row is passed.
+        if (nextTower == 0)
+        {
+            nextTower = int.MaxValue;
+        }
         GameObjectUtil.ClearChildren(towerContent);
         for (int id = ConfigMgr.Instance.GetTowerNextStage(0); id != 0; id = ConfigMgr.Instance.GetTowerNextStage(id))
         {

@@ -27,7 +27,7 @@ namespace Tests.Items
                 parts.Add(N(tg, typeof(Toggle)));
             Put("ItemRankUpDlg", Screens.Also(D("ItemRankUpDlg", parts.ToArray()), "Scroll/tfAllContent"));
             Put("ItemRankUpSucDlg", D("ItemRankUpSucDlg", typeof(ItemRankUpSucDlg), N("tfOld"), N("tfNew"), N("tfItem"), N("tfPropContent"), T("txtOldRank"), T("txtNewRank"),
-                I("imgRankIcon"), N("goProp"), I("BG")));
+                I("imgRankIcon"), Off(N("goProp", T("NameTxt"), T("OldValTxt"), T("NewValTxt"))), I("BG")));
             GameObject dlg = DlgMgr.Instance.ShowDlg("ItemRankUpDlg");
             dlg.GetComponent<ItemRankUpDlg>().SetData(null, null);
             Engine.Frame();
@@ -70,7 +70,8 @@ namespace Tests.Items
                 List<string> all = new List<string>(sent.QueryString("matToken").Split('&')) { main };
                 all.Sort();
                 Assert.Equal(new[] { "s1", "s2", "s3" }, all);
-                Assert.True(DlgMgr.Instance.FindDlg("ItemRankUpSucDlg").activeSelf);
+                Transform power = Get<Transform>(DlgMgr.Instance.FindDlg("ItemRankUpSucDlg"), "tfPropContent").GetChild(0);
+                Assert.Equal("20", power.Find("NewValTxt").GetComponent<Text>().text);
                 Assert.Empty(Cells(dlg));
             }
         }

@@ -41,6 +41,11 @@ namespace Tests.Map
             return camp;
         }
 
+        static GameObject Enemy(string name)
+        {
+            return N(name, T("Name", "Resulet"));
+        }
+
         static GameObject Skip()
         {
             return D("goSkip", B("btnSkip"), typeof(SkipCtrl));
@@ -87,7 +92,7 @@ namespace Tests.Map
             Put("BattleDlg", battle);
             Put("SummaryDlg", D("SummaryDlg",
                 D("Win", T("txtcontinue", "txtBattleTip"), N("BonusLst"), N("bonusPanel"), B("NextBtn"), Skip(), typeof(WinPanel)),
-                D("Lose", N("RedP"), Skip(), T("txtContinue", "txtnl", "txtFullRoundTip"), N("npcLst"),
+                D("Lose", N("RedP"), Skip(), T("txtContinue", "txtnl", "txtFullRoundTip"), N("npcLst", Enemy("0"), Enemy("1"), Enemy("2")),
                     B("AgainBtn", "btnjumpneili", "btnjumphero", "btnjumpequip", "btnjumpcompose", "btnjumpxinfa"), typeof(LosePanel)),
                 T("txtAfkTip"), B("btnBack"), typeof(SummaryDlg)));
         }

@@ -45,5 +45,48 @@ namespace Tests.Map
                 Assert.True(Get<Transform>(DlgMgr.Instance.FindDlg("SummaryDlg"), "Win").gameObject.activeSelf);
             }
         }
+    
+        /// <summary>Opens stage 6001 of the village grid as the map does and starts its fight.</summary>
+        static GameObject Fight()
+        {
+            Screens.StageView();
+            ExploreMgr.Instance.MainLineLevel(10101, 6001);
+            Click(DlgMgr.Instance.FindDlg("StageViewDlg"), "BattleBtn");
+            return DlgMgr.Instance.FindDlg("BattleDlg");
+        }
+
+        [Fact]
+        public void LostFightShowsTheEnemyLeftAndIsNotReported()
+        {
+            using (Game g = Fighter())
+            {
+                g.Give("playerP", new Dbase("qx", 10, "gj", 1));
+                Fight();
+                g.Net.Pump(() => DlgMgr.Instance.FindDlg("SummaryDlg") != null);
+                GameObject lose = Get<Transform>(DlgMgr.Instance.FindDlg("SummaryDlg"), "Lose").gameObject;
+                Assert.True(lose.activeSelf);
+                Transform enemy = Get<Transform>(lose, "npcLst").Find("0");
+                Assert.Equal("Bandit", enemy.Find("Name").GetComponent<Text>().text);
+                Assert.Contains("%", enemy.Find("Resulet").GetComponent<Text>().text);
+                Assert.Empty(g.Requests.FindAll(r => r.Key == 3750));
+            }
+        }
+
+        [Fact]
+        public void SpeedButtonGoesOneTwoFourAndIsKept()
+        {
+            using (Game g = Fighter())
+            {
+                GameObject battle = Fight();
+                Assert.Equal(1f, Time.timeScale);
+                Click(battle, "AmpBtn");
+                Assert.Equal(2f, Time.timeScale);
+                Click(battle, "AmpBtn");
+                Assert.Equal(4f, Time.timeScale);
+                Assert.Equal(4, PlayerPrefs.GetInt("batAmp"));
+                Click(battle, "AmpBtn");
+                Assert.Equal(1f, Time.timeScale);
+            }
+        }
     }
 }

@@ -10,14 +10,19 @@ namespace Tests.Map
     [Collection("Engine")]
     public class TowerTests
     {
+        static void Tower()
+        {
+            GameObject row = D("TowerItem", N("Pass"), N("Lock"), N("Fight"), N("BattleBtn", typeof(Image), typeof(Button), typeof(TweenScale)),
+                T("StageTxt"), N("NpcLst"), B("BonusBtn"), typeof(TowerItemCtrl));
+            Put("TowerDlg", D("TowerDlg", row, N("TowerLst"), B("BackBtn"), typeof(TowerDlg)));
+        }
+
         [Fact]
         public void TowerGridFightIsReportedAndSummed()
         {
             using (Game g = StageTests.Fighter())
             {
-                GameObject row = D("TowerItem", N("Pass"), N("Lock"), N("Fight"), N("BattleBtn", typeof(Image), typeof(Button), typeof(TweenScale)),
-                    T("StageTxt"), N("NpcLst"), B("BonusBtn"), typeof(TowerItemCtrl));
-                Put("TowerDlg", D("TowerDlg", row, N("TowerLst"), B("BackBtn"), typeof(TowerDlg)));
+                Tower();
                 ExploreMgr.Instance.ExploreCell(10103);
                 Engine.Frame();
                 GameObject dlg = DlgMgr.Instance.FindDlg("TowerDlg");
@@ -34,6 +39,35 @@ namespace Tests.Map
                 Assert.Equal(2, sent.QueryInt("type"));
                 Assert.Equal(10103, sent.QueryInt("cid"));
                 Assert.True(Get<Transform>(DlgMgr.Instance.FindDlg("SummaryDlg"), "Win").gameObject.activeSelf);
+            }
+        }
+    
+        [Fact]
+        public void HubOpensTheTowerAtThePassedFloorOnceUnlocked()
+        {
+            using (Game g = StageTests.Fighter())
+            {
+                Tower();
+                GameObject hub = N("DlgJianghu", B("btnTower", "btnTrain"));
+                foreach (Transform b in hub.transform)
+                    N("redpoint").transform.SetParent(b, false);
+                DlgJianghu jianghu = hub.AddComponent<DlgJianghu>();
+                jianghu.btnTower = hub.transform.Find("btnTower").GetComponent<Button>();
+                jianghu.btnTrain = hub.transform.Find("btnTrain").GetComponent<Button>();
+                Put("DlgJianghu", hub);
+                hub = DlgMgr.Instance.ShowDlg("DlgJianghu");
+
+                hub.GetComponent<DlgJianghu>().btnTower.onClick.Invoke();
+                Assert.Null(DlgMgr.Instance.FindDlg("TowerDlg"));
+                Assert.NotNull(g.Tip);
+
+                // The tower's only floor passed: its row shows passed, with no fight.
+                g.Give("playerP", new Dbase("mstage", GlobalConst.ForceShowUnlock, "tstage", 6101));
+                hub.GetComponent<DlgJianghu>().btnTower.onClick.Invoke();
+                Engine.Frame();
+                Transform row = Get<Transform>(DlgMgr.Instance.FindDlg("TowerDlg"), "TowerLst").GetChild(0);
+                Assert.True(Get<Transform>(row.gameObject, "Pass").gameObject.activeSelf);
+                Assert.False(Get<Transform>(row.gameObject, "Fight").gameObject.activeSelf);
             }
         }
     }

@@ -50,7 +50,7 @@ namespace Tests.Map
             return go;
         }
 
-        /// <summary>Names made into Text children (T) or Button children (B).</summary>
+        /// <summary>Names made into Text children (T) or Button children with a label (B).</summary>
         public static GameObject[] T(params string[] names)
         {
             return Array.ConvertAll(names, n => N(n, typeof(Text)));
@@ -60,7 +60,7 @@ namespace Tests.Map
         {
             return Array.ConvertAll(names, n =>
             {
-                GameObject go = N(n, typeof(Image), typeof(Button));
+                GameObject go = N(n, typeof(Image), typeof(Button), N("Text", typeof(Text)));
                 go.GetComponent<Button>().targetGraphic = go.GetComponent<Image>();
                 return go;
             });

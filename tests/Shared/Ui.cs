@@ -101,11 +101,12 @@ namespace Tests.Shared
         }
 
         /// <summary>
-        /// A tap on an object that listens through EventTriggerListener.
+        /// A tap on an object that listens through EventTriggerListener; as in the engine, the
+        /// tapped object is the event's pointerPress.
         /// </summary>
         public static void Tap(GameObject go)
         {
-            EventTriggerListener.Get(go).onPointerClick.Invoke(new PointerEventData(null));
+            EventTriggerListener.Get(go).onPointerClick.Invoke(new PointerEventData(null) { pointerPress = go });
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Tests.UI
 {
     /// <summary>
     /// The game after login as the scene holds it: the canvases (UICanvasGroup) and the main screen
-    /// (Prefabs/MainDlg) shown and started. Tab buttons sit under "Bottom" with the object names the
+    /// (Prefabs/MainDlg) shown and started, the grow tip (Prefabs/GrowTipDlg) ready for its start. Tab buttons sit under "Bottom" with the object names the
     /// red-point and arrow tables give (btnMap, btnPack for the fight and bag tabs).
     /// </summary>
     sealed class MainScreen : System.IDisposable
@@ -15,11 +15,16 @@ namespace Tests.UI
         public readonly Client Game;
         public readonly GameObject Dlg;
 
-        public MainScreen(int age, bool practice = false)
+        /// <summary>
+        /// reply answers the requests from the first frame on (the grow tip's 3505 among them).
+        /// </summary>
+        public MainScreen(int age, bool practice = false, System.Func<ushort, Dbase, Dbase> reply = null)
         {
             JumpMgr.Instance = new JumpMgr();
             DlgStateMgr.Instance.Init();
             Game = new Client();
+            if (reply != null)
+                Game.Reply = reply;
             Game.Give("playerP", new Dbase("age", age, "phase", 2));
             Game.Give("growP", new Dbase("cond", new int[3]));
 
@@ -39,6 +44,8 @@ namespace Tests.UI
                 "txtLevel", "topbar/level/txtLevel", "btnHero", "Bottom/btnHero", "btnShop", "Bottom/btnShop", "btnPractice", "Bottom/btnPractice",
                 "btnFight", "Bottom/btnMap", "btnBag", "Bottom/btnPack", "btnChat", "Bottom/btnChat", "btnHome", "Bottom/btnHome");
             Put("MainDlg", main);
+            Put("GrowTipDlg", D("GrowTipDlg", typeof(GrowTipDlg), T("txtTime"), T("txtAge"), T("txtNeili"), T("txtQixue"), T("txtGongji"), T("txtFangyu"),
+                T("txtBingqi"), T("txtWaigong"), T("txtNeigong"), B("btnOK")));
             if (practice)
                 PutPractice();
             Dlg = DlgMgr.Instance.ShowDlg("MainDlg", DlgGroup.Normal);

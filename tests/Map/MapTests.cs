@@ -1,0 +1,77 @@
+using Swift.Lib;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.Map.Ui;
+
+namespace Tests.Map
+{
+    /// <summary>The map: the fight tab's grid map shows the cells' states and an open cell is explored by its category.</summary>
+    [Collection("Engine")]
+    public class MapTests
+    {
+        /// <summary>A player in section 101 of chapter 1 whose cell progress is the given one.</summary>
+        static Game Explorer(Dbase cells)
+        {
+            Game g = StageTests.Fighter();
+            g.Give("playerP", new Dbase("cpt", 1, "sts", new Dbase("101", 2), "cls", cells));
+            g.Give("growP", new Dbase("bmlvl", 1, "bglvl", 1, "bdlvl", 1, "bgflvl", 1));
+            Screens.StageView();
+            return g;
+        }
+
+        static string StageShown()
+        {
+            GameObject view = DlgMgr.Instance.FindDlg("StageViewDlg");
+            return view == null || !view.activeSelf ? null : Get<Text>(view, "NameTxt").text;
+        }
+
+        [Fact]
+        public void OpenGridOfTheMapOpensItsStage()
+        {
+            using (Game g = Explorer(new Dbase("10101", 1)))
+            {
+                GameObject cell = D("goGMItem", N("imgIcon", typeof(Image)), N("imgBg", typeof(Image)), T("txtSign", "txtName", "txtTip"), typeof(Image), typeof(Button), typeof(GridCell));
+                Put("MapDlg", D("MapDlg", T("txtTitle", "txtProgress", "txtGold", "txtMoney", "txtCard", "txtGongfa", "txtTrialTip", "txtTowerTip"),
+                    N("goSectionMap"), N("goGridMap"), N("goSectionContent"), N("goGridContent"), N("goSMBigItem"), N("goSMSmallItem"), cell,
+                    B("btnEnter", "btnGet", "btnInfo"), typeof(MapDlg)));
+                // As MainDlg's fight tab opens it.
+                GameObject map = DlgMgr.Instance.ShowDlg("MapDlg", DlgGroup.Bottom);
+                map.GetComponent<MapDlg>().SetData(-1, -1);
+
+                Transform grids = Get<Transform>(map, "goGridContent");
+                Assert.Equal(global::Game.Config.ConfigHelper.GetCellsListBySectID(101).Count, grids.childCount);
+                Assert.Equal("Village", Get<Text>(grids.GetChild(0).gameObject, "txtName").text);
+                // The bridge is locked until the village is cleared.
+                grids.GetChild(1).GetComponent<Button>().onClick.Invoke();
+                Assert.Null(StageShown());
+                grids.GetChild(0).GetComponent<Button>().onClick.Invoke();
+                Assert.Equal("Village Road", StageShown());
+            }
+        }
+
+        [Fact]
+        public void CellProgressDecidesTheStageExplored()
+        {
+            // A cell holding its last cleared level opens the next one; a passed cell (0) and an
+            // unknown level only tell the player.
+            using (Game g = Explorer(new Dbase("10101", 6001)))
+            {
+                ExploreMgr.Instance.MainLine(10101, "6001&6002");
+                Assert.Equal("Old Bridge", StageShown());
+            }
+            using (Game g = Explorer(new Dbase("10101", 0)))
+            {
+                ExploreMgr.Instance.ExploreCell(10101);
+                Assert.Null(StageShown());
+                Assert.Equal("该关卡已经通过！", g.Tip);
+            }
+            using (Game g = Explorer(new Dbase("10101", 6002)))
+            {
+                ExploreMgr.Instance.ExploreCell(10101);
+                Assert.Null(StageShown());
+                Assert.Equal("关卡进度信息错误！", g.Tip);
+            }
+        }
+    }
+}
