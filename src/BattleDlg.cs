@@ -297,7 +297,7 @@ public class BattleDlg : MonoBehaviour
 
         int leftHeroId = camps[1].HeroLst[leftHeroDb.QueryInt("index")];
         int rightHeroId = camps[2].HeroLst[rightHeroDb.QueryInt("index")];
-        AppendMod(BattleMoD.BeginFight(leftHeroId, rightHeroId));
+        AppendMod(BattleMoD.BeginFight(leftHeroId, rightHeroId, isNpcR == 1));
     }
 
     private void BuildFightSteps(int index)

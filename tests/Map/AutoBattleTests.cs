@@ -1,6 +1,7 @@
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
 using static Tests.Map.Ui;
 
@@ -10,25 +11,12 @@ namespace Tests.Map
     [Collection("Engine")]
     public class AutoBattleTests
     {
-        static void Confirm()
-        {
-            GameObject box = N("NormalConfirmDlg", T("title", "content"), B("ok", "cancel"), N("input", typeof(InputField)));
-            ConfirmDlg confirm = box.AddComponent<ConfirmDlg>();
-            confirm.txtTitle = box.transform.Find("title").GetComponent<Text>();
-            confirm.txtContent = box.transform.Find("content").GetComponent<Text>();
-            confirm.btnConfirm = box.transform.Find("ok").GetComponent<Button>();
-            confirm.btnCancel = box.transform.Find("cancel").GetComponent<Button>();
-            confirm.inputField = box.transform.Find("input").GetComponent<InputField>();
-            Put("NormalConfirmDlg", box);
-            Put("BonusDlg", D("BonusDlg", T("TipTxt", "FailTxt", "TitleTxt"), N("Lst"), N("BG"), typeof(BonusDlg)));
-        }
-
         [Fact]
         public void ConfirmedRunPassesTheNextStagesAndSumsTheirBonus()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
-                Confirm();
+                Put("BonusDlg", D("BonusDlg", T("TipTxt", "FailTxt", "TitleTxt"), N("Lst"), N("BG"), typeof(BonusDlg)));
                 // Unlocked from the first stage on, so the shipped second stage is next.
                 int unlock = GlobalConst.AutoBatStage;
                 GlobalConst.AutoBatStage = 6001;
@@ -57,9 +45,8 @@ namespace Tests.Map
         [Fact]
         public void RunIsRefusedBeforeItsStage()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
-                Confirm();
                 BattleAutoMgr.Instance.Begin();
                 Assert.Null(DlgMgr.Instance.FindDlg("NormalConfirmDlg"));
                 Assert.NotNull(g.Tip);

@@ -1,6 +1,7 @@
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
 using static Tests.Map.Ui;
 
@@ -13,7 +14,7 @@ namespace Tests.Map
         [Fact]
         public void ReadConversationPassesItsStage()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
                 Put("DlgConversation", D("DlgConversation", T("desc", "next"), N("nexthint"), B("bg"), typeof(DlgConversation)));
                 Put("BonusDlg", D("BonusDlg", T("TipTxt", "FailTxt", "TitleTxt"), N("Lst"), N("BG"), typeof(BonusDlg)));

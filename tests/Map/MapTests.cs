@@ -1,6 +1,7 @@
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
 using static Tests.Map.Ui;
 
@@ -11,9 +12,9 @@ namespace Tests.Map
     public class MapTests
     {
         /// <summary>A player in section 101 of chapter 1 whose cell progress is the given one.</summary>
-        static Game Explorer(Dbase cells)
+        static Client Explorer(Dbase cells)
         {
-            Game g = StageTests.Fighter();
+            Client g = StageTests.Fighter();
             g.Give("playerP", new Dbase("cpt", 1, "sts", new Dbase("101", 2), "cls", cells));
             g.Give("growP", new Dbase("bmlvl", 1, "bglvl", 1, "bdlvl", 1, "bgflvl", 1));
             Screens.StageView();
@@ -29,7 +30,7 @@ namespace Tests.Map
         [Fact]
         public void OpenGridOfTheMapOpensItsStage()
         {
-            using (Game g = Explorer(new Dbase("10101", 1)))
+            using (Client g = Explorer(new Dbase("10101", 1)))
             {
                 GameObject cell = D("goGMItem", N("imgIcon", typeof(Image)), N("imgBg", typeof(Image)), T("txtSign", "txtName", "txtTip"), typeof(Image), typeof(Button), typeof(GridCell));
                 Put("MapDlg", D("MapDlg", T("txtTitle", "txtProgress", "txtGold", "txtMoney", "txtCard", "txtGongfa", "txtTrialTip", "txtTowerTip"),
@@ -55,18 +56,18 @@ namespace Tests.Map
         {
             // A cell holding its last cleared level opens the next one; a passed cell (0) and an
             // unknown level only tell the player.
-            using (Game g = Explorer(new Dbase("10101", 6001)))
+            using (Client g = Explorer(new Dbase("10101", 6001)))
             {
                 ExploreMgr.Instance.MainLine(10101, "6001&6002");
                 Assert.Equal("Old Bridge", StageShown());
             }
-            using (Game g = Explorer(new Dbase("10101", 0)))
+            using (Client g = Explorer(new Dbase("10101", 0)))
             {
                 ExploreMgr.Instance.ExploreCell(10101);
                 Assert.Null(StageShown());
                 Assert.Equal("该关卡已经通过！", g.Tip);
             }
-            using (Game g = Explorer(new Dbase("10101", 6002)))
+            using (Client g = Explorer(new Dbase("10101", 6002)))
             {
                 ExploreMgr.Instance.ExploreCell(10101);
                 Assert.Null(StageShown());

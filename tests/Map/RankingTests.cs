@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
 using static Tests.Map.Ui;
 
@@ -26,7 +27,7 @@ namespace Tests.Map
         [Fact]
         public void RankedPlayerIsShownAndChallenged()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
                 var parts = new List<object> { T("txtNeili", "txtName", "txtAge", "txtForce", "txtSC1", "txtSC2", "txtNlExp", "txtQixue", "txtGongji", "txtFangyu", "txtXiangong", "txtBing", "txtDian", "txtHuo") };
                 for (int i = 1; i <= 8; i++)
@@ -59,15 +60,16 @@ namespace Tests.Map
                 Dbase fight = g.Sent(3751);
                 Assert.Equal("g2", fight.QueryString("guid"));
                 Assert.Equal(1, fight.QueryInt("type"));
-                // The duel is computed here and handed to the battle screen to play.
-                Assert.True(DlgMgr.Instance.FindDlg("BattleDlg").activeSelf);
+                // The duel is computed here, played back by the battle screen, and summed up.
+                Assert.False(DlgMgr.Instance.FindDlg("BattleDlg").activeSelf);
+                Assert.True(DlgMgr.Instance.FindDlg("SummaryDlg").activeSelf);
             }
         }
 
         [Fact]
         public void TabAsksItsListAndPlacesPastTheKeptRanksAreUnranked()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
                 g.Reply = (id, args) => id == MsgID.CMD_RANKLIST_GET ? Rows(GlobalConst.rankAllNum + 1) : null;
                 GameObject dlg = Ranking();

@@ -2,6 +2,7 @@ using Swift.Lib;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
 using static Tests.Map.Ui;
 
@@ -12,9 +13,13 @@ namespace Tests.Map
     public class StageTests
     {
         /// <summary>A player strong enough to win the shipped stages, with the battle screens placed.</summary>
-        internal static Game Fighter()
+        internal static Client Fighter()
         {
-            Game g = new Game();
+            Client g = new Client();
+            // The scene's first object loads the battle scripts and runs the battle timings; its
+            // log file is not wanted here.
+            new GameObject("StartUp").AddComponent<StartUp>();
+            Application.logMessageReceived -= LogHelper.LogFromUnity;
             g.Give("heroP", new Dbase("h0", new Dbase("token", "h0", "id", 1001, "level", 1, "role", true, "s1", "", "s2", "", "s3", "", "equip", new Dbase())));
             g.Give("playerP", new Dbase("neili", 1, "qx", 100000, "gj", 5000, "fy", 100, "hit", 100, "cls", new Dbase()));
             Screens.Battle();
@@ -24,7 +29,7 @@ namespace Tests.Map
         [Fact]
         public void StageNodeEntersItsGridStageAndReportsTheWin()
         {
-            using (Game g = Fighter())
+            using (Client g = Fighter())
             {
                 Screens.StageView();
                 GameObject node = D("StageItem", N("PassOb"), N("LockOb"), N("FightOb"), T("StageTxt", "NameTxt"), N("BossOb"), typeof(StageItemCtrl));
@@ -58,7 +63,7 @@ namespace Tests.Map
         [Fact]
         public void LostFightShowsTheEnemyLeftAndIsNotReported()
         {
-            using (Game g = Fighter())
+            using (Client g = Fighter())
             {
                 g.Give("playerP", new Dbase("qx", 10, "gj", 1));
                 Fight();
@@ -75,7 +80,7 @@ namespace Tests.Map
         [Fact]
         public void SpeedButtonGoesOneTwoFourAndIsKept()
         {
-            using (Game g = Fighter())
+            using (Client g = Fighter())
             {
                 GameObject battle = Fight();
                 Assert.Equal(1f, Time.timeScale);

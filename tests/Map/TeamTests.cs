@@ -1,6 +1,7 @@
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
 using static Tests.Map.Ui;
 
@@ -21,7 +22,7 @@ namespace Tests.Map
         [Fact]
         public void PickedHeroIsKeptAndFightsTheStage()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
                 g.Give("heroP", new Dbase("h0", new Dbase("token", "h0", "id", 1001, "level", 1, "role", true, "s1", "", "s2", "", "s3", "", "equip", new Dbase()),
                     "h1", new Dbase("token", "h1", "id", 1002, "level", 3, "role", false, "s1", "", "s2", "", "s3", "", "equip", new Dbase())));

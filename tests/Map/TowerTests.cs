@@ -1,6 +1,7 @@
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
 using static Tests.Map.Ui;
 
@@ -20,7 +21,7 @@ namespace Tests.Map
         [Fact]
         public void TowerGridFightIsReportedAndSummed()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
                 Tower();
                 ExploreMgr.Instance.ExploreCell(10103);
@@ -45,7 +46,7 @@ namespace Tests.Map
         [Fact]
         public void HubOpensTheTowerAtThePassedFloorOnceUnlocked()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
                 Tower();
                 GameObject hub = N("DlgJianghu", B("btnTower", "btnTrain"));

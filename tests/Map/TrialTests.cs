@@ -1,6 +1,7 @@
 using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
+using Tests.Shared;
 using Xunit;
 using static Tests.Map.Ui;
 
@@ -20,7 +21,7 @@ namespace Tests.Map
         [Fact]
         public void TrialGridShowsItsTrialClosedWithoutSkills()
         {
-            using (Game g = StageTests.Fighter())
+            using (Client g = StageTests.Fighter())
             {
                 g.Give("playerP", new Dbase("cls", new Dbase("10105", 1)));
                 GameObject confirm = B("ConfirmBtn")[0];

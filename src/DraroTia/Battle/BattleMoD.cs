@@ -8,13 +8,12 @@ namespace DraroTia.Battle
 	public static class BattleMoD
 	{
 		/// <summary>
-		/// Left is looked up as a hero and right as an NPC, so this only fits
-		/// player-versus-computer fights.
+		/// Left is looked up as a hero; right as an NPC, or as a hero in a duel.
 		/// </summary>
-		public static string BeginFight(int lhero, int rhero)
+		public static string BeginFight(int lhero, int rhero, bool rightIsNpc = true)
 		{
 			string leftname = ConfigMgr.Instance.GetHeroInfo(lhero).name;
-			string rightname = ConfigMgr.Instance.GetNpcInfo(rhero).name;
+			string rightname = ConfigHelper.GetHeroName(rhero, rightIsNpc);
 			return string.Format("{0} VS {1}", leftname, rightname);
 		}
 
