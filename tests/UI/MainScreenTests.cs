@@ -49,6 +49,20 @@ namespace Tests.UI
         }
 
         [Fact]
+        public void ThePracticeInfoButtonShowsItsRulePageFromTheLanguageTable()
+        {
+            using (MainScreen m = new MainScreen(20, true))
+            {
+                Put("RuleDlg", D("RuleDlg", typeof(RuleDlg), T("txtContent"), B("btnClose")));
+                Click(DlgMgr.Instance.FindDlg("DlgPractice"), "btnInfo");
+                GameObject rule = DlgMgr.Instance.FindDlg("RuleDlg");
+                Assert.Equal("How the courses feature works.", Get<Text>(rule, "txtContent").text);
+                Click(rule, "btnClose");
+                Assert.False(rule.activeSelf);
+            }
+        }
+
+        [Fact]
         public void ARouteRunsItsRegisteredStepsUnlessLockedAndAnUnknownOneShowsItsError()
         {
             using (MainScreen m = new MainScreen(20))
