@@ -121,23 +121,17 @@ namespace GameServer
                 return;
             if (body != null && (ctrl & CompressBit) != 0)
                 body = CompressUtil.SharpZipDecompress(body, 0, body.Length);
-            Dbase args = body == null ? null : JsonBinary.Deserialize<Dbase>(new PacketReader(body));
+            Dbase args = body == null ? null : RpcConnection.DeserializeArgs(body, 0, body.Length);
             server.Handle(this, cookie, msgID, args);
         }
 
         private bool Send(int cookie, byte ctrl, ushort msgID, Dbase body)
         {
-            byte[] data = null;
-            if (body != null)
+            byte[] data = RpcConnection.SerializeArgs(body);
+            if (data != null && data.Length > 1000)
             {
-                PacketWriter writer = new PacketWriter();
-                JsonBinary.Serialize(writer, body, true);
-                data = writer.ToArray();
-                if (data.Length > 1000)
-                {
-                    data = CompressUtil.SharpZipCompress(data, 0, data.Length);
-                    ctrl |= CompressBit;
-                }
+                data = CompressUtil.SharpZipCompress(data, 0, data.Length);
+                ctrl |= CompressBit;
             }
 
             int chunk = MaxPacketLen - HeaderLen - 2;

@@ -21,28 +21,22 @@ namespace UnityEngine
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     /// <summary>A texture held as an array of pixels, bottom row first.</summary>
     public class Texture2D : Texture
     {
         Color32[] pixels;
-        public TextureFormat format { get; private set; }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
             pixels = new Color32[width * height];
         }
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
@@ -55,10 +49,7 @@ namespace UnityEngine
         }
         public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; return true; }
         /// <summary>The pixels as RGBA bytes behind the size (not a real PNG: nothing here decodes one).</summary>
         public byte[] EncodeToPNG()
         {
@@ -69,91 +60,30 @@ namespace UnityEngine
             foreach (Color32 c in pixels) { w.Write(c.r); w.Write(c.g); w.Write(c.b); w.Write(c.a); }
             return ms.ToArray();
         }
-        public byte[] EncodeToJPG() { return EncodeToPNG(); }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
     }
 
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public Rect textureRect { get { return rect; } }
-        public Vector4 border { get; set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
-        }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return Create(texture, rect, pivot);
-        }
-    }
+    public class Sprite : Object { }
 
-    public class Material : Object
-    {
-        public Color color { get; set; } = Color.white;
-        public Material() { }
-        public Material(Material source) { color = source.color; }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
-
-    public class Font : Object { }
-
-    public class RuntimeAnimatorController : Object { }
-    public class AnimationClip : Object { public float length { get; set; } }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public Material material { get; set; }
-        public Material sharedMaterial { get; set; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
-    /// <summary>Legacy animation component: Play starts its clip, which nothing plays here; isPlaying stays false.</summary>
+    /// <summary>Legacy animation component: nothing plays here.</summary>
     public class Animation : Behaviour
     {
-        public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
-        public bool isPlaying { get { return false; } }
-        public int playCount { get; private set; }
-        public bool Play() { playCount++; return true; }
-        public bool Play(string animation) { playCount++; return true; }
-        public void Stop() { }
-        public void Rewind() { }
+        public bool Play() { return true; }
     }
 
-    public class Animator : Behaviour
-    {
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
-        public void Play(string stateName) { }
-        public void SetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
-        public void SetInteger(string name, int value) { }
-        public void SetFloat(string name, float value) { }
-    }
+    public class RuntimeAnimatorController : Object { }
 
-    public class Camera : Behaviour
-    {
-        public static Camera main { get { return FindObjectOfType<Camera>(); } }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-    }
+    public class Camera : Behaviour { }
 
     public sealed class ResourceRequest : AsyncOperation
     {
@@ -222,7 +152,6 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { asset = Load(path, type) }; }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public static class JsonUtility
@@ -236,6 +165,5 @@ namespace UnityEngine
     {
         /// <summary>Nothing renders: the capture is a blank texture of the screen's size.</summary>
         public static Texture2D CaptureScreenshotAsTexture() { return new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false); }
-        public static void CaptureScreenshot(string filename) { File.WriteAllBytes(filename, CaptureScreenshotAsTexture().EncodeToPNG()); }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.dll): asset bundles, their manifest, Hash128, WWW and
 // the Android Java bridge. A stand-in bundle is a zip file: each entry is a TextAsset named after
-// it, and an entry "AssetBundleManifest" (lines "bundle hash dep1,dep2") is the bundle manifest.
+// it, and an entry "AssetBundleManifest" (lines "bundle hash") is the bundle manifest.
 // WWW and UnityWebRequest do real file and HTTP reads. The Java bridge is a plain stand-in: there
 // is no Java VM, calls return defaults.
 using System;
@@ -18,7 +18,6 @@ namespace UnityEngine
         readonly string hex;
         Hash128(string hex) { this.hex = hex ?? ""; }
         public static Hash128 Parse(string hashString) { return new Hash128(hashString); }
-        public bool isValid { get { return !string.IsNullOrEmpty(hex); } }
         public override string ToString() { return hex ?? ""; }
         public static bool operator ==(Hash128 a, Hash128 b) { return a.ToString() == b.ToString(); }
         public static bool operator !=(Hash128 a, Hash128 b) { return !(a == b); }
@@ -28,25 +27,18 @@ namespace UnityEngine
 
     public class AssetBundleManifest : Object
     {
-        internal readonly Dictionary<string, KeyValuePair<string, string[]>> bundles = new Dictionary<string, KeyValuePair<string, string[]>>();
+        internal readonly Dictionary<string, string> bundles = new Dictionary<string, string>();
         public string[] GetAllAssetBundles() { return new List<string>(bundles.Keys).ToArray(); }
         public Hash128 GetAssetBundleHash(string assetBundleName)
         {
-            KeyValuePair<string, string[]> e;
-            return Hash128.Parse(bundles.TryGetValue(assetBundleName, out e) ? e.Key : "");
+            string hash;
+            return Hash128.Parse(bundles.TryGetValue(assetBundleName, out hash) ? hash : "");
         }
-        public string[] GetAllDependencies(string assetBundleName)
-        {
-            KeyValuePair<string, string[]> e;
-            return bundles.TryGetValue(assetBundleName, out e) ? e.Value : new string[0];
-        }
-        public string[] GetDirectDependencies(string assetBundleName) { return GetAllDependencies(assetBundleName); }
     }
 
     public class AssetBundleRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
-        public Object[] allAssets { get; internal set; }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -57,7 +49,6 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        static readonly List<AssetBundle> loaded = new List<AssetBundle>();
 
         /// <summary>Also reads a bundle inside the Android package, by its streamingAssetsPath URL or as "&lt;apk&gt;!assets/…", as the engine does.</summary>
         public static AssetBundle LoadFromFile(string path)
@@ -81,7 +72,6 @@ namespace UnityEngine
                         using (Stream s = e.Open()) s.CopyTo(ms);
                         bundle.assets[e.FullName] = e.FullName == "AssetBundleManifest" ? ParseManifest(ms.ToArray()) : new TextAsset(ms.ToArray()) { name = Path.GetFileNameWithoutExtension(e.FullName) };
                     }
-                loaded.Add(bundle);
                 return bundle;
             }
             catch (InvalidDataException)
@@ -89,7 +79,6 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) }; }
 
         static AssetBundleManifest ParseManifest(byte[] data)
         {
@@ -98,15 +87,12 @@ namespace UnityEngine
             {
                 string[] parts = line.Trim().Split(' ');
                 if (parts.Length < 2) continue;
-                string[] deps = parts.Length > 2 && parts[2].Length > 0 ? parts[2].Split(',') : new string[0];
-                m.bundles[parts[0]] = new KeyValuePair<string, string[]>(parts[1], deps);
+                m.bundles[parts[0]] = parts[1];
             }
             return m;
         }
 
-        public bool isStreamedSceneAssetBundle { get { return false; } }
         public bool Contains(string name) { return Find(name) != null; }
-        public string[] GetAllAssetNames() { return new List<string>(assets.Keys).ToArray(); }
 
         Object Find(string name)
         {
@@ -129,9 +115,7 @@ namespace UnityEngine
             foreach (Object o in assets.Values) if (type.IsInstanceOfType(o)) list.Add(o);
             return list.ToArray();
         }
-        public AssetBundleRequest LoadAllAssetsAsync(Type type) { return new AssetBundleRequest { allAssets = LoadAllAssets(type) }; }
-        public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); assets.Clear(); }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (AssetBundle b in loaded.ToArray()) b.Unload(unloadAllObjects); }
+        public void Unload(bool unloadAllLoadedObjects) { assets.Clear(); }
     }
 
     /// <summary>Reads a file:// URL, a jar:file://…!/entry URL into a zip, or an http(s) URL, in the background.</summary>
@@ -206,8 +190,7 @@ namespace UnityEngine
     /// <summary>The Java bridge of an Android build. There is no Java VM here: calls record nothing and return defaults; a call typed to give a Java object gives a blank one.</summary>
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-        public string className { get; private set; }
+        public AndroidJavaObject(string className, params object[] args) { }
         public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) { return Result<T>(methodName); }
         public void CallStatic(string methodName, params object[] args) { }
@@ -216,7 +199,6 @@ namespace UnityEngine
         public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) { return Result<T>(fieldName); }
         static T Result<T>(string name) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default(T); }
-        public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
     }
 

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetListenerCount() { return listeners.Count; }
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
     }

@@ -29,7 +29,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequest request;
-        public UnityWebRequest webRequest { get { return request; } }
         public override bool isDone { get { return request.isDone; } }
     }
 
@@ -47,8 +46,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public bool isDone { get { return task != null && task.IsCompleted; } }
-        public float downloadProgress { get { return isDone ? 1f : 0f; } }
-        public ulong downloadedBytes { get { return downloadHandler == null || downloadHandler.bytes == null ? 0 : (ulong)downloadHandler.bytes.Length; } }
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() }; }
 

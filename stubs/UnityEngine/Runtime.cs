@@ -17,8 +17,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
         internal static void Advance(float dt)
@@ -37,13 +35,10 @@ namespace UnityEngine
     {
         public static void Log(object message) { Send(LogType.Log, message); }
         public static void Log(object message, Object context) { Send(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Send(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Send(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Send(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Send(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Send(LogType.Error, message); }
         public static void LogError(object message, Object context) { Send(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Send(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception)
         {
             Application.Raise(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
@@ -51,7 +46,6 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         public static void Assert(bool condition) { if (!condition) Send(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Send(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
         static void Send(LogType type, object message)
         {
@@ -60,8 +54,6 @@ namespace UnityEngine
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-    public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -71,7 +63,6 @@ namespace UnityEngine
         static string persistentPathValue = Path.Combine(AppContext.BaseDirectory, "persistent");
 
         public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
 
         /// <summary>The packaged build (the Android package); settable in the stand-in.</summary>
         public static string dataPath { get { return dataPathValue; } set { dataPathValue = value; } }
@@ -85,27 +76,19 @@ namespace UnityEngine
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static bool isFocused { get; internal set; } = true;
-        public static bool runInBackground { get; set; }
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.game.client";
         public static string productName { get; set; } = "Game";
-        public static int targetFrameRate { get; set; } = -1;
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.ChineseSimplified; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         /// <summary>The URLs the game asked to open, newest last (nothing is opened).</summary>
         public static readonly List<string> openedUrls = new List<string>();
-        public static bool quitRequested { get; private set; }
 
         public static void OpenURL(string url) { openedUrls.Add(url); }
-        public static void Quit() { quitRequested = true; }
+        public static void Quit() { }
 
         internal static void Raise(string condition, string stackTrace, LogType type)
         {
             logMessageReceived?.Invoke(condition, stackTrace, type);
-            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
         }
     }
 
@@ -158,12 +141,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Set(key, value.ToString()); }
         public static int GetInt(string key, int defaultValue = 0) { int v; return int.TryParse(Get(key), out v) ? v : defaultValue; }
-        public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            float v;
-            return float.TryParse(Get(key), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-        }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static string GetString(string key, string defaultValue = "") { return Get(key) ?? defaultValue; }
         public static bool HasKey(string key) { return Get(key) != null; }
@@ -186,26 +163,19 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     public static class Screen
     {
         public static int width { get; set; } = 750;
         public static int height { get; set; } = 1334;
-        public static float dpi { get { return 320f; } }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static bool fullScreen { get; set; } = true;
-        public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
     }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier { get { return Environment.MachineName.ToLowerInvariant() + "-standin"; } }
         public static string deviceModel { get { return "Stand-in device"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return "Android OS (stand-in on " + Environment.OSVersion + ")"; } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static int systemMemorySize { get { return 4096; } }
     }
 }

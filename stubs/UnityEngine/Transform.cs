@@ -30,15 +30,6 @@ namespace UnityEngine
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale
-        {
-            get
-            {
-                Vector3 s = localScale;
-                for (Transform t = parentTrans; t != null; t = t.parentTrans) s = Vector3.Scale(s, t.localScale);
-                return s;
-            }
-        }
         public Vector3 right { get { return Vector3.right; } }
         public Vector3 up { get { return Vector3.up; } }
         public Vector3 forward { get { return Vector3.forward; } }
@@ -79,16 +70,7 @@ namespace UnityEngine
             }
             return cur;
         }
-        public Transform FindChild(string path) { return Find(path); }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTrans)
-                if (t == p) return true;
-            return false;
-        }
-
-        public int GetSiblingIndex() { return parentTrans == null ? 0 : parentTrans.children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if (parentTrans == null) return;
@@ -100,21 +82,13 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 
-        public void Translate(Vector3 translation) { localPosition += translation; }
-        public void Translate(float x, float y, float z) { localPosition += new Vector3(x, y, z); }
-        public void Rotate(Vector3 eulers) { localEulerAngles += eulers; }
-        public void Rotate(float x, float y, float z) { localEulerAngles += new Vector3(x, y, z); }
-        public void LookAt(Transform target) { }
         public Vector3 TransformPoint(Vector3 p) { return position + p; }
-        public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
     }
 
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
 
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
@@ -125,7 +99,6 @@ namespace UnityEngine
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
         public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
@@ -133,24 +106,6 @@ namespace UnityEngine
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size) { }
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            Vector3 p = position;
-            fourCornersArray[0] = p + new Vector3(r.xMin, r.yMin);
-            fourCornersArray[1] = p + new Vector3(r.xMin, r.yMax);
-            fourCornersArray[2] = p + new Vector3(r.xMax, r.yMax);
-            fourCornersArray[3] = p + new Vector3(r.xMax, r.yMin);
-        }
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin);
         }
     }
 }
