@@ -69,9 +69,7 @@ public class BattleSimDlg : MonoBehaviour
         });
 
         btnSave = uicp.GetCtrlComponent<Button>("btnSave");
-        btnClear = uicp.GetCtrlComponent<Button>("btnClear");
         btnCancel = uicp.GetCtrlComponent<Button>("btnCancel");
-        btnBattle = uicp.GetCtrlComponent<Button>("btnBattle");
         btnSave.onClick.AddListener(OnBtnSave);
         btnCancel.onClick.AddListener(() => gameObject.SetActive(false));
     }

@@ -2,15 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the tween components: after its delay, moves a value from its start to its end over
-/// duration seconds of game time, once, looping or back and forth; it stops itself at the end of a
-/// single run.
+/// duration seconds of game time, once or back and forth; it stops itself at the end of a single run.
 /// </summary>
 public abstract class UITweener : MonoBehaviour
 {
     public enum Style
     {
         Once,
-        Loop,
         PingPong,
     }
 
@@ -37,11 +35,7 @@ public abstract class UITweener : MonoBehaviour
         }
 
         factor += (duration > 0f ? delta / duration : 1f) * direction;
-        if (style == Style.Loop && (factor > 1f || factor < 0f))
-        {
-            factor -= Mathf.Floor(factor);
-        }
-        else if (style == Style.PingPong && (factor > 1f || factor < 0f))
+        if (style == Style.PingPong && (factor > 1f || factor < 0f))
         {
             factor = factor > 1f ? 2f - factor : -factor;
             direction = -direction;

@@ -240,7 +240,7 @@ namespace DraroTia
 				return;
 			Dbase expect = ExpectList.QueryDbase(epID.ToString());
 			expect.SetInt("s", state);
-			// Entering CAN_REWARD records the current time under t, replacing any earlier one.
+			// Entering Done records the current time under t, replacing any earlier one.
 			if(state == Game.Config.ExpectStateDefine.Done)
 			{
 				// 服务器记录完成时间
