@@ -17,10 +17,10 @@ namespace Tests.Items
         static Client Open(int id = 3030)
         {
             Client g = Screens.Login("stuffP", Screens.Stuffs("s1", id, 5));
-            Put("Ctrl/StuffItem", Screens.StuffItem());
+            Put("Ctrl/StuffItem", Prefabs.StuffItem());
             Put("PackDlg", D("PackDlg", typeof(PackDlg), N("tfContainer"), N("tgItems", typeof(Toggle)), N("tgEquip", typeof(Toggle)), N("tgAll", typeof(Toggle)),
                 B("btnBack"), B("btnBatchCompose"), T("txtCapacity")));
-            Put("CommonInfo/DlgItemInfo", D("DlgItemInfo", typeof(DlgItemInfo), B("btnclose"), Screens.StuffItem("icon"), T("txtname"), T("txtnum"), T("txttype"), T("txtrank"),
+            Put("CommonInfo/DlgItemInfo", D("DlgItemInfo", typeof(DlgItemInfo), B("btnclose"), Prefabs.StuffItem("icon"), T("txtname"), T("txtnum"), T("txttype"), T("txtrank"),
                 T("txtguide"), B("btnbuy"), B("btnuse"), B("btnbatchuse"), B("btnget"), B("btndrop"), I("bg"),
                 D("condition", typeof(ConditionPanelCtrl), T("txtTitle"), N("goItem"), T("txtUnlock"), N("tfContainer"))));
             DlgMgr.Instance.ShowDlg("PackDlg", DlgGroup.Bottom).GetComponent<PackDlg>().SetData();

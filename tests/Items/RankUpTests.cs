@@ -17,7 +17,7 @@ namespace Tests.Items
     {
         static GameObject Open()
         {
-            Put("Ctrl/StuffItem", Screens.StuffItem());
+            Put("Ctrl/StuffItem", Prefabs.StuffItem());
             Put("Ctrl/ItemRankUp", D("ItemRankUp", typeof(RankUpItemCtrl), N("goBestQuality"), N("goYellowMark"), N("goGreenMark"), N("goGreenArrow"), N("goLock"), N("goPlus"),
                 N("goRedPoint"), N("goEnhance", T("Text")), N("goDesc", T("Text")), N("goRank"), I("imgHead"), B("btnFrame")));
             List<object> parts = new List<object> { typeof(ItemRankUpDlg), N("goMainTip"), N("goMatTip"), N("tfMainStuff"), N("tfMatContent"), B("btnCompose", T("Text")),
@@ -25,7 +25,7 @@ namespace Tests.Items
                 N("Scroll", typeof(ScrollRect), N("tfAllContent", typeof(InfinityGridCtrl), typeof(GridLayoutGroup), typeof(ContentSizeFitter))) };
             foreach (string tg in new[] { "tgAll", "tgHj", "tgYf", "tgKz", "tgXz", "tgMfs", "tgWq", "tgYd", "tgJz" })
                 parts.Add(N(tg, typeof(Toggle)));
-            Put("ItemRankUpDlg", Screens.Also(D("ItemRankUpDlg", parts.ToArray()), "Scroll/tfAllContent"));
+            Put("ItemRankUpDlg", Name(D("ItemRankUpDlg", parts.ToArray()), "tfAllContent", "Scroll/tfAllContent"));
             Put("ItemRankUpSucDlg", D("ItemRankUpSucDlg", typeof(ItemRankUpSucDlg), N("tfOld"), N("tfNew"), N("tfItem"), N("tfPropContent"), T("txtOldRank"), T("txtNewRank"),
                 I("imgRankIcon"), Off(N("goProp", T("NameTxt"), T("OldValTxt"), T("NewValTxt"))), I("BG")));
             GameObject dlg = DlgMgr.Instance.ShowDlg("ItemRankUpDlg");

@@ -18,35 +18,8 @@ namespace Tests.Items
             g.Give("playerP", new Dbase("age", 18, "money", 1000, "gem", 1000, "mstage", 6002));
             for (int i = 0; i < parts.Length; i += 2)
                 g.Give((string)parts[i], (Dbase)parts[i + 1]);
-            Put("BonusDlg", D("BonusDlg", typeof(BonusDlg), T("TipTxt"), N("Lst"), T("FailTxt"), T("TitleTxt"), I("BG")));
-            Put("Ctrl/BonusItem", D("BonusItem", typeof(BonusCtrl), D("Coin", typeof(BonusCoinCtrl), I("Frame"), I("Icon"), T("CntTxt")),
-                D("Hero", typeof(BonusHeroCtrl), T("CntTxt")), D("Item", typeof(BonusItemCtrl), I("Frame"), I("Icon"), T("CntTxt"), T("txtTime")),
-                D("Equip", typeof(BonusEquipCtrl), I("Frame"), I("Icon"), T("CntTxt"), N("goStar"), N("tfStar"))));
+            Prefabs.Bonus();
             return g;
-        }
-
-        /// <summary>
-        /// Lists nested controls (paths under go) in its UICtrlPair too, under their own names.
-        /// </summary>
-        public static GameObject Also(GameObject go, params string[] paths)
-        {
-            UICtrlPair pair = go.GetComponent<UICtrlPair>();
-            System.Collections.Generic.List<UICtrlPair.CtrlPair> ctrls = new System.Collections.Generic.List<UICtrlPair.CtrlPair>(pair.ctrls);
-            foreach (string path in paths)
-            {
-                GameObject ctrl = go.transform.Find(path).gameObject;
-                ctrls.Add(new UICtrlPair.CtrlPair { name = ctrl.name, ctrl = ctrl });
-            }
-            pair.ctrls = ctrls.ToArray();
-            return go;
-        }
-
-        /// <summary>
-        /// The bag's item tile (Ctrl/StuffItem).
-        /// </summary>
-        public static GameObject StuffItem(string name = "StuffItem")
-        {
-            return D(name, typeof(StuffItemCtrl), I("head"), B("frame"), N("count", T("Text")), N("stars"), N("enhance"), T("level"), I("select"));
         }
 
         /// <summary>

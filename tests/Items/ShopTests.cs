@@ -21,9 +21,9 @@ namespace Tests.Items
         static GameObject Open(Client g)
         {
             GameObject item = Off(D("Item", typeof(NewShopItemCtrl), I("Icon"), T("Num"), N("Soldout"), N("BonusPoint"), B("btnBuy"), T("itemTxt"), N("Understood")));
-            Put("ShopDlg", Screens.Also(D("ShopDlg", typeof(ShopDlg), N("GemBox", T("Gem")), N("MoneyBox", T("Money")), N("DisbandBox", T("Disband")), T("TipTxt"), T("RefreshTime"),
+            Put("ShopDlg", Name(D("ShopDlg", typeof(ShopDlg), N("GemBox", T("Gem")), N("MoneyBox", T("Money")), N("DisbandBox", T("Disband")), T("TipTxt"), T("RefreshTime"),
                 T("txtRefreshTimes"), N("Content"), N("Tg0", typeof(Toggle)), N("Tg1", typeof(Toggle)), N("Tg2", typeof(Toggle)), item, N("goRefreshCount"),
-                B("RefreshBtn"), B("btnGemRefresh")), "GemBox/Gem", "MoneyBox/Money", "DisbandBox/Disband"));
+                B("RefreshBtn"), B("btnGemRefresh")), "Gem", "GemBox/Gem", "Money", "MoneyBox/Money", "Disband", "DisbandBox/Disband"));
             GameObject dlg = Screens.Show("ShopDlg", DlgGroup.Bottom);
             dlg.GetComponent<ShopDlg>().SetData();
             g.Net.Run(0.1);

@@ -23,7 +23,7 @@ namespace Tests.Items
             Put("TaskDlg", D("TaskDlg", typeof(TaskDlg), typeof(CountDownCtrl), N("tfList", N("tfContainer")), item, N("pro", typeof(Slider)), T("txtpro"), T("lefttime"), act,
                 N("tgdaily", typeof(Toggle)), N("tgmain", typeof(Toggle), N("red")), B("BackBtn")));
             GameObject prefab = Resources.Load<GameObject>("Prefabs/TaskDlg");
-            Screens.Also(prefab, "tfList/tfContainer");
+            Name(prefab, "tfContainer", "tfList/tfContainer");
             GameObject dlg = Screens.Show("TaskDlg");
             dlg.GetComponent<TaskDlg>().SetData();
             return dlg;

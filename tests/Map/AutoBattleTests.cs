@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tests.Shared;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -16,7 +16,6 @@ namespace Tests.Map
         {
             using (Client g = StageTests.Fighter())
             {
-                Put("BonusDlg", D("BonusDlg", T("TipTxt", "FailTxt", "TitleTxt"), N("Lst"), N("BG"), typeof(BonusDlg)));
                 // Unlocked from the first stage on, so the shipped second stage is next.
                 int unlock = GlobalConst.AutoBatStage;
                 GlobalConst.AutoBatStage = 6001;

@@ -3,7 +3,7 @@ using Tests.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -20,19 +20,11 @@ namespace Tests.Map
                 foreach (string token in new[] { "1211", "1511", "1811" })
                     heroes.Add(token, new Dbase("token", token, "id", 1001, "level", 1, "role", token == "1211", "s1", "", "s2", "", "s3", "", "equip", new Dbase()));
                 g.Give("heroP", heroes);
-                GameObject login = N("DlgLogin", B("login", "name", "test", "age"), N("myName", typeof(InputField)), N("tempId", typeof(InputField)), N("myId", typeof(InputField)));
-                DlgLogin dlg = login.AddComponent<DlgLogin>();
-                dlg.btnLogin = login.transform.Find("login").GetComponent<Button>();
-                dlg.btnGiveName = login.transform.Find("name").GetComponent<Button>();
-                dlg.btnTest = login.transform.Find("test").GetComponent<Button>();
-                dlg.btnAgeTip = login.transform.Find("age").GetComponent<Button>();
-                dlg.ipfMyName = login.transform.Find("myName").GetComponent<InputField>();
-                dlg.ipfTempID = login.transform.Find("tempId").GetComponent<InputField>();
-                dlg.ipfMyID = login.transform.Find("myId").GetComponent<InputField>();
+                DlgLogin dlg = Prefabs.Login();
                 // The scene holds the battle screen hidden beside the login.
                 dlg.battleDlg = DlgMgr.Instance.ShowDlg("BattleDlg").GetComponent<BattleDlg>();
                 dlg.battleDlg.gameObject.SetActive(false);
-                login.SetActive(true);
+                dlg.gameObject.SetActive(true);
                 Engine.Frame();
 
                 dlg.btnTest.onClick.Invoke();

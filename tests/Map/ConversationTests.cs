@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tests.Shared;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -16,8 +16,7 @@ namespace Tests.Map
         {
             using (Client g = StageTests.Fighter())
             {
-                Put("DlgConversation", D("DlgConversation", T("desc", "next"), N("nexthint"), B("bg"), typeof(DlgConversation)));
-                Put("BonusDlg", D("BonusDlg", T("TipTxt", "FailTxt", "TitleTxt"), N("Lst"), N("BG"), typeof(BonusDlg)));
+                Put("DlgConversation", D("DlgConversation", Texts("desc", "next"), N("nexthint"), Buttons("bg"), typeof(DlgConversation)));
                 g.Reply = (id, args) => id == 3750 ? new Dbase("bonusLst", new[] { new Dbase("type", BonusType.Money, "num", 100, "para", 0) }) : null;
 
                 ExploreMgr.Instance.ExploreCell(10104);

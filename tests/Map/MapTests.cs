@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tests.Shared;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -32,10 +32,10 @@ namespace Tests.Map
         {
             using (Client g = Explorer(new Dbase("10101", 1)))
             {
-                GameObject cell = D("goGMItem", N("imgIcon", typeof(Image)), N("imgBg", typeof(Image)), T("txtSign", "txtName", "txtTip"), typeof(Image), typeof(Button), typeof(GridCell));
-                Put("MapDlg", D("MapDlg", T("txtTitle", "txtProgress", "txtGold", "txtMoney", "txtCard", "txtGongfa", "txtTrialTip", "txtTowerTip"),
+                GameObject cell = D("goGMItem", N("imgIcon", typeof(Image)), N("imgBg", typeof(Image)), Texts("txtSign", "txtName", "txtTip"), typeof(Image), typeof(Button), typeof(GridCell));
+                Put("MapDlg", D("MapDlg", Texts("txtTitle", "txtProgress", "txtGold", "txtMoney", "txtCard", "txtGongfa", "txtTrialTip", "txtTowerTip"),
                     N("goSectionMap"), N("goGridMap"), N("goSectionContent"), N("goGridContent"), N("goSMBigItem"), N("goSMSmallItem"), cell,
-                    B("btnEnter", "btnGet", "btnInfo"), typeof(MapDlg)));
+                    Buttons("btnEnter", "btnGet", "btnInfo"), typeof(MapDlg)));
                 // As MainDlg's fight tab opens it.
                 GameObject map = DlgMgr.Instance.ShowDlg("MapDlg", DlgGroup.Bottom);
                 map.GetComponent<MapDlg>().SetData(-1, -1);

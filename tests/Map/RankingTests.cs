@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tests.Shared;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -14,7 +14,7 @@ namespace Tests.Map
     {
         static GameObject Ranking()
         {
-            Put("RankingDlg", D("RankingDlg", D("RankItem", T("txtRank", "txtName", "txtScore"), typeof(Image), typeof(Button)), N("RankLst"), T("txtMyRank"), B("BackBtn"),
+            Put("RankingDlg", D("RankingDlg", D("RankItem", Texts("txtRank", "txtName", "txtScore"), typeof(Image), typeof(Button)), N("RankLst"), Texts("txtMyRank"), Buttons("BackBtn"),
                 N("Tab0", typeof(Toggle)), N("Tab1", typeof(Toggle)), N("Tab2", typeof(Toggle)), typeof(RankingDlg)));
             return DlgMgr.Instance.ShowDlg("RankingDlg");
         }
@@ -29,10 +29,10 @@ namespace Tests.Map
         {
             using (Client g = StageTests.Fighter())
             {
-                var parts = new List<object> { T("txtNeili", "txtName", "txtAge", "txtForce", "txtSC1", "txtSC2", "txtNlExp", "txtQixue", "txtGongji", "txtFangyu", "txtXiangong", "txtBing", "txtDian", "txtHuo") };
+                var parts = new List<object> { Texts("txtNeili", "txtName", "txtAge", "txtForce", "txtSC1", "txtSC2", "txtNlExp", "txtQixue", "txtGongji", "txtFangyu", "txtXiangong", "txtBing", "txtDian", "txtHuo") };
                 for (int i = 1; i <= 8; i++)
                     parts.Add(N("tf" + i));
-                parts.AddRange(new object[] { N("tfS1"), N("tfS2"), N("tfS3"), N("imgHero", typeof(Image)), N("imgCombol1", typeof(Image)), N("imgCombol2", typeof(Image)), B("btnFight", "btnBack"), typeof(DlgOtherHeroInfo) });
+                parts.AddRange(new object[] { N("tfS1"), N("tfS2"), N("tfS3"), N("imgHero", typeof(Image)), N("imgCombol1", typeof(Image)), N("imgCombol2", typeof(Image)), Buttons("btnFight", "btnBack"), typeof(DlgOtherHeroInfo) });
                 Put("DlgOtherHeroInfo", D("DlgOtherHeroInfo", parts.ToArray()));
                 g.Reply = (id, args) =>
                     id == MsgID.CMD_RANKLIST_GET ? Rows(3) :

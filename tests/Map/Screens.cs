@@ -1,6 +1,7 @@
+using Tests.Shared;
 using UnityEngine;
 using UnityEngine.UI;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -43,17 +44,12 @@ namespace Tests.Map
 
         static GameObject Enemy(string name)
         {
-            return N(name, T("Name", "Resulet"));
+            return N(name, Texts("Name", "Resulet"));
         }
 
         static GameObject Skip()
         {
-            return D("goSkip", B("btnSkip"), typeof(SkipCtrl));
-        }
-
-        static GameObject[] Icon()
-        {
-            return new[] { N("Frame", typeof(Image)), N("Icon", typeof(Image)), N("CntTxt", typeof(Text)) };
+            return D("goSkip", Buttons("btnSkip"), typeof(SkipCtrl));
         }
 
         /// <summary>StageViewDlg: the stage preview with its three enemy name and skill slots.</summary>
@@ -63,38 +59,31 @@ namespace Tests.Map
             for (int i = 0; i < 3; i++)
             {
                 N(i.ToString(), typeof(Text)).transform.SetParent(names.transform, false);
-                N(i.ToString(), Skill("s1"), Skill("s2"), Skill("s3")).transform.SetParent(skills.transform, false);
+                N(i.ToString(), Prefabs.SkillItem("s1"), Prefabs.SkillItem("s2"), Prefabs.SkillItem("s3")).transform.SetParent(skills.transform, false);
             }
-            Put("StageViewDlg", D("StageViewDlg", T("StageTxt", "NameTxt", "DescTxt", "txtwords", "txtContinue"), N("HeroLst"), N("BonusLst"), names, skills,
-                B("BattleBtn", "CloseBtn"), Skip(), typeof(StageViewDlg)));
+            Put("StageViewDlg", D("StageViewDlg", Texts("StageTxt", "NameTxt", "DescTxt", "txtwords", "txtContinue"), N("HeroLst"), N("BonusLst"), names, skills,
+                Buttons("BattleBtn", "CloseBtn"), Skip(), typeof(StageViewDlg)));
         }
 
-        static GameObject Skill(string name)
-        {
-            return D(name, N("head", typeof(Image)), B("frame"), T("level", "cost"), N("redpoint"), N("cata", typeof(Image)), typeof(SkillItemCtrl));
-        }
-
-        /// <summary>BattleDlg, SummaryDlg with its win and lose panels, and the items they make.</summary>
+        /// <summary>BattleDlg, SummaryDlg with its win and lose panels, the reward screen, and the items they make.</summary>
         public static void Battle()
         {
-            Put("Ctrl/HeroItem", D("HeroItem", N("head", typeof(Image)), N("camp", typeof(Image)), B("frame"), T("level"),
-                N("Lock"), N("SelGreen"), N("SelYellow"), N("UpArrow"), N("PlusSign"), N("RankMax"), N("Highlight"), N("redpoint"), N("Chief"), typeof(HeroItemCtrl)));
-            Put("Ctrl/SkillItem", Skill("SkillItem"));
+            Put("Ctrl/HeroItem", Prefabs.HeroItem());
+            Put("Ctrl/SkillItem", Prefabs.SkillItem());
             Put("Ctrl/SkillArrow", D("SkillArrow", N("Icon", typeof(Image)), typeof(SkillArrowCtrl)));
-            Put("Ctrl/BatHeroItem", D("BatHeroItem", T("LNameTxt", "RNameTxt", "txtNeili"), N("NumImg", typeof(Image)), N("LeaderImg", typeof(Image)), N("HeroPoint"), typeof(BatHeroItemCtrl)));
+            Put("Ctrl/BatHeroItem", D("BatHeroItem", Texts("LNameTxt", "RNameTxt", "txtNeili"), N("NumImg", typeof(Image)), N("LeaderImg", typeof(Image)), N("HeroPoint"), typeof(BatHeroItemCtrl)));
             Put("Ctrl/ProgressItem", D("ProgressItem", N("txtTip", typeof(Text)), N("sldProgress", typeof(Slider)), typeof(ProgressItemCtrl)));
-            Put("Ctrl/BonusItem", D("BonusItem", D("Coin", Icon(), typeof(BonusCoinCtrl)), D("Hero", T("CntTxt"), typeof(BonusHeroCtrl)),
-                D("Item", Icon(), T("txtTime"), typeof(BonusItemCtrl)), D("Equip", Icon(), N("goStar"), N("tfStar"), typeof(BonusEquipCtrl)), typeof(BonusCtrl)));
+            Prefabs.Bonus();
             GameObject battle = D("BattleDlg", N("AmpRedP"), N("SkipRedP"), Camp("CampL"), Camp("CampR"),
                 D("SwitchNode", Tw<TweenPosition>("SwitchTxt", typeof(Text)), Tw<TweenAlpha>("SwitchBG", typeof(Image)), typeof(CSwitchNode)),
-                T("AmpTxt", "TipTxt", "RoundTxt", "BattleTxt"), N("iconLeft"), N("iconRight"), N("Mod"), B("AmpBtn"), N("SkipBtn", typeof(Image), typeof(Button), N("ban"), T("Text")), typeof(BattleDlg));
+                Texts("AmpTxt", "TipTxt", "RoundTxt", "BattleTxt"), N("iconLeft"), N("iconRight"), N("Mod"), Buttons("AmpBtn"), N("SkipBtn", typeof(Image), typeof(Button), N("ban"), Texts("Text")), typeof(BattleDlg));
             battle.transform.Find("SwitchNode/SwitchTxt").gameObject.AddComponent<TweenAlpha>().duration = 0.05f;
             Put("BattleDlg", battle);
             Put("SummaryDlg", D("SummaryDlg",
-                D("Win", T("txtcontinue", "txtBattleTip"), N("BonusLst"), N("bonusPanel"), B("NextBtn"), Skip(), typeof(WinPanel)),
-                D("Lose", N("RedP"), Skip(), T("txtContinue", "txtnl", "txtFullRoundTip"), N("npcLst", Enemy("0"), Enemy("1"), Enemy("2")),
-                    B("AgainBtn", "btnjumpneili", "btnjumphero", "btnjumpequip", "btnjumpcompose", "btnjumpxinfa"), typeof(LosePanel)),
-                T("txtAfkTip"), B("btnBack"), typeof(SummaryDlg)));
+                D("Win", Texts("txtcontinue", "txtBattleTip"), N("BonusLst"), N("bonusPanel"), Buttons("NextBtn"), Skip(), typeof(WinPanel)),
+                D("Lose", N("RedP"), Skip(), Texts("txtContinue", "txtnl", "txtFullRoundTip"), N("npcLst", Enemy("0"), Enemy("1"), Enemy("2")),
+                    Buttons("AgainBtn", "btnjumpneili", "btnjumphero", "btnjumpequip", "btnjumpcompose", "btnjumpxinfa"), typeof(LosePanel)),
+                Texts("txtAfkTip"), Buttons("btnBack"), typeof(SummaryDlg)));
         }
     }
 }

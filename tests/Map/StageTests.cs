@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Tests.Shared;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -20,7 +20,7 @@ namespace Tests.Map
             // log file is not wanted here.
             new GameObject("StartUp").AddComponent<StartUp>();
             Application.logMessageReceived -= LogHelper.LogFromUnity;
-            g.Give("heroP", new Dbase("h0", new Dbase("token", "h0", "id", 1001, "level", 1, "role", true, "s1", "", "s2", "", "s3", "", "equip", new Dbase())));
+            g.Give("heroP", HeroScreens.Screens.Role(new Dbase()));
             g.Give("playerP", new Dbase("neili", 1, "qx", 100000, "gj", 5000, "fy", 100, "hit", 100, "cls", new Dbase()));
             Screens.Battle();
             return g;
@@ -32,7 +32,7 @@ namespace Tests.Map
             using (Client g = Fighter())
             {
                 Screens.StageView();
-                GameObject node = D("StageItem", N("PassOb"), N("LockOb"), N("FightOb"), T("StageTxt", "NameTxt"), N("BossOb"), typeof(StageItemCtrl));
+                GameObject node = D("StageItem", N("PassOb"), N("LockOb"), N("FightOb"), Texts("StageTxt", "NameTxt"), N("BossOb"), typeof(StageItemCtrl));
                 node.SetActive(true);
                 node.GetComponent<StageItemCtrl>().SetData(global::Game.Config.ConfigMgr.Instance.GetStageInfo(6001));
                 EventTriggerListener.Get(Get<Transform>(node, "FightOb").gameObject).onPointerClick.Invoke(new PointerEventData(null));

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tests.Shared;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -27,8 +27,8 @@ namespace Tests.Map
                 g.Give("heroP", new Dbase("h0", new Dbase("token", "h0", "id", 1001, "level", 1, "role", true, "s1", "", "s2", "", "s3", "", "equip", new Dbase()),
                     "h1", new Dbase("token", "h1", "id", 1002, "level", 3, "role", false, "s1", "", "s2", "", "s3", "", "equip", new Dbase())));
                 g.Give("playerP", new Dbase("mstage", 6001));
-                var parts = new System.Collections.Generic.List<object> { T("StageTxt", "LeftPower", "RightPower", "Slot2Txt", "Slot3Txt"), N("Left"), N("Right"), N("AllLst"),
-                    B("TipBtn", "ResetBtn", "BattleBtn", "BackBtn"), typeof(DraroTia.Business.TeamDlg) };
+                var parts = new System.Collections.Generic.List<object> { Texts("StageTxt", "LeftPower", "RightPower", "Slot2Txt", "Slot3Txt"), N("Left"), N("Right"), N("AllLst"),
+                    Buttons("TipBtn", "ResetBtn", "BattleBtn", "BackBtn"), typeof(DraroTia.Business.TeamDlg) };
                 for (int i = 0; i < 7; i++)
                     parts.Insert(0, N(i.ToString(), typeof(Toggle)));
                 Put("TeamDlg", D("TeamDlg", parts.ToArray()));

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tests.Shared;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -14,8 +14,8 @@ namespace Tests.Map
         static void Tower()
         {
             GameObject row = D("TowerItem", N("Pass"), N("Lock"), N("Fight"), N("BattleBtn", typeof(Image), typeof(Button), typeof(TweenScale)),
-                T("StageTxt"), N("NpcLst"), B("BonusBtn"), typeof(TowerItemCtrl));
-            Put("TowerDlg", D("TowerDlg", row, N("TowerLst"), B("BackBtn"), typeof(TowerDlg)));
+                Texts("StageTxt"), N("NpcLst"), Buttons("BonusBtn"), typeof(TowerItemCtrl));
+            Put("TowerDlg", D("TowerDlg", row, N("TowerLst"), Buttons("BackBtn"), typeof(TowerDlg)));
         }
 
         [Fact]
@@ -49,7 +49,7 @@ namespace Tests.Map
             using (Client g = StageTests.Fighter())
             {
                 Tower();
-                GameObject hub = N("DlgJianghu", B("btnTower", "btnTrain"));
+                GameObject hub = N("DlgJianghu", Buttons("btnTower", "btnTrain"));
                 foreach (Transform b in hub.transform)
                     N("redpoint").transform.SetParent(b, false);
                 DlgJianghu jianghu = hub.AddComponent<DlgJianghu>();

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tests.Shared;
 using Xunit;
-using static Tests.Map.Ui;
+using static Tests.Shared.Ui;
 
 namespace Tests.Map
 {
@@ -13,21 +13,17 @@ namespace Tests.Map
     {
         static GameObject Slot(string name)
         {
-            GameObject btn = B("btn")[0];
-            N("redpoint").transform.SetParent(btn.transform, false);
-            return N(name, D("s", N("head", typeof(Image)), B("frame"), T("level", "cost"), N("redpoint"), N("cata", typeof(Image)), typeof(SkillItemCtrl)), btn);
+            return N(name, Prefabs.SkillItem("s"), B("btn", T("Text"), N("redpoint")));
         }
 
         /// <summary>Places TrialDlg and opens the trial grid 10105 as the map does.</summary>
         static GameObject Open()
         {
-            GameObject confirm = B("ConfirmBtn")[0];
-            confirm.AddComponent<TweenScale>();
-            Put("TrialDlg", D("TrialDlg", T("TitleTxt", "descTxt", "QualityTxt", "ProbTxt2", "ProbTxt3", "txtTimes", "QText"),
+            Put("TrialDlg", D("TrialDlg", Texts("TitleTxt", "descTxt", "QualityTxt", "ProbTxt2", "ProbTxt3", "txtTimes", "QText"),
                 N("Quality", typeof(Image)), N("QualityCheck", typeof(Image)), N("ProbCheck2", typeof(Image)), N("ProbCheck3", typeof(Image)),
                 N("BonusLst"), N("CategoryLst"), N("Prob2"), N("Prob3"), D("CategoryItem", N("Check", typeof(Image)), typeof(Image)), N("Complete"), N("goRefreshTime"),
-                D("Skill", Slot("s1"), Slot("s2"), Slot("s3"), N("imgcombo12", typeof(Image)), N("imgcombo23", typeof(Image)), T("txtcombo12", "txtcombo23"), typeof(TrialSkillPanel)),
-                B("InfoBtn", "ClearBtn", "BackBtn", "btnGift", "btnRank"), confirm, typeof(TrialDlg)));
+                D("Skill", Slot("s1"), Slot("s2"), Slot("s3"), N("imgcombo12", typeof(Image)), N("imgcombo23", typeof(Image)), Texts("txtcombo12", "txtcombo23"), typeof(TrialSkillPanel)),
+                Buttons("InfoBtn", "ClearBtn", "BackBtn", "btnGift", "btnRank"), B("ConfirmBtn", T("Text"), typeof(TweenScale)), typeof(TrialDlg)));
             ExploreMgr.Instance.ExploreCell(10105);
             return DlgMgr.Instance.FindDlg("TrialDlg");
         }
@@ -59,7 +55,6 @@ namespace Tests.Map
             using (Client g = HeroScreens.Screens.Login("skillP", skills, "playerP", new Dbase("cls", new Dbase("10105", 1))))
             {
                 Screens.Battle();
-                Put("BonusDlg", D("BonusDlg", T("TipTxt", "FailTxt", "TitleTxt"), N("Lst"), N("BG"), typeof(BonusDlg)));
                 GameObject dlg = Open();
                 // The player fills each slot from the skill picker it opens.
                 for (int i = 0; i < 3; i++)

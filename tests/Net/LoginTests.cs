@@ -1,7 +1,5 @@
 using Swift.Server;
 using Tests.Shared;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Net
@@ -34,16 +32,8 @@ namespace Tests.Net
                     id == MsgID.CMD_PLAYER_LOGIN ? RpcResponseUtil.CommonError(StringConstUtil.SERVER_IS_IN_MAINTAIN) : null;
                 int port = Global.LoginPort;
                 Global.LoginPort = c.Net.Server.Port;
-                GameObject go = Ui.N("DlgLogin", Ui.B("login", Ui.T("Text")), Ui.B("name"), Ui.B("test"), Ui.B("age"),
-                    Ui.N("myName", typeof(InputField)), Ui.N("tempId", typeof(InputField)));
-                DlgLogin dlg = go.AddComponent<DlgLogin>();
-                dlg.btnLogin = go.transform.Find("login").GetComponent<Button>();
-                dlg.btnGiveName = go.transform.Find("name").GetComponent<Button>();
-                dlg.btnTest = go.transform.Find("test").GetComponent<Button>();
-                dlg.btnAgeTip = go.transform.Find("age").GetComponent<Button>();
-                dlg.ipfMyName = go.transform.Find("myName").GetComponent<InputField>();
-                dlg.ipfTempID = go.transform.Find("tempId").GetComponent<InputField>();
-                go.SetActive(true);
+                DlgLogin dlg = Prefabs.Login();
+                dlg.gameObject.SetActive(true);
                 c.Net.Run(0.1);
 
                 dlg.btnLogin.onClick.Invoke();

@@ -24,9 +24,7 @@ namespace Tests.Practice
                 B("btnReceive"), N("goCompleteBG")));
             Put("TargetInfoDlg", D("TargetInfoDlg", typeof(TargetInfoDlg), T("txtDesc"), T("txtProgress"), T("txtFinalExpect"), N("sldProgress", typeof(Slider)),
                 N("tfBonusLst"), B("btnGo"), B("btnBack")));
-            Put("Ctrl/BonusItem", D("BonusItem", typeof(BonusCtrl), D("Coin", typeof(BonusCoinCtrl), I("Frame"), I("Icon"), T("CntTxt")),
-                D("Hero", typeof(BonusHeroCtrl), T("CntTxt")), D("Item", typeof(BonusItemCtrl), I("Frame"), I("Icon"), T("CntTxt"), T("txtTime")),
-                D("Equip", typeof(BonusEquipCtrl), I("Frame"), I("Icon"), T("CntTxt"), N("goStar"), N("tfStar"))));
+            Prefabs.Bonus();
             g.Give("playerP", new Dbase("age", 10));
             g.Give("growP", new Dbase("eplist", new Dbase("1", new Dbase("s", state))));
             return g;

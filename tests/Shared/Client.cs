@@ -25,10 +25,7 @@ namespace Tests.Shared
         {
             Application.persistentDataPath = Directory.CreateDirectory(dir).FullName;
             Net = new NetHarness();
-            MileTro.ResourceMgr.Instance.InitApk();
-            GlobalConst.LoadConstDb();
-            Game.Config.ConfigMgr.Instance = new Game.Config.ConfigMgr();
-            Game.Config.ConfigMgr.Instance.Init();
+            LoadTables();
             Net.Server.OnRequest = (id, args) =>
             {
                 if (args == null || !args.ContainsKey("_p1"))
@@ -38,9 +35,7 @@ namespace Tests.Shared
                     Requests.Add(new KeyValuePair<ushort, Dbase>(id, a));
                 return Reply(id, a);
             };
-            AsynLoginRequest login = new AsynLoginRequest("h9", "127.0.0.1", Net.Server.Port, "h9", r => { });
-            login.Start();
-            Net.Pump(() => login.LoginResult != AsynLoginRequest.PROCESSING);
+            AsynLoginRequest login = Net.Login("h9", "h9");
             Assert.Equal(AsynLoginRequest.SUCC, login.LoginResult);
             new GameSession(login.CurClient);
             FuncActivateMgr.Instance.Init();
@@ -56,6 +51,17 @@ namespace Tests.Shared
             Ui.D("IconMgr", parts).SetActive(true);
             Ui.Put("NoticePopup", Ui.N("NoticePopup", typeof(Animation), Ui.N("Content", Ui.N("Bg", Ui.T("Text")))));
             Ui.Put("NormalConfirmDlg", ConfirmBox<ConfirmDlg>("NormalConfirmDlg"));
+        }
+
+        /// <summary>
+        /// Loads the package and the game's tables, as the first scene does.
+        /// </summary>
+        public static void LoadTables()
+        {
+            MileTro.ResourceMgr.Instance.InitApk();
+            GlobalConst.LoadConstDb();
+            Game.Config.ConfigMgr.Instance = new Game.Config.ConfigMgr();
+            Game.Config.ConfigMgr.Instance.Init();
         }
 
         /// <summary>

@@ -28,6 +28,19 @@ namespace Tests.Shared
         {
             GameObject go = new GameObject(name);
             go.SetActive(false);
+            Add(go, parts);
+            // As the editor does when a button goes on an image: the image is its graphic.
+            Selectable sel = go.GetComponent<Selectable>();
+            if (sel != null)
+                sel.targetGraphic = go.GetComponent<Image>();
+            return go;
+        }
+
+        /// <summary>
+        /// Adds the parts; a list of parts (as Texts and Buttons give) adds each of them.
+        /// </summary>
+        static void Add(GameObject go, object[] parts)
+        {
             foreach (object part in parts)
             {
                 GameObject child = part as GameObject;
@@ -36,16 +49,15 @@ namespace Tests.Shared
                     child.transform.SetParent(go.transform, false);
                     child.SetActive(!hidden.Remove(child));
                 }
+                else if (part is object[])
+                {
+                    Add(go, (object[])part);
+                }
                 else
                 {
                     go.AddComponent((Type)part);
                 }
             }
-            // As the editor does when a button goes on an image: the image is its graphic.
-            Selectable sel = go.GetComponent<Selectable>();
-            if (sel != null)
-                sel.targetGraphic = go.GetComponent<Image>();
-            return go;
         }
 
         public static GameObject D(string name, params object[] parts)
@@ -58,6 +70,19 @@ namespace Tests.Shared
                 GameObject child = go.transform.GetChild(i).gameObject;
                 pair.ctrls[i] = new UICtrlPair.CtrlPair { name = child.name, ctrl = child };
             }
+            return go;
+        }
+
+        /// <summary>
+        /// Lists nested controls in the screen's UICtrlPair too: name, path pairs.
+        /// </summary>
+        public static GameObject Name(GameObject go, params string[] namePaths)
+        {
+            UICtrlPair pair = go.GetComponent<UICtrlPair>();
+            System.Collections.Generic.List<UICtrlPair.CtrlPair> ctrls = new System.Collections.Generic.List<UICtrlPair.CtrlPair>(pair.ctrls);
+            for (int i = 0; i < namePaths.Length; i += 2)
+                ctrls.Add(new UICtrlPair.CtrlPair { name = namePaths[i], ctrl = go.transform.Find(namePaths[i + 1]).gameObject });
+            pair.ctrls = ctrls.ToArray();
             return go;
         }
 
@@ -77,6 +102,18 @@ namespace Tests.Shared
             go.AddComponent<Image>();
             go.AddComponent<Button>().targetGraphic = go.GetComponent<Image>();
             return go;
+        }
+
+        /// <summary>Text children, one a name.</summary>
+        public static GameObject[] Texts(params string[] names)
+        {
+            return Array.ConvertAll(names, T);
+        }
+
+        /// <summary>Buttons labelled by a Text child, one a name.</summary>
+        public static GameObject[] Buttons(params string[] names)
+        {
+            return Array.ConvertAll(names, n => B(n, T("Text")));
         }
 
         /// <summary>

@@ -22,10 +22,7 @@ namespace Tests.Start
                 StartUp = new GameObject("StartUp").AddComponent<StartUp>();
                 return;
             }
-            MileTro.ResourceMgr.Instance.InitApk();
-            GlobalConst.LoadConstDb();
-            Game.Config.ConfigMgr.Instance = new Game.Config.ConfigMgr();
-            Game.Config.ConfigMgr.Instance.Init();
+            Tests.Shared.Client.LoadTables();
         }
 
         public void Dispose()

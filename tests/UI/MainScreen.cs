@@ -81,18 +81,6 @@ namespace Tests.UI
             return B(name, N("Selected"), N("NotSelected", T("Text")), Off(N("lock")));
         }
 
-        /// <summary>
-        /// Adds nested controls to the screen's UICtrlPair: name, path pairs.
-        /// </summary>
-        static void Name(GameObject go, params string[] namePaths)
-        {
-            UICtrlPair pair = go.GetComponent<UICtrlPair>();
-            System.Collections.Generic.List<UICtrlPair.CtrlPair> ctrls = new System.Collections.Generic.List<UICtrlPair.CtrlPair>(pair.ctrls);
-            for (int i = 0; i < namePaths.Length; i += 2)
-                ctrls.Add(new UICtrlPair.CtrlPair { name = namePaths[i], ctrl = go.transform.Find(namePaths[i + 1]).gameObject });
-            pair.ctrls = ctrls.ToArray();
-        }
-
         public GameObject Ctrl(string name)
         {
             return Dlg.GetComponent<UICtrlPair>().GetCtrl(name);
