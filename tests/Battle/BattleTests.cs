@@ -83,6 +83,30 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void FireCrossbowHitsHarderOnlyAgainstZhongdu()
+        {
+            // The logged-in hero wears skill group 22 (2201) and enters stage 6002 able to use it at once.
+            Dbase player = new Dbase(
+                "profile", new Dbase("name", "Lin", "qx", 2000, "gj", 200, "fy", 40, "af", 20, "neili", 1),
+                "heroprofile", new Dbase("h1", new Dbase("token", "h1", "id", 1001, "level", 5, "role", true, "s1", "sk1", "s2", "", "s3", "")),
+                "skillprofile", new Dbase("sk1", new Dbase("token", "sk1", "gid", 22, "htoken", "h1", "lvl", 1)));
+            PlayerMgr.Instance.CreatePlayerData(new Dbase("errType", 0, "guid", "p1", "player", player));
+            var npcs = ConfigMgr.Instance.GetStageInfo(6002).Npcs.Select(n => n.ToString()).ToList();
+            int FirstSkillHit(int enemyBuff)
+            {
+                var b = BattleMgr.NewBattle(PlayerMgr.Instance.Player, new List<string> { "h1" }, npcs, false, true);
+                b.lstLeftHero[0].energy = b.lstLeftHero[0].skillcost_1;
+                b.buffmgr.AddBuff(enemyBuff, null, b.lstRightHero[0]);
+                b.RunBattle();
+                List<Dbase> seq = Seq(b.report.GetData(), 0, 0);
+                int skill = seq.FindIndex(e => e.QueryInt("type") == (int)BATTLEEFFECT.PLAYER_SKILL && e.QueryInt("skill") == 2201);
+                return seq.Skip(skill).First(e => e.QueryInt("type") == (int)BATTLEEFFECT.HP_DAMAGE && e.QueryInt("camp") == 2).QueryInt("dmg");
+            }
+            // Grade 1 adds 120 to 100%: well over 1.8 times the plain hit after the 95..105% rolls.
+            Assert.True(FirstSkillHit(BuffID.Zhongdu) * 10 > FirstSkillHit(BuffID.Poisoning) * 18);
+        }
+
+        [Fact]
         public void DuelRunsToAWinnerWithSkills()
         {
             // Both in realm row 1, so neither side is pressed.

@@ -10,5 +10,6 @@ namespace DraroTia.Battle
         public const int Cutting = 304;
         public const int ShangHenJiaShen = 305;
         public const int BaoliHuti = 306;
+        public const int Zhongdu = 307;
     }
 }

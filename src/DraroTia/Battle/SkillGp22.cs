@@ -22,8 +22,9 @@ namespace DraroTia.Battle
             SetParams();
             int damage = 0;
 
-            // Only the Poisoning buff triggers the bonus.
-            if (Ibat.HasBuff(enemy, BuffID.Poisoning))
+            // Only the Zhongdu buff triggers the bonus. The other status checks in this file set
+            // use different buff IDs.
+            if (Ibat.HasBuff(enemy, BuffID.Zhongdu))
             {
                 // Example: grade 10 gives 100 + 130 = 230%.
                 damage = DamageCalc(me, enemy, -1, 100 + ratio);
