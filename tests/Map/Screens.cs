@@ -24,13 +24,15 @@ namespace Tests.Map
             hero.AddComponent<HeroCtrl>();
             GameObject camp = N(name,
                 D("Hero", hero, N("MainPos"), N("SubPos1"), N("SubPos2"), typeof(CHeroNode)),
-                D("Skill", N("SkillLst"), N("tfContent"), Tw<TweenAlpha>("SkillEffect", typeof(Image)), Tw<TweenPosition>("SkillTxt", typeof(Text)), Tw<TweenAlpha>("Icon", typeof(Image)), typeof(CSkillNode)),
+                // The skill effect is a hidden template holding its text and icon; each cast copies it into tfContent.
+                Name(D("Skill", N("SkillLst"), N("tfContent"), Off(Tw<TweenAlpha>("SkillEffect", typeof(Image), Tw<TweenPosition>("SkillTxt", typeof(Text)), Tw<TweenAlpha>("Icon", typeof(Image)))),
+                    typeof(CSkillNode)), "SkillTxt", "SkillEffect/SkillTxt", "Icon", "SkillEffect/Icon"),
                 D("Energy", D("EnergyItem", N("FillImg", typeof(Image)), typeof(EnergyCtrl)), N("EnergyLst"), N("txtEnergy", typeof(Text)), N("goEnergy"), typeof(CEnergyNode)),
                 D("Buff", D("BuffItem", N("Icon", typeof(Image)), N("RoundTxt", typeof(Text)), N("MultipleTxt", typeof(Text)), typeof(BuffCtrl)), N("BuffLst"), typeof(CBuffNode)),
                 D("Life", D("HpBar", N("HpTxt", typeof(Text)), N("HpImg", typeof(Image)), typeof(HpCtrl)), typeof(CLifeNode)),
                 N("Quick", N("txtQuick", typeof(Text))));
             // The skill text tween sits beside an alpha tween on the same text.
-            camp.transform.Find("Skill/SkillTxt").gameObject.AddComponent<TweenAlpha>().duration = 0.05f;
+            camp.transform.Find("Skill/SkillEffect/SkillTxt").gameObject.AddComponent<TweenAlpha>().duration = 0.05f;
             camp.transform.Find("Hero/HeroItem/DmgTxt").gameObject.AddComponent<TweenAlpha>().duration = 0.05f;
             CampCtrl ctrl = camp.AddComponent<CampCtrl>();
             ctrl.HeroNode = camp.transform.Find("Hero").GetComponent<CHeroNode>();

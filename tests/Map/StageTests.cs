@@ -27,10 +27,14 @@ namespace Tests.Map
         }
 
         [Fact]
-        public void StageNodeEntersItsGridStageAndReportsTheWin()
+        public void StageNodeEntersItsGridStageCastsTheWornSkillAndReportsTheWin()
         {
             using (Client g = Fighter())
             {
+                // The hero wears Straight Cut (2001, rank 1) and starts with the energy it costs.
+                g.Give("skillP", new Dbase("k1", new Dbase("token", "k1", "gid", 20, "htoken", "h0", "lvl", 1)));
+                g.Give("heroP", HeroScreens.Screens.Role(new Dbase(), "k1"));
+                g.Give("growP", new Dbase("iea", 200));
                 Screens.StageView();
                 GameObject node = D("StageItem", N("PassOb"), N("LockOb"), N("FightOb"), Texts("StageTxt", "NameTxt"), N("BossOb"), typeof(StageItemCtrl));
                 node.SetActive(true);
@@ -43,6 +47,12 @@ namespace Tests.Map
 
                 g.Reply = (id, args) => id == 3750 ? new Dbase("bonusLst", new Dbase[0]) : null;
                 Click(view, "BattleBtn");
+                // The cast copies the skill effect into the left camp's effect list, its text the skill's name in its rank's colour.
+                Transform effects = DlgMgr.Instance.FindDlg("BattleDlg").transform.Find("CampL/Skill/tfContent");
+                g.Net.Pump(() => effects.childCount > 0);
+                Text name = effects.GetChild(0).Find("SkillTxt").GetComponent<Text>();
+                Assert.Equal("Straight Cut", name.text);
+                Assert.Equal(Color.white, name.color);
                 Dbase sent = g.Sent(3750);
                 Assert.Equal(6001, sent.QueryInt("stage"));
                 Assert.Equal(1, sent.QueryInt("type"));
