@@ -38,7 +38,12 @@ namespace Tests.Practice
             Put("SkillTree", D("SkillTree", typeof(SkillTreeDlg), B("btnInfo"), B("btnBack"), B("btnPlan"), N("tfContent"), Floor("floorItem", true)));
             Put("SkillUnlockDlg", D("SkillUnlockDlg", typeof(SkillUnlockDlg), N("conditionItem", T("Desc"), N("Sign")), N("conditionContainer"), N("unlockTip"),
                 Floor("skillList", false), N("bonusList"), B("btnUnlock", typeof(TweenScale), T("Text")), B("btnCancel")));
-            Put("SkillUnlockTipDlg", D("SkillUnlockTipDlg", typeof(SkillUnlockTipDlg), T("goTitle"), Floor("skillList", false), I("imgBg"), N("bonusList"), N("bonusItem")));
+            Prefabs.Bonus();
+            // The tip lists the floor's rewards as copies of a hidden reward tile (Ctrl/BonusItem) it holds.
+            GameObject tip = D("SkillUnlockTipDlg", typeof(SkillUnlockTipDlg), T("goTitle"), Floor("skillList", false), I("imgBg"), N("bonusList"));
+            Object.Instantiate(Resources.Load<GameObject>("Prefabs/Ctrl/BonusItem"), tip.transform).name = "bonusItem";
+            tip.transform.Find("bonusItem").gameObject.SetActive(false);
+            Put("SkillUnlockTipDlg", Name(tip, "bonusItem", "bonusItem"));
             Put("CommonInfo/DlgSkillInfo", D("DlgSkillInfo", typeof(DlgSkillInfo), T("name"), T("rank"), SkillIcon(), T("cost"), T("level"), T("type"), T("pattack"), T("pagi"),
                 T("pstr"), T("pmag"), T("desc"), T("guide"), N("taglist"), B("btntakeoff"), B("btnreplace"), B("btnclose"), B("btnlearn"), B("btnitem"), B("btnPractice"),
                 T("materialnum"), I("materialimage"), I("materialframe"), N("learnedpanel"), N("unlearnedpanel"), N("goPreview"), N("goSign"), N("bg")));
@@ -55,12 +60,7 @@ namespace Tests.Practice
         {
             Client g = new Client();
             PutScreens();
-            ConfigMgr.Instance.GetSkillTreeFloorInfos().Add(2, new SkillTreeFloorInfo { floor = 2, condition = 1 });
-            ConfigMgr.Instance.GetSkillTreeFloorInfos().Add(3, new SkillTreeFloorInfo { floor = 3 });
-            ConfigMgr.Instance.GetSkillTreeInfos().Add(3, new SkillTreeInfo { id = 3, floor = 2, skill_group = 22 });
-            ConfigMgr.Instance.GetSkillTreeInfos().Add(4, new SkillTreeInfo { id = 4, floor = 3, skill_group = 23 });
-            g.Player.GrowProfile.SkillFloors = new Dbase("1", 1, "2", 0, "3", 0);
-            g.Player.GrowProfile.CondList = new int[] { 0, cond1 };
+            g.Give("growP", new Dbase("skf", new Dbase("1", 1, "2", 0, "3", 0), "cond", new[] { 0, cond1 }));
             return g;
         }
 
@@ -89,8 +89,17 @@ namespace Tests.Practice
 
                 Assert.Equal(2, g.Sent(MsgID.CMD_SKILL_ACTIVATEFLOOR).QueryInt("fr"));
                 Assert.False(unlock.activeSelf);
-                Assert.True(DlgMgr.Instance.FindDlg("SkillUnlockTipDlg").activeSelf);
+                GameObject tip = DlgMgr.Instance.FindDlg("SkillUnlockTipDlg");
+                Assert.True(tip.activeSelf);
                 Assert.Equal(1, g.Player.GrowProfile.GetSkillFloor(2));
+                // Floor 2's reward (7001): 100 money, then one item 3002.
+                Transform bonus = Get<Transform>(tip, "bonusList");
+                Assert.Equal(2, bonus.childCount);
+                GameObject coin = bonus.GetChild(0).Find("Coin").gameObject, item = bonus.GetChild(1).Find("Item").gameObject;
+                Assert.True(coin.activeSelf);
+                Assert.Equal("100", Get<Text>(coin, "CntTxt").text);
+                Assert.True(item.activeSelf);
+                Assert.Equal("1", Get<Text>(item, "CntTxt").text);
             }
         }
 
