@@ -30,7 +30,8 @@ namespace Tests.Map
         [Fact]
         public void OpenGridOfTheMapOpensItsStage()
         {
-            using (Client g = Explorer(new Dbase("10101", 1)))
+            // A section just entered: each of its cells holds 1, none of its levels played; a passed cell would hold 0.
+            using (Client g = Explorer(new Dbase("10101", 1, "10102", 1, "10103", 1, "10104", 1, "10105", 1)))
             {
                 GameObject cell = D("goGMItem", N("imgIcon", typeof(Image)), N("imgBg", typeof(Image)), Texts("txtSign", "txtName", "txtTip"), typeof(Image), typeof(Button), typeof(GridCell));
                 Put("MapDlg", D("MapDlg", Texts("txtTitle", "txtProgress", "txtGold", "txtMoney", "txtCard", "txtGongfa", "txtTrialTip", "txtTowerTip"),
@@ -43,9 +44,14 @@ namespace Tests.Map
                 Transform grids = Get<Transform>(map, "goGridContent");
                 Assert.Equal(global::Game.Config.ConfigHelper.GetCellsListBySectID(101).Count, grids.childCount);
                 Assert.Equal("Village", Get<Text>(grids.GetChild(0).gameObject, "txtName").text);
-                // The bridge is locked until the village is cleared.
-                grids.GetChild(1).GetComponent<Button>().onClick.Invoke();
+                // The bridge is locked until the village is cleared: drawn locked, and a tap neither opens it nor tells it passed.
+                GameObject bridge = grids.GetChild(1).gameObject;
+                Color locked;
+                ColorUtility.TryParseHtmlString("#292C42", out locked);
+                Assert.Equal(locked, Get<Image>(bridge, "imgBg").color);
+                bridge.GetComponent<Button>().onClick.Invoke();
                 Assert.Null(StageShown());
+                Assert.Null(g.Tip);
                 grids.GetChild(0).GetComponent<Button>().onClick.Invoke();
                 Assert.Equal("Village Road", StageShown());
             }
