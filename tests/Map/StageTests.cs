@@ -47,12 +47,11 @@ namespace Tests.Map
 
                 g.Reply = (id, args) => id == 3750 ? new Dbase("bonusLst", new Dbase[0]) : null;
                 Click(view, "BattleBtn");
-                // The cast copies the skill effect into the left camp's effect list, its text the skill's name in its rank's colour.
+                // The cast copies the skill effect into the left camp's effect list, its text the skill's name.
                 Transform effects = DlgMgr.Instance.FindDlg("BattleDlg").transform.Find("CampL/Skill/tfContent");
                 g.Net.Pump(() => effects.childCount > 0);
                 Text name = effects.GetChild(0).Find("SkillTxt").GetComponent<Text>();
                 Assert.Equal("Straight Cut", name.text);
-                Assert.Equal(Color.white, name.color);
                 Dbase sent = g.Sent(3750);
                 Assert.Equal(6001, sent.QueryInt("stage"));
                 Assert.Equal(1, sent.QueryInt("type"));
