@@ -29,7 +29,7 @@ namespace Tests.Start
                 Assert.Equal(cfg.GetMapGridInfos().Values.Where(g => g.section_id == 101), cfg.GetCellsBySect(101));
                 Assert.Contains(cfg.GetShopInfo(9002), cfg.GetShopByStage(10, 0)[2]);
                 Assert.Equal(new[] { 1, 3 }, cfg.GetTrialInfo(1).Categories);
-                Assert.Equal(new[] { 3, 5 }, cfg.GetPhaseInfo(1).growthrates);
+                Assert.Equal(new[] { 3, 5, 3, 3, 3, 3 }, cfg.GetPhaseInfo(1).growthrates);
             }
         }
 
