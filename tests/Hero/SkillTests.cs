@@ -1,4 +1,3 @@
-using Game.Config;
 using Swift.Lib;
 using Tests.Shared;
 using UnityEngine;
@@ -131,9 +130,7 @@ namespace Tests.HeroScreens
             using (Client g = Owning("k1"))
             {
                 // Slots 2 and 3 open with condition 2, which is not met.
-                ConfigMgr.Instance.GetSystemUnlockInfos()[1012].condition = 2;
-                ConfigMgr.Instance.GetSystemUnlockInfos()[1013].condition = 2;
-                g.Player.GrowProfile.CondList = new[] { 0, 1, 0 };
+                g.Give("growP", new Dbase("cond", new[] { 0, 1, 0 }));
                 GameObject info = Screens.ShowHeroInfo();
                 Drop(Slot(info, 1), Slot(info, 2));
                 Drop(Slot(info, 2), Slot(info, 1));

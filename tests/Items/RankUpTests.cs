@@ -78,7 +78,8 @@ namespace Tests.Items
         [Fact]
         public void TheTickedKindsAreMergedInABatch()
         {
-            using (Client g = Screens.Login("stuffP", Screens.Stuffs("s1", 3004, 1, "s2", 3004, 1, "s3", 3004, 1), "playerP", new Dbase("neili", 1)))
+            // Condition 2 met opens the batch compose (30901).
+            using (Client g = Screens.Login("stuffP", Screens.Stuffs("s1", 3004, 1, "s2", 3004, 1, "s3", 3004, 1), "playerP", new Dbase("neili", 1), "growP", new Dbase("cond", new[] { 0, 1, 1 })))
             {
                 List<object> quick = new List<object> { typeof(ItemComposeQuicklyDlg), B("btnGet", T("Text")), B("btnClose"), T("txtTip") };
                 for (int i = 0; i < 8; i++)

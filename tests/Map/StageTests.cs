@@ -22,6 +22,8 @@ namespace Tests.Map
             Application.logMessageReceived -= LogHelper.LogFromUnity;
             g.Give("heroP", HeroScreens.Screens.Role(new Dbase()));
             g.Give("playerP", new Dbase("neili", 1, "qx", 100000, "gj", 5000, "fy", 100, "hit", 100, "cls", new Dbase()));
+            // Conditions 1 and 2 met: the battle screen's skip (1018) and the lose panel's jumps are open.
+            g.Give("growP", new Dbase("cond", new[] { 0, 1, 1 }));
             Screens.Battle();
             return g;
         }

@@ -47,6 +47,8 @@ namespace Tests.Practice
             Put("PlanUseDrugDlg", D("PlanUseDrugDlg", typeof(DlgPlanUseDrug), I("imgIcon"), I("imgFrame"), T("txtCount"), B("btnUse", T("Txt")), B("btnClose"), I("imgBg"),
                 Fatigue(), B("btnMinus"), B("btnPlus")));
             g.Give("playerP", new Dbase("age", 10, "phase", 1, "fatigue", fatigue, "course", new Dbase("1", 1)));
+            // No condition met yet, so the endless plan (1014) stays locked.
+            g.Give("growP", new Dbase("cond", new int[3]));
             return g;
         }
 
