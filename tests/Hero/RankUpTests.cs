@@ -139,13 +139,10 @@ namespace Tests.HeroScreens
             }
         }
 
-        /// <summary>Five blue copies (hero 1003, rank 3) and hero 1004 one rank up.</summary>
+        /// <summary>Five blue copies (hero 1003, rank 3), whose group holds hero 1004 one rank up.</summary>
         static Client Blues()
         {
-            Client g = Owning("x1", 1003, "x2", 1003, "x3", 1003, "x4", 1003, "x5", 1003);
-            ConfigMgr.Instance.GetHeroInfos()[1003] = new HeroInfo { id = 1003, group = 1, rank = 3, camp = 1 };
-            ConfigMgr.Instance.GetHeroInfos()[1004] = new HeroInfo { id = 1004, group = 1, rank = 4, camp = 1 };
-            return g;
+            return Owning("x1", 1003, "x2", 1003, "x3", 1003, "x4", 1003, "x5", 1003);
         }
 
         [Fact]
