@@ -35,8 +35,6 @@ namespace Tests.HeroScreens
             Dbase worn = new Dbase("token", "e1", "id", 3003, "lvl", 0, "count", 1, "htoken", "h0");
             using (Client g = Screens.Login("stuffP", new Dbase("e1", worn), "heroP", Screens.Role(new Dbase("2", "e1"))))
             {
-                foreach (string key in new[] { "AttributeDetails_10", "AttributeDetails_21" })
-                    ConfigMgr.Instance.GetLanguageInfos()[key] = new LanguageInfo { index = key, content = "{0}" };
                 GameObject info = Screens.ShowHeroInfo();
                 // Profile qx 1000 and fy 50, and item 3003 adds 100 hp and 10 defence.
                 Assert.Equal("1100", Prop(info, "hp"));
@@ -45,8 +43,8 @@ namespace Tests.HeroScreens
 
                 Click(info, "btnInfo");
                 GameObject details = Screens.Find("AttributeDetails");
-                Assert.Equal("1100", Get<Text>(details, "txtQX").text);
-                Assert.Equal("60", Get<Text>(details, "txtFY").text);
+                Assert.Equal("Health: 1100", Get<Text>(details, "txtQX").text);
+                Assert.Equal("Defence: 60", Get<Text>(details, "txtFY").text);
             }
         }
 

@@ -33,6 +33,7 @@ namespace Tests.HeroScreens
                     "1", 3001, "level1", 2, "s1", 2001, "s2", 2101));
 
                 Assert.Equal("Rival", Get<Text>(dlg, "txtName").text);
+                Assert.Equal("Age 18", Get<Text>(dlg, "txtAge").text);
                 Assert.Equal("900", Get<Text>(dlg, "txtQixue").text);
                 Assert.Equal("80", Get<Text>(dlg, "txtGongji").text);
                 // Subtype 1 (weapon) sits in the second slot; empty subtypes leave theirs empty.

@@ -30,12 +30,12 @@ namespace Tests.Items
                 GameObject dlg = Open(g);
                 Assert.True(dlg.transform.Find("Grid/btnFarm").gameObject.activeSelf);
                 Assert.False(dlg.transform.Find("Grid/btnGold").gameObject.activeSelf);
-                Assert.Equal("1/2级", Get<Text>(dlg, "txtLevel").text);
+                Assert.Equal(string.Format(LanguageMgr.Instance.GetText("TENTDLG_1"), 1, 2), Get<Text>(dlg, "txtLevel").text);
                 g.Reply = (id, a) => Client.Update("growP", new Dbase("bmlvl", 2));
                 Click(dlg, "btnUpgrade");
 
                 Assert.Equal(1, g.Sent(MsgID.CMD_BUILD_UPGRADE).QueryInt("ca"));
-                Assert.Equal("2/2级", Get<Text>(dlg, "txtLevel").text);
+                Assert.Equal(string.Format(LanguageMgr.Instance.GetText("TENTDLG_1"), 2, 2), Get<Text>(dlg, "txtLevel").text);
             }
         }
 

@@ -40,7 +40,7 @@ namespace Tests.Map
                     Assert.Equal(6002, g.Player.Profile.MainStage);
                     GameObject bonus = DlgMgr.Instance.FindDlg("BonusDlg");
                     Assert.Equal(1, Get<Transform>(bonus, "Lst").childCount);
-                    Assert.Equal("成功挑战1关", Get<Text>(bonus, "TipTxt").text);
+                    Assert.Equal(string.Format(LanguageMgr.Instance.GetText("BATTLEAUTOMGR_143"), 1), Get<Text>(bonus, "TipTxt").text);
 
                     Put("ConfirmWnd", D("ConfirmWnd", typeof(CostConfirmDlg), Texts("txtTitle", "txtMsg", "txtTip", "txtNum", "txtTotal"), I("imgIcon1"), I("imgIcon2"),
                         Buttons("btnConfirm", "btnCancel")));

@@ -124,7 +124,7 @@ namespace Tests.Practice
                 g.Net.Run(2);
                 Press(dlg, false);
                 g.Sent(MsgID.CMD_NEILI_TIAOXI);
-                Assert.Contains("10×<color=#ff696b>3</color>", g.Tip);
+                Assert.Equal(string.Format(LanguageMgr.Instance.GetText("NEILIDLG_479"), 10, 3), g.Tip);
             }
         }
 
