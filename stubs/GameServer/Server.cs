@@ -10,6 +10,7 @@ using System.Threading;
 using Swift;
 using Swift.Lib;
 using Swift.Server;
+using Game.Config;
 
 namespace GameServer
 {
@@ -169,18 +170,52 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The profile holds what the login request tells; every other part starts empty.
+        /// The profile holds what the login request tells; the rest is a new player's starting
+        /// record, its lists holding an entry for each row of the shipped table they follow.
         /// </summary>
         private Dbase NewPlayer(string name, Dbase args)
         {
+            MileTro.ResourceMgr.Instance.InitApk();
+            // The first chapter and its first section, the one being explored (2), whose cells all
+            // wait to be played (1).
+            int chapter = Table<MapChapterInfo>("map_chapter").Keys.Min();
+            int section = Table<MapSectionInfo>("map_section").Values.Where(s => s.chapter_id == chapter).Min(s => s.id);
+            Dbase cells = new Dbase();
+            foreach (MapGridInfo cell in Table<MapGridInfo>("map_grid").Values.Where(c => c.section_id == section))
+                cells.Add(cell.id.ToString(), 1);
+            // The first phase and inner-force level, no course learnt, no task done (the task
+            // list is indexed by task id).
             Dbase profile = new Dbase("id", name, "name", args.QueryString("name"), "dvc", args.QueryString("deviceId"),
-                "rt", TimeUtil.GetTime(), "nm", ++playerCount);
+                "rt", TimeUtil.GetTime(), "nm", ++playerCount, "phase", Table<PhaseInfo>("stage").Keys.Min(), "neili", Table<NeiliInfo>("neili").Keys.Min(),
+                "course", new Dbase(), "task", new int[Table<TaskInfo>("task").Keys.Max() + 1], "cpt", chapter, "sts", new Dbase(section.ToString(), 2), "cls", cells);
             Dbase player = new Dbase("profile", profile);
             foreach (string part in PlayerParts)
                 player.Add(part, new Dbase());
-            // A new player has answered none of the initial questions yet.
-            player.QueryDbase("growprofile").Add("ic", Enumerable.Repeat(-1, (int)DraroTia.InnerCmd.Answer.EnumEnd).ToArray());
+            // The role hero: the first hero of the hero table, wearing nothing.
+            player.Set("heroprofile", new Dbase("h0", new Dbase("token", "h0", "id", Table<HeroInfo>("hero").Keys.Min(), "level", 1, "role", true,
+                "s1", "", "s2", "", "s3", "", "equip", new Dbase())));
+            // No initial question answered, no condition met (the list is indexed by condition
+            // id), every skill floor, technique and goal locked, each building at its first level.
+            Dbase floors = new Dbase(), techniques = new Dbase(), goals = new Dbase();
+            foreach (int floor in Table<SkillTreeFloorInfo>("skill_tree_floor").Keys)
+                floors.Add(floor.ToString(), 0);
+            foreach (int technique in Table<GongfaInfo>("gongfa").Keys)
+                techniques.Add(technique.ToString(), 0);
+            foreach (int goal in Table<ExpectInfo>("expect").Keys)
+                goals.Add(goal.ToString(), new Dbase("s", ExpectStateDefine.Lock));
+            int level = Table<TentUpgradeInfo>("tent_upgrade").Values.Min(t => t.level);
+            player.Set("growprofile", new Dbase("ic", Enumerable.Repeat(-1, (int)DraroTia.InnerCmd.Answer.EnumEnd).ToArray(),
+                "cond", new int[Table<CondInfo>("condition").Keys.Max() + 1], "skf", floors, "gf", techniques, "eplist", goals,
+                "bmlvl", level, "bglvl", level, "bdlvl", level, "bgflvl", level, "brdlvl", level));
             return player;
+        }
+
+        /// <summary>
+        /// A shipped table (Configs/SCShare), read as the game reads it.
+        /// </summary>
+        private static Dictionary<int, T> Table<T>(string name) where T : class, new()
+        {
+            return CsvHelper.ReadIntCsv<T>("SCShare/" + name);
         }
 
         private static string NewKey()

@@ -17,15 +17,20 @@ namespace Tests.Items
         static Client Open(int id = 3030)
         {
             Client g = Screens.Login("stuffP", Screens.Stuffs("s1", id, 5));
+            PutScreens();
+            DlgMgr.Instance.ShowDlg("PackDlg", DlgGroup.Bottom).GetComponent<PackDlg>().SetData();
+            g.Net.Run(0.1);
+            return g;
+        }
+
+        internal static void PutScreens()
+        {
             Put("Ctrl/StuffItem", Prefabs.StuffItem());
             Put("PackDlg", D("PackDlg", typeof(PackDlg), N("tfContainer"), N("tgItems", typeof(Toggle)), N("tgEquip", typeof(Toggle)), N("tgAll", typeof(Toggle)),
                 B("btnBack"), B("btnBatchCompose"), T("txtCapacity")));
             Put("CommonInfo/DlgItemInfo", D("DlgItemInfo", typeof(DlgItemInfo), B("btnclose"), Prefabs.StuffItem("icon"), T("txtname"), T("txtnum"), T("txttype"), T("txtrank"),
                 T("txtguide"), B("btnbuy"), B("btnuse"), B("btnbatchuse"), B("btnget"), B("btndrop"), I("bg"),
                 D("condition", typeof(ConditionPanelCtrl), T("txtTitle"), N("goItem"), T("txtUnlock"), N("tfContainer"))));
-            DlgMgr.Instance.ShowDlg("PackDlg", DlgGroup.Bottom).GetComponent<PackDlg>().SetData();
-            g.Net.Run(0.1);
-            return g;
         }
 
         /// <summary>Taps the tile of the stack in the bag and returns the item panel it opens.</summary>

@@ -41,12 +41,17 @@ namespace Tests.Items
             return Screens.Login("notice", Entry(read, false));
         }
 
-        static void Open()
+        internal static void PutScreens()
         {
             GameObject item = Off(D("goItem", typeof(NoticeItemCtrl), typeof(UnityEngine.UI.Button), N("goRead", T("Limit"), T("Title")), N("goUnread", T("Limit"), T("Title")), N("goGift")));
             Put("NoticeListDlg", D("NoticeListDlg", typeof(NoticeListDlg), T("txtNum"), T("txtEmpty"), N("tfContent"), item, B("btnBack"), B("btnGet"), B("btnDelete")));
             Put("NoticeInfoDlg", D("NoticeInfoDlg", typeof(NoticeInfoDlg), T("txtTitle"), T("txtTime"), T("txtHaveReward"), B("btnBack"), B("btnGet"), B("btnDelete"), B("btnGo"),
                 N("tfContainer"), N("tfMask"), Off(N("goMask")), N("goBonus"), N("goContent", N("text", typeof(HyperlinkText))), N("goContentNB", N("text", typeof(HyperlinkText)))));
+        }
+
+        static void Open()
+        {
+            PutScreens();
             DlgMgr.Instance.ShowDlg("NoticeListDlg").GetComponent<NoticeListDlg>().SetData();
         }
 

@@ -15,7 +15,7 @@ namespace Tests.Items
     [Collection("Engine")]
     public class RankUpTests
     {
-        static GameObject Open()
+        internal static void PutScreens()
         {
             Put("Ctrl/StuffItem", Prefabs.StuffItem());
             Put("Ctrl/ItemRankUp", D("ItemRankUp", typeof(RankUpItemCtrl), N("goBestQuality"), N("goYellowMark"), N("goGreenMark"), N("goGreenArrow"), N("goLock"), N("goPlus"),
@@ -28,6 +28,11 @@ namespace Tests.Items
             Put("ItemRankUpDlg", Name(D("ItemRankUpDlg", parts.ToArray()), "tfAllContent", "Scroll/tfAllContent"));
             Put("ItemRankUpSucDlg", D("ItemRankUpSucDlg", typeof(ItemRankUpSucDlg), N("tfOld"), N("tfNew"), N("tfItem"), N("tfPropContent"), T("txtOldRank"), T("txtNewRank"),
                 I("imgRankIcon"), Off(N("goProp", T("NameTxt"), T("OldValTxt"), T("NewValTxt"))), I("BG")));
+        }
+
+        static GameObject Open()
+        {
+            PutScreens();
             GameObject dlg = DlgMgr.Instance.ShowDlg("ItemRankUpDlg");
             dlg.GetComponent<ItemRankUpDlg>().SetData(null, null);
             Engine.Frame();

@@ -18,12 +18,17 @@ namespace Tests.Items
             return new Dbase(id, new Dbase("item", new Dbase("type", 22, "para", 3030, "count", 1), "so", soldOut));
         }
 
-        static GameObject Open(Client g)
+        internal static void PutScreens()
         {
             GameObject item = Off(D("Item", typeof(NewShopItemCtrl), I("Icon"), T("Num"), N("Soldout"), N("BonusPoint"), B("btnBuy"), T("itemTxt"), N("Understood")));
             Put("ShopDlg", Name(D("ShopDlg", typeof(ShopDlg), N("GemBox", T("Gem")), N("MoneyBox", T("Money")), N("DisbandBox", T("Disband")), T("TipTxt"), T("RefreshTime"),
                 T("txtRefreshTimes"), N("Content"), N("Tg0", typeof(Toggle)), N("Tg1", typeof(Toggle)), N("Tg2", typeof(Toggle)), item, N("goRefreshCount"),
                 B("RefreshBtn"), B("btnGemRefresh")), "Gem", "GemBox/Gem", "Money", "MoneyBox/Money", "Disband", "DisbandBox/Disband"));
+        }
+
+        static GameObject Open(Client g)
+        {
+            PutScreens();
             GameObject dlg = Screens.Show("ShopDlg", DlgGroup.Bottom);
             dlg.GetComponent<ShopDlg>().SetData();
             g.Net.Run(0.1);

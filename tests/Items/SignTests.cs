@@ -18,14 +18,19 @@ namespace Tests.Items
             return D(name, typeof(SignItemCtrl), N("Mask"), T("TimeTxt"), B("LockBtn"), B("GetBtn"), B("HadGetBtn"), N("RewardList"));
         }
 
+        internal static void PutScreens()
+        {
+            GameObject prefab = N("SignDlg", typeof(SignDlg), Day("day1"), Day("day2"));
+            prefab.GetComponent<SignDlg>().ctrls = prefab.GetComponentsInChildren<SignItemCtrl>(true);
+            Put("SignDlg", prefab);
+        }
+
         [Fact]
         public void TheOpenDayIsClaimedAndItsRewardShown()
         {
             using (Client g = Screens.Login("playerP", new Dbase("rt", Swift.TimeUtil.GetTime(), "sign", 0)))
             {
-                GameObject prefab = N("SignDlg", typeof(SignDlg), Day("day1"), Day("day2"));
-                prefab.GetComponent<SignDlg>().ctrls = prefab.GetComponentsInChildren<SignItemCtrl>(true);
-                Put("SignDlg", prefab);
+                PutScreens();
                 GameObject dlg = Screens.Show("SignDlg");
                 dlg.GetComponent<SignDlg>().SetData();
                 GameObject day1 = dlg.transform.Find("day1").gameObject, day2 = dlg.transform.Find("day2").gameObject;

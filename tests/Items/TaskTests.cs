@@ -8,13 +8,13 @@ using static Tests.Shared.Ui;
 namespace Tests.Items
 {
     /// <summary>
-    /// The tasks screen with task 1 of the shipped table (a daily one) done, and the daily activity
+    /// The tasks screen with task 0 of the shipped table (a daily one) done, and the daily activity
     /// milestones (20, 40, ...).
     /// </summary>
     [Collection("Engine")]
     public class TaskTests
     {
-        static GameObject Open()
+        internal static void PutScreens()
         {
             GameObject item = Off(D("goItem", typeof(TaskItemCtrl), T("taskname"), N("exp", typeof(Slider)), T("txtprogress"), B("btnincomplete"), B("btnreceive"),
                 N("rewardlist"), B("btngo")));
@@ -24,6 +24,11 @@ namespace Tests.Items
                 N("tgdaily", typeof(Toggle)), N("tgmain", typeof(Toggle), N("red")), B("BackBtn")));
             GameObject prefab = Resources.Load<GameObject>("Prefabs/TaskDlg");
             Name(prefab, "tfContainer", "tfList/tfContainer");
+        }
+
+        static GameObject Open()
+        {
+            PutScreens();
             GameObject dlg = Screens.Show("TaskDlg");
             dlg.GetComponent<TaskDlg>().SetData();
             return dlg;
@@ -32,15 +37,15 @@ namespace Tests.Items
         [Fact]
         public void ADoneTaskIsClaimedAndLeavesTheList()
         {
-            using (Client g = Screens.Login("playerP", new Dbase("task", new[] { 0, 1 })))
+            using (Client g = Screens.Login("playerP", new Dbase("task", new[] { 1, 0 })))
             {
                 GameObject dlg = Open();
                 TaskItemCtrl task = Get<Transform>(dlg, "tfContainer").GetComponentInChildren<TaskItemCtrl>();
-                Assert.Equal(1, task.TaskID);
-                g.Reply = (id, a) => Client.Update("playerP", new Dbase("task", new[] { 0, 2 }));
+                Assert.Equal(0, task.TaskID);
+                g.Reply = (id, a) => Client.Update("playerP", new Dbase("task", new[] { 2, 0 }));
                 Click(task.gameObject, "btnreceive");
 
-                Assert.Equal(1, g.Sent(3300).QueryInt("taskid"));
+                Assert.Equal(0, g.Sent(3300).QueryInt("taskid"));
                 Assert.Null(Get<Transform>(dlg, "tfContainer").GetComponentInChildren<TaskItemCtrl>());
                 Assert.NotNull(g.Tip);
             }

@@ -13,10 +13,15 @@ namespace Tests.Items
     [Collection("Engine")]
     public class TentTests
     {
-        static GameObject Open(Client g)
+        internal static void PutScreens()
         {
             Put("TentDlg", D("TentDlg", typeof(TentDlg), N("Grid", B("btnFarm"), B("btnGold")), I("imgBuilding"), T("txtName"), T("txtLevel"), T("txtDesc"),
                 T("txtProduct"), T("txtCost"), B("btnUpgrade"), B("btnMenpai"), B("btnYingsheng")));
+        }
+
+        static GameObject Open(Client g)
+        {
+            PutScreens();
             GameObject dlg = Screens.Show("TentDlg", DlgGroup.Bottom);
             dlg.GetComponent<TentDlg>().SetData();
             return dlg;

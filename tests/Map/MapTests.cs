@@ -11,14 +11,24 @@ namespace Tests.Map
     [Collection("Engine")]
     public class MapTests
     {
-        /// <summary>A player in section 101 of chapter 1 whose cell progress is the given one.</summary>
+        /// <summary>
+        /// A new player, in section 101 of chapter 1 as the server starts one, whose cell progress
+        /// is the given one.
+        /// </summary>
         static Client Explorer(Dbase cells)
         {
             Client g = StageTests.Fighter();
-            g.Give("playerP", new Dbase("cpt", 1, "sts", new Dbase("101", 2), "cls", cells));
-            g.Give("growP", new Dbase("bmlvl", 1, "bglvl", 1, "bdlvl", 1, "bgflvl", 1));
+            g.Give("playerP", new Dbase("cls", cells));
             Screens.StageView();
             return g;
+        }
+
+        internal static void PutScreens()
+        {
+            GameObject cell = D("goGMItem", N("imgIcon", typeof(Image)), N("imgBg", typeof(Image)), Texts("txtSign", "txtName", "txtTip"), typeof(Image), typeof(Button), typeof(GridCell));
+            Put("MapDlg", D("MapDlg", Texts("txtTitle", "txtProgress", "txtGold", "txtMoney", "txtCard", "txtGongfa", "txtTrialTip", "txtTowerTip"),
+                N("goSectionMap"), N("goGridMap"), N("goSectionContent"), N("goGridContent"), N("goSMBigItem"), N("goSMSmallItem"), cell,
+                Buttons("btnEnter", "btnGet", "btnInfo"), typeof(MapDlg)));
         }
 
         static string StageShown()
@@ -33,10 +43,7 @@ namespace Tests.Map
             // A section just entered: each of its cells holds 1, none of its levels played; a passed cell would hold 0.
             using (Client g = Explorer(new Dbase("10101", 1, "10102", 1, "10103", 1, "10104", 1, "10105", 1)))
             {
-                GameObject cell = D("goGMItem", N("imgIcon", typeof(Image)), N("imgBg", typeof(Image)), Texts("txtSign", "txtName", "txtTip"), typeof(Image), typeof(Button), typeof(GridCell));
-                Put("MapDlg", D("MapDlg", Texts("txtTitle", "txtProgress", "txtGold", "txtMoney", "txtCard", "txtGongfa", "txtTrialTip", "txtTowerTip"),
-                    N("goSectionMap"), N("goGridMap"), N("goSectionContent"), N("goGridContent"), N("goSMBigItem"), N("goSMSmallItem"), cell,
-                    Buttons("btnEnter", "btnGet", "btnInfo"), typeof(MapDlg)));
+                PutScreens();
                 // As MainDlg's fight tab opens it.
                 GameObject map = DlgMgr.Instance.ShowDlg("MapDlg", DlgGroup.Bottom);
                 map.GetComponent<MapDlg>().SetData(-1, -1);

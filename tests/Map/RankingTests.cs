@@ -12,10 +12,15 @@ namespace Tests.Map
     [Collection("Engine")]
     public class RankingTests
     {
-        static GameObject Ranking()
+        internal static void PutScreens()
         {
             Put("RankingDlg", D("RankingDlg", D("RankItem", Texts("txtRank", "txtName", "txtScore"), typeof(Image), typeof(Button)), N("RankLst"), Texts("txtMyRank"), Buttons("BackBtn"),
                 N("Tab0", typeof(Toggle)), N("Tab1", typeof(Toggle)), N("Tab2", typeof(Toggle)), typeof(RankingDlg)));
+        }
+
+        static GameObject Ranking()
+        {
+            PutScreens();
             return DlgMgr.Instance.ShowDlg("RankingDlg");
         }
 

@@ -31,6 +31,11 @@ namespace Tests.Platform
             ChatMgr.Instance = new ChatMgr();
             // As DlgLogin does once the login is through.
             ChatMgr.Instance.Init();
+            PutScreens();
+        }
+
+        internal static void PutScreens()
+        {
             Ui.Put("ChatDlg", Window<ChatBigDlg>("ChatDlg"));
             Ui.Put("ChatBigWnd", Window<ChatBigDlg>("ChatBigWnd"));
         }

@@ -13,14 +13,19 @@ namespace Tests.Practice
     [Collection("Engine")]
     public class CourseTests
     {
-        static Client Open(int cond1)
+        internal static void PutScreens()
         {
-            Client g = new Client();
             GameObject item = D("goItem", typeof(CourseItem), typeof(Image), typeof(Button), T("txtName"), T("txtDesc"), B("btnLearn", T("Txt")), T("txtNum"), B("btnJump"), T("txtProgress"));
             Put("CourseLearnDlg", D("CourseLearnDlg", typeof(CourseLearnDlg), N("tfList"), item, B("btnClose")));
             Put("CourseLookTipDlg", D("CourseLookTipDlg", typeof(CourseTipDlg), T("txtName"), T("txtTitle"), N("tfList"), T("goItem"), I("imgBg")));
             Put("CourseLearnConditionDlg", D("CourseLearnConditionDlg", typeof(CourseLearnConditionDlg), N("tfList"),
                 D("goItem", typeof(ConditionItem), T("txtDesc"), B("btnJump"), I("imgSign")), T("txtTitle"), I("imgBg")));
+        }
+
+        static Client Open(int cond1)
+        {
+            Client g = new Client();
+            PutScreens();
             g.Give("growP", new Dbase("cond", new int[] { 0, cond1 }));
             g.Give("playerP", new Dbase("age", 10, "money", 100, "course", new Dbase("1", 0)));
             return g;

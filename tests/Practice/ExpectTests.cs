@@ -15,9 +15,8 @@ namespace Tests.Practice
     [Collection("Engine")]
     public class ExpectTests
     {
-        static Client Open(int state)
+        internal static void PutScreens()
         {
-            Client g = new Client();
             Put("ExpectDlg", D("ExpectDlg", typeof(ExpectDlg), N("tfList"), D("goItem", typeof(ExpectItem), typeof(Image), typeof(Button), T("txtName"), T("txtDesc"),
                 B("btnReceive"), N("goTime"), T("txtTime")), T("txtExpect"), B("btnClose")));
             Put("Ctrl/TargetBrief", D("TargetBrief", typeof(TargetItemCtrl), T("txtTip"), T("txtComplete"), T("txtProgress"), N("sldProgress", typeof(Slider)),
@@ -25,6 +24,12 @@ namespace Tests.Practice
             Put("TargetInfoDlg", D("TargetInfoDlg", typeof(TargetInfoDlg), T("txtDesc"), T("txtProgress"), T("txtFinalExpect"), N("sldProgress", typeof(Slider)),
                 N("tfBonusLst"), B("btnGo"), B("btnBack")));
             Prefabs.Bonus();
+        }
+
+        static Client Open(int state)
+        {
+            Client g = new Client();
+            PutScreens();
             g.Give("playerP", new Dbase("age", 10));
             g.Give("growP", new Dbase("eplist", new Dbase("1", new Dbase("s", state))));
             return g;

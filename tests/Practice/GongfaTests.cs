@@ -16,7 +16,7 @@ namespace Tests.Practice
     [Collection("Engine")]
     public class GongfaTests
     {
-        static void PutScreens()
+        internal static void PutScreens()
         {
             List<object> tiers = new List<object>();
             for (int i = 1; i <= 8; i++)

@@ -15,7 +15,7 @@ namespace Tests.Practice
     [Collection("Engine")]
     public class NeiliTests
     {
-        static void PutScreens()
+        internal static void PutScreens()
         {
             GameObject drug = D("goDrugItem", typeof(DrugItemDlg), I("imgIcon"), I("imgFrame"), T("txtNum"), T("txtEffect"), T("txtRank"));
             GameObject dlg = D("NeiliDlg", typeof(NeiliDlg), T("txtLevel"), T("txtSubLevel"), N("sdExp", typeof(Slider)), T("txtExp"), T("needTxt"), T("txtEffciency"),

@@ -30,9 +30,8 @@ namespace Tests.Practice
             return bar;
         }
 
-        static Client Open(int fatigue)
+        internal static void PutScreens()
         {
-            Client g = new Client();
             List<object> slots = new List<object>();
             for (int i = 0; i < 6; i++)
                 slots.Add(Item(i.ToString()));
@@ -46,6 +45,12 @@ namespace Tests.Practice
                 D("goSkip", typeof(SkipCtrl), B("btnSkip"))));
             Put("PlanUseDrugDlg", D("PlanUseDrugDlg", typeof(DlgPlanUseDrug), I("imgIcon"), I("imgFrame"), T("txtCount"), B("btnUse", T("Txt")), B("btnClose"), I("imgBg"),
                 Fatigue(), B("btnMinus"), B("btnPlus")));
+        }
+
+        static Client Open(int fatigue)
+        {
+            Client g = new Client();
+            PutScreens();
             g.Give("playerP", new Dbase("age", 10, "phase", 1, "fatigue", fatigue, "course", new Dbase("1", 1)));
             // No condition met yet, so the endless plan (1014) stays locked.
             g.Give("growP", new Dbase("cond", new int[3]));

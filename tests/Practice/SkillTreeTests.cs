@@ -33,7 +33,7 @@ namespace Tests.Practice
             return D(name, typeof(SkillTreeFloor), SkillItem("item"), N("container"), Off(B("btnactivate")), Off(B("lockicon")), N("downicon"));
         }
 
-        static void PutScreens()
+        internal static void PutScreens()
         {
             Put("SkillTree", D("SkillTree", typeof(SkillTreeDlg), B("btnInfo"), B("btnBack"), B("btnPlan"), N("tfContent"), Floor("floorItem", true)));
             Put("SkillUnlockDlg", D("SkillUnlockDlg", typeof(SkillUnlockDlg), N("conditionItem", T("Desc"), N("Sign")), N("conditionContainer"), N("unlockTip"),

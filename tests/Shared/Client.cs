@@ -11,7 +11,8 @@ namespace Tests.Shared
     /// <summary>
     /// A logged-in game: the tables loaded, the stand-in server on a loopback port, a player made
     /// by the project's own login, and every game request the server gets kept with its args.
-    /// Reply decides the answer to a request (null: the server's own empty success).
+    /// Reply decides the answer to a request (null: the server's own empty success). Errors holds
+    /// every exception and error the game logs.
     /// </summary>
     sealed class Client : IDisposable
     {
@@ -20,9 +21,18 @@ namespace Tests.Shared
         public readonly NetHarness Net;
         public readonly List<KeyValuePair<ushort, Dbase>> Requests = new List<KeyValuePair<ushort, Dbase>>();
         public Func<ushort, Dbase, Dbase> Reply = (id, args) => null;
+        public readonly List<string> Errors = new List<string>();
 
-        public Client()
+        /// <summary>
+        /// Given a scene (its objects and prefabs, placed once the engine is fresh), logs in as a
+        /// player does, through the login screen's button, and DlgLogin opens the main screen;
+        /// reply answers from the login on.
+        /// </summary>
+        public Client(Func<ushort, Dbase, Dbase> reply = null, Action scene = null)
         {
+            Application.logMessageReceived += OnLog;
+            if (reply != null)
+                Reply = reply;
             Application.persistentDataPath = Directory.CreateDirectory(dir).FullName;
             Net = new NetHarness();
             LoadTables();
@@ -35,13 +45,6 @@ namespace Tests.Shared
                     Requests.Add(new KeyValuePair<ushort, Dbase>(id, a));
                 return Reply(id, a);
             };
-            AsynLoginRequest login = Net.Login("h9", "h9");
-            Assert.Equal(AsynLoginRequest.SUCC, login.LoginResult);
-            new GameSession(login.CurClient);
-            FuncActivateMgr.Instance.Init();
-            SystemUnlockMgr.Instance.Init();
-            RedPointMgr.Instance.Init();
-
             // The scene's icon manager, with empty atlases.
             string[] atlases = { "Buff", "Skill", "Item", "Bonus", "HeroNum", "HeroFrame", "ComFrame", "Camp", "Rankbg", "RankIcon", "Probability", "Hero", "Npc", "Trial", "SkillTag", "Drawing", "Building" };
             object[] parts = new object[atlases.Length + 1];
@@ -51,6 +54,39 @@ namespace Tests.Shared
             Ui.D("IconMgr", parts).SetActive(true);
             Ui.Put("NoticePopup", Ui.N("NoticePopup", typeof(Animation), Ui.N("Content", Ui.N("Bg", Ui.T("Text")))));
             Ui.Put("NormalConfirmDlg", ConfirmBox<ConfirmDlg>("NormalConfirmDlg"));
+            if (scene != null)
+            {
+                scene();
+                LogIn();
+                return;
+            }
+            AsynLoginRequest login = Net.Login("h9", "h9");
+            Assert.Equal(AsynLoginRequest.SUCC, login.LoginResult);
+            new GameSession(login.CurClient);
+            FuncActivateMgr.Instance.Init();
+            SystemUnlockMgr.Instance.Init();
+            RedPointMgr.Instance.Init();
+        }
+
+        void OnLog(string text, string stack, LogType type)
+        {
+            if (type == LogType.Exception || type == LogType.Error)
+                Errors.Add(text);
+        }
+
+        /// <summary>
+        /// Clicks the login screen's button and runs frames until the screen closes on success.
+        /// </summary>
+        void LogIn()
+        {
+            int port = Global.LoginPort;
+            Global.LoginPort = Net.Server.Port;
+            DlgLogin dlg = Prefabs.Login();
+            dlg.gameObject.SetActive(true);
+            Engine.Frame();
+            dlg.btnLogin.onClick.Invoke();
+            Net.Pump(() => !dlg.gameObject.activeSelf);
+            Global.LoginPort = port;
         }
 
         /// <summary>
@@ -147,6 +183,7 @@ namespace Tests.Shared
 
         public void Dispose()
         {
+            Application.logMessageReceived -= OnLog;
             GameSession.Instance.Dispose();
             DlgMgr.Instance.Destroy();
             Net.Dispose();

@@ -16,39 +16,39 @@ namespace Tests.UI
         public readonly GameObject Dlg;
 
         /// <summary>
-        /// reply answers the requests from the first frame on (the grow tip's 3505 among them).
+        /// reply answers the requests from the login on (the grow tip's 3505 among them).
         /// </summary>
-        public MainScreen(int age, bool practice = false, System.Func<ushort, Dbase, Dbase> reply = null)
+        public MainScreen(System.Func<ushort, Dbase, Dbase> reply = null)
         {
             JumpMgr.Instance = new JumpMgr();
             DlgStateMgr.Instance.Init();
-            Game = new Client();
-            if (reply != null)
-                Game.Reply = reply;
-            Game.Give("playerP", new Dbase("age", age, "phase", 2));
-            Game.Give("growP", new Dbase("cond", new int[3]));
 
-            GameObject canvases = N("Canvas", N("Bottom", typeof(Canvas)), N("CurBottom", typeof(Canvas)), N("Normal", typeof(Canvas)), N("Middle", typeof(Canvas)), N("Top", typeof(Canvas)));
-            UICanvasGroup group = canvases.AddComponent<UICanvasGroup>();
-            Canvas[] layers = canvases.GetComponentsInChildren<Canvas>(true);
-            group.BottomCanvas = layers[0];
-            group.CurBottomCanvas = layers[1];
-            group.NormalCanvas = layers[2];
-            group.MiddleCanvas = layers[3];
-            group.TopCanvas = layers[4];
-            canvases.SetActive(true);
+            // The stand-in server's own new player logs in through the login screen's button.
+            Game = new Client(reply, () =>
+            {
+                GameObject canvases = N("Canvas", N("Bottom", typeof(Canvas)), N("CurBottom", typeof(Canvas)), N("Normal", typeof(Canvas)), N("Middle", typeof(Canvas)), N("Top", typeof(Canvas)));
+                UICanvasGroup group = canvases.AddComponent<UICanvasGroup>();
+                Canvas[] layers = canvases.GetComponentsInChildren<Canvas>(true);
+                group.BottomCanvas = layers[0];
+                group.CurBottomCanvas = layers[1];
+                group.NormalCanvas = layers[2];
+                group.MiddleCanvas = layers[3];
+                group.TopCanvas = layers[4];
+                canvases.SetActive(true);
 
-            GameObject main = D("MainDlg", typeof(MainDlg), N("topbar", T("txtAge"), T("txtMoney"), T("txtGem"), T("txtScore"), T("txtQQ"), N("level", T("txtLevel"))),
-                N("Bottom", Tab("btnHero"), Tab("btnShop"), Tab("btnPractice"), Tab("btnMap"), Tab("btnPack"), Tab("btnChat"), Tab("btnHome")));
-            Name(main, "txtAge", "topbar/txtAge", "txtMoney", "topbar/txtMoney", "txtGem", "topbar/txtGem", "txtScore", "topbar/txtScore", "txtQQ", "topbar/txtQQ",
-                "txtLevel", "topbar/level/txtLevel", "btnHero", "Bottom/btnHero", "btnShop", "Bottom/btnShop", "btnPractice", "Bottom/btnPractice",
-                "btnFight", "Bottom/btnMap", "btnBag", "Bottom/btnPack", "btnChat", "Bottom/btnChat", "btnHome", "Bottom/btnHome");
-            Put("MainDlg", main);
-            Put("GrowTipDlg", D("GrowTipDlg", typeof(GrowTipDlg), T("txtTime"), T("txtAge"), T("txtNeili"), T("txtQixue"), T("txtGongji"), T("txtFangyu"),
-                T("txtBingqi"), T("txtWaigong"), T("txtNeigong"), B("btnOK")));
-            if (practice)
+                GameObject main = D("MainDlg", typeof(MainDlg), N("topbar", T("txtAge"), T("txtMoney"), T("txtGem"), T("txtScore"), T("txtQQ"), N("level", T("txtLevel"))),
+                    N("Bottom", Tab("btnHero"), Tab("btnShop"), Tab("btnPractice"), Tab("btnMap"), Tab("btnPack"), Tab("btnChat"), Tab("btnHome")));
+                Name(main, "txtAge", "topbar/txtAge", "txtMoney", "topbar/txtMoney", "txtGem", "topbar/txtGem", "txtScore", "topbar/txtScore", "txtQQ", "topbar/txtQQ",
+                    "txtLevel", "topbar/level/txtLevel", "btnHero", "Bottom/btnHero", "btnShop", "Bottom/btnShop", "btnPractice", "Bottom/btnPractice",
+                    "btnFight", "Bottom/btnMap", "btnBag", "Bottom/btnPack", "btnChat", "Bottom/btnChat", "btnHome", "Bottom/btnHome");
+                Put("MainDlg", main);
+                Put("GrowTipDlg", D("GrowTipDlg", typeof(GrowTipDlg), T("txtTime"), T("txtAge"), T("txtNeili"), T("txtQixue"), T("txtGongji"), T("txtFangyu"),
+                    T("txtBingqi"), T("txtWaigong"), T("txtNeigong"), B("btnOK")));
+                Put("GuideDlg", D("GuideDlg", typeof(GuideDlg), T("desc"), T("next"), N("nexthint"), B("bg")));
+                Put("InitialDlg", D("InitialDlg", typeof(InitialDlg), Off(N("tip")), Question("Q1"), Question("Q2"), Question("Q3"), Feedback("FB1"), Feedback("FB2"), Feedback("FB3")));
                 PutPractice();
-            Dlg = DlgMgr.Instance.ShowDlg("MainDlg", DlgGroup.Normal);
+            });
+            Dlg = DlgMgr.Instance.FindDlg("MainDlg");
             Engine.Frame();
         }
 
@@ -73,7 +73,17 @@ namespace Tests.UI
 
         static GameObject Prop(string name)
         {
-            return B(name, T("Tip"), I("icon"), T("Now"), T("cycle"));
+            return B(name, T("Tip"), I("icon"), T("Now"), T("cycle"), I("Image"));
+        }
+
+        static GameObject Question(string name)
+        {
+            return N(name, N("option1", T("answer")), N("option2", T("answer")), N("option3", T("answer")));
+        }
+
+        static GameObject Feedback(string name)
+        {
+            return Off(N(name, Off(N("option1")), Off(N("option2")), Off(N("option3"))));
         }
 
         static GameObject Tab(string name)
@@ -94,6 +104,12 @@ namespace Tests.UI
         public bool Locked(string tab)
         {
             return Ctrl(tab).transform.Find("lock").gameObject.activeSelf;
+        }
+
+        public bool Dot(string tab)
+        {
+            Transform dot = Ctrl(tab).transform.Find("redpoint");
+            return dot != null && dot.gameObject.activeSelf;
         }
 
         /// <summary>

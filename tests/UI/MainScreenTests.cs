@@ -13,47 +13,99 @@ namespace Tests.UI
     public class MainScreenTests
     {
         [Fact]
-        public void AnOpenTabShowsItsScreenAndALockedTabShowsItsConditionInstead()
+        public void ANewPlayerLogsInAndTheMainScreenStartsOnThePracticeTab()
         {
-            using (MainScreen m = new MainScreen(20))
+            using (MainScreen m = new MainScreen())
             {
+                System.IO.File.WriteAllText("/tmp/errs.txt", string.Join("\n----\n", m.Game.Errors));
                 Assert.True(m.Selected("btnPractice"));
+                Assert.True(MainScreen.Shown("DlgPractice"));
+                Assert.Empty(m.Game.Errors);
+            }
+        }
+
+        [Fact]
+        public void ALockedTabShowsItsConditionUntilTheServerMeetsItThenOpensItsScreen()
+        {
+            using (MainScreen m = new MainScreen())
+            {
+                Assert.True(m.Locked("btnBag"));
                 Click(m.Dlg, "btnBag");
                 Assert.False(MainScreen.Shown("PackDlg"));
                 Assert.Equal(Game.Config.ConfigMgr.Instance.GetCondInfo(1).desc, m.Game.Tip);
                 Assert.True(m.Selected("btnPractice"));
 
-                Click(m.Dlg, "btnHero");
-                Assert.True(MainScreen.Shown("Hero/DlgHeroInfo"));
-                Assert.Same(DlgMgr.Instance.BottomCanvas, DlgMgr.Instance.FindDlg("Hero/DlgHeroInfo").transform.parent);
-                Assert.True(m.Selected("btnHero"));
+                m.Game.Give("growP", new Dbase("cond", new[] { 0, 1, 0 }));
+                Assert.False(m.Locked("btnBag"));
+                Click(m.Dlg, "btnBag");
+                Assert.True(MainScreen.Shown("PackDlg"));
+                Assert.Same(DlgMgr.Instance.BottomCanvas, DlgMgr.Instance.FindDlg("PackDlg").transform.parent);
+                Assert.True(m.Selected("btnBag"));
                 Assert.False(m.Selected("btnPractice"));
             }
         }
 
+        /// <summary>
+        /// Once the server has met the age and stage conditions, every tab and practice-hub button
+        /// of a new player opens its screen, each built as its area's tests build it.
+        /// </summary>
         [Fact]
-        public void AFeatureStaysLockedUntilItsConditionIsMetThenUnlocks()
+        public void EachTabAndPracticeButtonOpensItsScreen()
         {
-            using (MainScreen m = new MainScreen(20))
+            using (MainScreen m = new MainScreen())
             {
-                Assert.True(m.Locked("btnBag"));
-                Assert.False(FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgPack));
+                HeroScreens.Screens.Place();
+                Items.ShopTests.PutScreens();
+                Map.MapTests.PutScreens();
+                Items.BagTests.PutScreens();
+                Platform.ChatTests.PutScreens();
+                Items.TentTests.PutScreens();
+                Practice.NeiliTests.PutScreens();
+                Practice.SkillTreeTests.PutScreens();
+                Practice.GongfaTests.PutScreens();
+                Items.SignTests.PutScreens();
+                Items.TaskTests.PutScreens();
+                Practice.ExpectTests.PutScreens();
+                Practice.PlanTests.PutScreens();
+                Items.RankUpTests.PutScreens();
+                Map.RankingTests.PutScreens();
+                Items.NoticeTests.PutScreens();
+                PutRule();
+                Practice.CourseTests.PutScreens();
+                m.Game.Give("growP", new Dbase("cond", new[] { 0, 1, 1 }));
 
-                m.Game.Give("growP", new Dbase("cond", new int[] { 0, 1 }));
-                Assert.False(m.Locked("btnBag"));
-                Assert.True(FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgPack));
-                Click(m.Dlg, "btnBag");
-                Assert.True(MainScreen.Shown("PackDlg"));
-                Assert.True(m.Selected("btnBag"));
+                string[] tabs = { "btnHero", "Hero/DlgHeroInfo", "btnShop", "ShopDlg", "btnFight", "MapDlg", "btnBag", "PackDlg", "btnChat", "ChatDlg",
+                    "btnHome", "TentDlg", "btnPractice", "DlgPractice" };
+                for (int i = 0; i < tabs.Length; i += 2)
+                {
+                    Click(m.Dlg, tabs[i]);
+                    Assert.True(MainScreen.Shown(tabs[i + 1]), tabs[i + 1]);
+                }
+                string[] buttons = { "btnNeiLi", "NeiliDlg", "btnZhaoShi", "SkillTree", "btnXinFa", "GongfaListDlg", "btnSign", "SignDlg", "btnGift", "TaskDlg",
+                    "btnExpect", "ExpectDlg", "btnPlan", "PlanDlg", "btnCompose", "ItemRankUpDlg", "btnRanking", "RankingDlg", "btnNotice", "NoticeListDlg",
+                    "btnInfo", "RuleDlg", "btnLearn", "CourseLearnDlg" };
+                for (int i = 0; i < buttons.Length; i += 2)
+                {
+                    Click(DlgMgr.Instance.FindDlg("DlgPractice"), buttons[i]);
+                    // The notice list waits for the server's answer.
+                    m.Game.Net.Pump(() => MainScreen.Shown(buttons[i + 1]));
+                    Click(m.Dlg, "btnPractice");
+                }
+                Assert.Empty(m.Game.Errors);
             }
+        }
+
+        static void PutRule()
+        {
+            Put("RuleDlg", D("RuleDlg", typeof(RuleDlg), T("txtContent"), B("btnClose")));
         }
 
         [Fact]
         public void ThePracticeInfoButtonShowsItsRulePageFromTheLanguageTable()
         {
-            using (MainScreen m = new MainScreen(20, true))
+            using (MainScreen m = new MainScreen())
             {
-                Put("RuleDlg", D("RuleDlg", typeof(RuleDlg), T("txtContent"), B("btnClose")));
+                PutRule();
                 Click(DlgMgr.Instance.FindDlg("DlgPractice"), "btnInfo");
                 GameObject rule = DlgMgr.Instance.FindDlg("RuleDlg");
                 Assert.Equal("How the courses feature works.", Get<Text>(rule, "txtContent").text);
@@ -65,7 +117,7 @@ namespace Tests.UI
         [Fact]
         public void ARouteRunsItsRegisteredStepsUnlessLockedAndAnUnknownOneShowsItsError()
         {
-            using (MainScreen m = new MainScreen(20))
+            using (MainScreen m = new MainScreen())
             {
                 GameObject tip = DlgMgr.Instance.ShowDlg("TipDlg");
                 JumpMgr.Instance.JumpTo(DlgRoute.DlgPack);
@@ -73,6 +125,7 @@ namespace Tests.UI
                 Assert.False(MainScreen.Shown("PackDlg"));
                 Assert.Equal(Game.Config.ConfigMgr.Instance.GetCondInfo(1).desc, m.Game.Tip);
 
+                m.Game.Give("growP", new Dbase("cond", new[] { 0, 1, 0 }));
                 JumpMgr.Instance.JumpTo(DlgRoute.DlgHero);
                 Assert.False(tip.activeSelf);
                 Assert.True(m.Selected("btnHero"));
@@ -85,9 +138,10 @@ namespace Tests.UI
         [Fact]
         public void ARedPointShowsForAnUnclaimedSignInDayAndHidesOnceItIsClaimed()
         {
-            using (MainScreen m = new MainScreen(20, true))
+            using (MainScreen m = new MainScreen())
             {
                 Transform sign = DlgMgr.Instance.FindDlg("DlgPractice").transform.Find("Grid/btn304");
+                m.Game.Give("growP", new Dbase("cond", new[] { 0, 1, 0 }));
                 Assert.True(sign.Find("redpoint").gameObject.activeSelf);
                 m.Game.Give("playerP", new Dbase("sign", 1 << 1));
                 Assert.False(sign.Find("redpoint").gameObject.activeSelf);
@@ -95,9 +149,31 @@ namespace Tests.UI
         }
 
         [Fact]
+        public void TheFightBagAndHomeTabsShowTheirDotsOnceTheyHoldSomethingToDo()
+        {
+            using (MainScreen m = new MainScreen())
+            {
+                // At 16 (condition 1) the fight, bag and home tabs open: the map's stages wait,
+                // while the bag and the farm hold nothing to do yet.
+                m.Game.Give("growP", new Dbase("cond", new[] { 0, 1, 0 }));
+                m.Game.Give("playerP", new Dbase("age", 16));
+                Assert.True(m.Dot("btnFight"));
+                Assert.False(m.Dot("btnBag"));
+                Assert.False(m.Dot("btnHome"));
+
+                // A soup waits in the bag, and the farm's upgrade can be paid.
+                m.Game.Give("stuffP", new Dbase("s1", new Dbase("token", "s1", "id", 3030, "count", 1)));
+                Assert.True(m.Dot("btnBag"));
+                m.Game.Give("playerP", new Dbase("money", 100));
+                Assert.True(m.Dot("btnHome"));
+                Assert.Empty(m.Game.Errors);
+            }
+        }
+
+        [Fact]
         public void RegainingFocusSendsTheActivateNoticeAndLosingItDoesNot()
         {
-            using (MainScreen m = new MainScreen(20))
+            using (MainScreen m = new MainScreen())
             {
                 Engine.Focus(false);
                 m.Game.Net.Run(0.2);
@@ -112,7 +188,7 @@ namespace Tests.UI
         public void TheGrowReplyOpensTheGrowTipWithItsNumbers()
         {
             Dbase grow = new Dbase("time", 5400000L, "age", 3, "agecycle", 45, "neili", 11, "qixue", 12, "gj", 13, "fy", 14, "bq", 15, "wg", 16, "ng", 17);
-            using (MainScreen m = new MainScreen(20, false, (id, args) => id == MsgID.CMD_GROW ? grow : null))
+            using (MainScreen m = new MainScreen((id, args) => id == MsgID.CMD_GROW ? grow : null))
             {
                 m.Game.Sent(MsgID.CMD_GROW);
                 GameObject tip = DlgMgr.Instance.FindDlg("GrowTipDlg");
@@ -132,7 +208,7 @@ namespace Tests.UI
         [Fact]
         public void AnEmptyGrowReplyShowsNoTip()
         {
-            using (MainScreen m = new MainScreen(20))
+            using (MainScreen m = new MainScreen())
             {
                 m.Game.Sent(MsgID.CMD_GROW);
                 Assert.False(MainScreen.Shown("GrowTipDlg"));
@@ -141,46 +217,28 @@ namespace Tests.UI
         }
 
         [Fact]
-        public void TheInitialQuizResumesAtTheFirstOpenQuestionSendsEachAnswerAfterItsFeedbackAndClosesAfterTheLast()
+        public void ANewPlayerMeetsTheInitialQuizAtLoginAndEachAnswerIsSentAfterItsFeedbackUntilTheLastClosesIt()
         {
-            using (MainScreen m = new MainScreen(20))
+            using (MainScreen m = new MainScreen())
             {
-                m.Game.Give("growP", new Dbase("ic", new[] { 1, -1, -1 }));
-                Put("InitialDlg", D("InitialDlg", typeof(InitialDlg), Off(N("tip")), Question("Q1"), Question("Q2"), Question("Q3"), Feedback("FB1"), Feedback("FB2"), Feedback("FB3")));
-                GameObject quiz = DlgMgr.Instance.ShowDlg("InitialDlg", DlgGroup.Top);
-                Engine.Frame();
-                Assert.False(Get<Transform>(quiz, "Q1").gameObject.activeSelf);
-                Assert.True(Get<Transform>(quiz, "Q2").gameObject.activeSelf);
-
-                Tap(Get<Transform>(quiz, "Q2").Find("option3/answer").gameObject);
-                Assert.False(Get<Transform>(quiz, "Q2").gameObject.activeSelf);
-                Assert.True(Get<Transform>(quiz, "FB2").Find("option3").gameObject.activeInHierarchy);
-                Assert.True(Get<Transform>(quiz, "tip").gameObject.activeSelf);
-                Engine.Frame(4f);
-                Dbase sent = m.Game.Sent(MsgID.CMD_INIT_CHOICE);
-                Assert.Equal(1, sent.QueryInt("index"));
-                Assert.Equal(2, sent.QueryInt("answer"));
-                Assert.False(Get<Transform>(quiz, "tip").gameObject.activeSelf);
-                Assert.True(Get<Transform>(quiz, "Q3").gameObject.activeSelf);
-
-                m.Game.Requests.Clear();
-                Tap(Get<Transform>(quiz, "Q3").Find("option1/answer").gameObject);
-                Engine.Frame(4f);
-                sent = m.Game.Sent(MsgID.CMD_INIT_CHOICE);
-                Assert.Equal(2, sent.QueryInt("index"));
-                Assert.Equal(0, sent.QueryInt("answer"));
+                GameObject quiz = DlgMgr.Instance.FindDlg("InitialDlg");
+                for (int q = 0; q < 3; q++)
+                {
+                    Transform question = Get<Transform>(quiz, "Q" + (q + 1));
+                    Assert.True(question.gameObject.activeSelf);
+                    Tap(question.Find("option3/answer").gameObject);
+                    Assert.False(question.gameObject.activeSelf);
+                    Assert.True(Get<Transform>(quiz, "FB" + (q + 1)).Find("option3").gameObject.activeInHierarchy);
+                    Assert.True(Get<Transform>(quiz, "tip").gameObject.activeSelf);
+                    m.Game.Requests.Clear();
+                    Engine.Frame(4f);
+                    Dbase sent = m.Game.Sent(MsgID.CMD_INIT_CHOICE);
+                    Assert.Equal(q, sent.QueryInt("index"));
+                    Assert.Equal(2, sent.QueryInt("answer"));
+                    Assert.False(Get<Transform>(quiz, "tip").gameObject.activeSelf);
+                }
                 Assert.False(quiz.activeSelf);
             }
-        }
-
-        static GameObject Question(string name)
-        {
-            return N(name, N("option1", T("answer")), N("option2", T("answer")), N("option3", T("answer")));
-        }
-
-        static GameObject Feedback(string name)
-        {
-            return Off(N(name, Off(N("option1")), Off(N("option2")), Off(N("option3"))));
         }
     }
 }
