@@ -24,9 +24,7 @@ namespace Tests.HeroScreens
         /// <summary>Grade 2 grows stats by 110 against grade 1's 100.</summary>
         static Client ToLevelUp(int money)
         {
-            Client g = Screens.Login("playerP", new Dbase("money", money));
-            ConfigMgr.Instance.GetHeroGradeInfo(2).grow_ratio = 110;
-            return g;
+            return Screens.Login("playerP", new Dbase("money", money));
         }
 
         [Fact]

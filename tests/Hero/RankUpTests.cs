@@ -27,7 +27,6 @@ namespace Tests.HeroScreens
                 all.Add((string)heroes[i], Hero((string)heroes[i], (int)heroes[i + 1]));
             Client g = Screens.Login("heroP", all);
             Screens.PlaceRankUp();
-            ConfigMgr.Instance.GetRankInfo(1).ordinary_required = "1#1#1";
             return g;
         }
 

@@ -17,9 +17,10 @@ namespace Tests.UI
         {
             using (MainScreen m = new MainScreen())
             {
-                System.IO.File.WriteAllText("/tmp/errs.txt", string.Join("\n----\n", m.Game.Errors));
                 Assert.True(m.Selected("btnPractice"));
                 Assert.True(MainScreen.Shown("DlgPractice"));
+                // A player of age 0 meets the first guide.
+                Assert.True(MainScreen.Shown("GuideDlg"));
                 Assert.Empty(m.Game.Errors);
             }
         }
