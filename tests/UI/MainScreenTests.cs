@@ -162,9 +162,11 @@ namespace Tests.UI
                 Assert.False(m.Dot("btnBag"));
                 Assert.False(m.Dot("btnHome"));
 
-                // A soup waits in the bag, and the farm's upgrade can be paid.
+                // A soup waits in the bag, and the farm, its cap raised, can pay its upgrade.
                 m.Game.Give("stuffP", new Dbase("s1", new Dbase("token", "s1", "id", 3030, "count", 1)));
                 Assert.True(m.Dot("btnBag"));
+                m.Game.Give("growP", new Dbase("bml", 2));
+                Assert.False(m.Dot("btnHome"));
                 m.Game.Give("playerP", new Dbase("money", 100));
                 Assert.True(m.Dot("btnHome"));
                 Assert.Empty(m.Game.Errors);
