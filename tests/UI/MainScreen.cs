@@ -56,7 +56,7 @@ namespace Tests.UI
         /// Places the practice hub (Prefabs/DlgPractice), which the main screen opens at start; its
         /// feature buttons sit under "Grid" named by their ids, as the red-point table gives them.
         /// </summary>
-        public static void PutPractice()
+        static void PutPractice()
         {
             GameObject fill = I("fill");
             GameObject fatigue = N("sdFatigue", typeof(UnityEngine.UI.Slider), fill, T("progressTxt"));
