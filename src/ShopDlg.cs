@@ -441,7 +441,7 @@ public class ShopDlg : MonoBehaviour
             int times = PlayerMgr.Instance.Player.StatisticProfile.MoneyShopRefreshTimes_Daily;
             if (txtRefreshTimes != null)
             {
-                txtRefreshTimes.text = string.Format(LanguageMgr.Instance.GetText(LanguageMgr.Instance.GetText("ShopDlg_8", ""), ""), times);
+                txtRefreshTimes.text = string.Format(LanguageMgr.Instance.GetText("ShopDlg_8", ""), times);
             }
             // The red points are re-evaluated only when the daily count drops to 1 or below.
             if (times <= 1)

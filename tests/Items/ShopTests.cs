@@ -60,11 +60,16 @@ namespace Tests.Items
         {
             using (Client g = Screens.Login("playerP", new Dbase("neili", 1), "shop1", Goods("9101", false)))
             {
-                Click(Open(g), "RefreshBtn");
+                GameObject dlg = Open(g);
+                // Selected as the main screen's shop tab, which attaches its profile listeners.
+                DlgStateMgr.Instance.SetDlgState(DlgStateMgr.enumWinType.Select, MainDlgState.shop, true);
+                Click(dlg, "RefreshBtn");
                 Assert.Contains("2000", g.Box);
                 DlgMgr.Instance.FindDlg("NormalConfirmDlg").GetComponent<ConfirmDlg>().btnConfirm.onClick.Invoke();
 
                 Assert.Equal(1, g.Sent(3502).QueryInt("type"));
+                g.Give("staticP", new Dbase("33", 2));
+                Assert.Equal("Restocks: 2", Get<Text>(dlg, "txtRefreshTimes").text);
             }
         }
 
