@@ -44,7 +44,7 @@ public class ABHandler
 
     public T LoadMainAsset<T>() where T : Object
     {
-        if (mainAsset != null)
+        if (mainAsset != null && mainAsset is T)
             return (T)mainAsset;
 
         if (null == ab)
