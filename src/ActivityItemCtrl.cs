@@ -32,6 +32,10 @@ public class ActivityItemCtrl : MonoBehaviour {
         PlayerMgr.Instance.Player.StatisticProfile.AddListener("32", OnActChanged);
     }
 
+    private void OnDestroy() {
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("32", OnActChanged);
+    }
+
     void OnActChanged(object arg1, object arg2) {
         SetData();
     }
