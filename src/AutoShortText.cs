@@ -29,11 +29,11 @@ public class AutoShortText : Text
         string showTxt = txt;
         float txtWidth = CalcTextWidth(originTxt);
         RectTransform rectTrans = GetComponent<RectTransform>();
-        if (txtWidth > rectTrans.sizeDelta.x)
+        if (txtWidth > rectTrans.rect.width)
         {
             int strLen = originTxt.Length;
             float charWidth = txtWidth / strLen;
-            int maxCount = (int)Math.Floor(rectTrans.sizeDelta.x / charWidth);
+            int maxCount = Math.Max(0, (int)Math.Floor(rectTrans.rect.width / charWidth));
             if (maxCount > 3)
                 maxCount -= 3;
 
