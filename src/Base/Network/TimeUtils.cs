@@ -17,7 +17,7 @@ namespace Base.Network
         {
             // 这里用UTC计时，不然客户端本地时间增加/减少1小时，帧同步就会出问题
             DT2018Utc = new DateTime(2018, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            BaseTime = DateTime.Now;
+            BaseTime = DateTime.UtcNow;
         }
 
         #region 时间表示...
@@ -25,7 +25,7 @@ namespace Base.Network
         /// <summary>
         /// 当前时间,从登入游戏开始,到目前为止的时间
         /// </summary>
-        public static Int32 Time => unchecked((Int32) ((DateTime.Now - BaseTime).Ticks / (10 * 1000)));
+        public static Int32 Time => unchecked((Int32) ((DateTime.UtcNow - BaseTime).Ticks / (10 * 1000)));
 
         /// <summary>
         /// 返回UTC当前的毫秒
