@@ -389,8 +389,16 @@ public class BuffNode
         }
 
         // Die scripts run while the buff is still listed and queued, so its own Die effects see
-        // it. They also run for every other buff with a Die effect.
-        this.Trigger(BuffTrigger.Die);
+        // it. Only this buff's Die effects run.
+        Dbase dieRet = new Dbase();
+        List<BuffEffect> dieEffs = buff.GetEffects(BuffTrigger.Die);
+        for (int e = 0; e < dieEffs.Count; e++)
+        {
+            if (dieEffs[e].info.id != 0)
+            {
+                ScriptMgr.Instance.InvokeScript(dieEffs[e].info.id, this, buff, dieEffs[e].paras, dieRet);
+            }
+        }
 
         RemoveTrigger(buff);
 
@@ -443,7 +451,7 @@ public class BuffNode
         {
             var buff = this.buffs[i];
             // A buff with round 2 survives one update and is removed on the next.
-            if (--buff.round <= 0)
+            if (buff.info.round != -1 && --buff.round <= 0)
             {
                 toRemove.Add(buff);
             }
@@ -495,8 +503,8 @@ public class BuffNode
 
     private void AddTrigger(Buff buff)
     {
-        // A buff is queued once per effect. With two effects on one trigger it appears twice, and
-        // each visit runs both effects.
+        // A buff is queued once per trigger. With two effects on one trigger it appears once, and
+        // that visit runs both effects.
         var effects = buff.effects;
         for (int i = 0; i < effects.Count; i++)
         {
@@ -508,7 +516,10 @@ public class BuffNode
                 this.triggers.Add(trigger, queue);
             }
 
-            queue.AddLast(buff);
+            if (!queue.Contains(buff))
+            {
+                queue.AddLast(buff);
+            }
         }
     }
 
@@ -521,8 +532,8 @@ public class BuffNode
             int trigger = effects[i].info.trigger;
             if (this.triggers.TryGetValue(trigger, out queue))
             {
-                // LinkedList.Remove drops only the first occurrence. One removal per effect
-                // matches the one addition per effect in AddTrigger.
+                // LinkedList.Remove drops only the first occurrence. A second removal for the
+                // same trigger finds nothing and does nothing.
                 queue.Remove(buff);
             }
         }
@@ -597,7 +608,7 @@ public class BuffNode
             node = nextNode;
         }
 
-        // Removal is deferred until after the walk. It fires Die, which re-enters Trigger.
+        // Removal is deferred until after the walk. It runs the removed buffs' own Die scripts.
         this.RemoveBuff(toRemove);
 
         return ret;
