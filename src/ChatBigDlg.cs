@@ -80,7 +80,7 @@ public class ChatBigDlg : MonoBehaviour {
 	}
 
 	private void RefreshMsg(ChatData data){
-		if (!this.gameObject.activeSelf) {
+		if (this == null || !this.gameObject.activeSelf) {
 			return;
 		}
 		ShowData ();
