@@ -107,6 +107,9 @@ public class ChatSmallDlg : MonoBehaviour {
 	}
 
 	private void RefreshMsg(ChatData data){
+		if (this == null) {
+			return;
+		}
 		ShowData ();
 	}
     private IEnumerator OnUpdateScroll(float a)
