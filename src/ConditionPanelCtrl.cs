@@ -46,7 +46,8 @@ public class ConditionPanelCtrl : MonoBehaviour
             if (1 == data.GrowProfile.GetCondState(value.id))
             {
                 //满足
-                txtUnlockTip.text = LanguageMgr.Instance.GetText("CONDITIONPANELCTRL_40", "使用条件已满足");
+                if (canUse)
+                    txtUnlockTip.text = LanguageMgr.Instance.GetText("CONDITIONPANELCTRL_40", "使用条件已满足");
                 txtTemp.color = new Color(0.8078431f, 0.9843137f, 0.8705882f);
             }
             else
@@ -55,9 +56,9 @@ public class ConditionPanelCtrl : MonoBehaviour
                 txtTemp.color = new Color(1, 0.4117647f, 0.4196079f);
                 canUse = false;
             }
-            // The summary line takes the colour and text of the last condition listed, not of the
-            // whole group.
-            txtUnlockTip.color = txtTemp.color;
+            // The summary line takes the colour and text of the whole group: unmet once any
+            // condition listed is unmet.
+            txtUnlockTip.color = canUse ? txtTemp.color : new Color(1, 0.4117647f, 0.4196079f);
         }
     }
 }
