@@ -138,8 +138,9 @@ public class ConfirmDlg : MonoBehaviour {
         btnCancel.gameObject.SetActive(true);
         rectConfirm.anchoredPosition = OriginalPos;
         inputField.gameObject.SetActive(true);
-        // OnCancel is not reset here or in SetData_Confirm. Cancel runs whatever callback the last
-        // SetData_Choice set.
+        // OnCancel is cleared here, so Cancel in input mode runs no callback left by an earlier
+        // SetData_Choice.
+        OnCancel = null;
         inputField.text = string.Empty;
 
         OnInput = action_input;
