@@ -2,6 +2,7 @@ using Swift;
 using Swift.Lib;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -150,11 +151,11 @@ public static class CsvHelper
                     }
                     else if (attrType == typeof(double))
                     {
-                        attr.SetValue(t, double.Parse(header), null);
+                        attr.SetValue(t, double.Parse(header, CultureInfo.InvariantCulture), null);
                     }
                     else if (attrType == typeof(float))
                     {
-                        attr.SetValue(t, float.Parse(header), null);
+                        attr.SetValue(t, float.Parse(header, CultureInfo.InvariantCulture), null);
                     }
                     else if (attrType == typeof(bool))
                     {
