@@ -197,10 +197,15 @@ public class DataObject : IDirtyObject
         if (obj is T[])
         {
             var array = (T[])obj;
-            // Out-of-range indexes are ignored without marking dirty. The array is changed in
-            // place, so db already holds the new element.
+            // Out-of-range indexes are ignored without marking dirty. An array held in db is
+            // changed in place; one from the default store is copied into db first.
             if (index >= 0 && index < array.Length)
             {
+                if (!db.ContainsKey(key))
+                {
+                    array = (T[])array.Clone();
+                    db.Set(key, array);
+                }
                 array[index] = value;
                 SetToDirty();
                 dirtyFields[key] = array;
