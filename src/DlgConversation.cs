@@ -139,6 +139,10 @@ public class DlgConversation : MonoBehaviour
 
     void OnNext()
     {
+        if (curIndex >= lstInfos.Count)
+        {
+            return;
+        }
         curIndex++;
         Perform();
     }
