@@ -99,6 +99,9 @@ public class DlgHeroInfo : MonoBehaviour
     void OnDestroy()
     {
         IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        PlayerData _player = PlayerMgr.Instance.Player;
+        _player.Profile.RemoveListener("nlexp", OnExpChanged);
+        _player.Profile.RemoveListener("qx", OnPropChanged);
     }
 
     void Start()
