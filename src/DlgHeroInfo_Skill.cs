@@ -250,7 +250,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
             if (!FuncActivateMgr.Instance.CheckFuncActive(1011,false))
                 return;
 
-            if (target != tss1 && target.tag == "SkillSlot")
+            if (target != tss1.gameObject && target.tag == "SkillSlot")
             {
                 // Any SkillSlot object other than slot 2 is treated as slot 3, provided unlock
                 // 1013 is active.
@@ -273,7 +273,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
             if (!FuncActivateMgr.Instance.CheckFuncActive(1012, false))
                 return;
 
-            if (target != tss2 && target.tag == "SkillSlot")
+            if (target != tss2.gameObject && target.tag == "SkillSlot")
             {
                 // Same pattern as slot 1: any SkillSlot other than slot 1 is treated as slot 3.
                 if (target == tss1.gameObject&& FuncActivateMgr.Instance.CheckFuncActive(1011, false))
@@ -296,7 +296,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
             if (!FuncActivateMgr.Instance.CheckFuncActive(1013, false))
                 return;
 
-            if (target != tss3 && target.tag == "SkillSlot")
+            if (target != tss3.gameObject && target.tag == "SkillSlot")
             {
                 // Any SkillSlot other than slot 1 is treated as slot 2.
                 if (target == tss1.gameObject && FuncActivateMgr.Instance.CheckFuncActive(1011, false))
