@@ -146,8 +146,8 @@ public class DlgSelectSkill : MonoBehaviour
     }
 
     /// <summary>
-    /// Same as SetData_Hero but sorts by category and hides owner markers. preSkillID is only
-    /// assigned when pre resolves, so otherwise the value from the last call stays.
+    /// Same as SetData_Hero but sorts by category and hides owner markers. preSkillID is reset to
+    /// 0 when pre does not resolve to an owned skill.
     /// </summary>
     public void SetData_Normal(int skillindex, int pre, int skillgid, List<int> gidFilter, Action<int, string> selectedEvent)
     {
@@ -162,6 +162,10 @@ public class DlgSelectSkill : MonoBehaviour
         if (pSk != null)
         {
             preSkillID = pSk.GetSkillID(0);
+        }
+        else
+        {
+            preSkillID = 0;
         }
 
         //设置当前选择的武功
