@@ -156,8 +156,8 @@ public class DlgSkillInfo : MonoBehaviour
         this.SetData(skillgid, index, level, false);
         learnedPanel.SetActive(false);
         unlearnedPanel.SetActive(true);
-        // A listener is added on each call, so repeated openings call OnBtnItem more than once per
-        // click.
+        // The listener is removed before it is added, so each click calls OnBtnItem once.
+        btnItem.onClick.RemoveListener(OnBtnItem);
         btnItem.onClick.AddListener(OnBtnItem);
 
         itemid = ConfigHelper.GetSkillTreeInfo(skillgid).item_id;
