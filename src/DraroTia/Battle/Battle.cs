@@ -115,8 +115,8 @@ namespace DraroTia.Battle
                 firstActId = previousHero_left.quick >= previousHero_right.quick ? (int)EGroupIndex.LEFT : (int)EGroupIndex.RIGHT;
          
                 //战斗
-                HeroFight(previousHero_left, previousHero_right, firstActId);
-                report.FightResult(firstActId);
+                int fightResult = HeroFight(previousHero_left, previousHero_right, firstActId);
+                report.FightResult(fightResult);
 
                 report.SetNpcLeftHP(previousHero_right);
 
