@@ -82,6 +82,10 @@ public class EventSystemManager
             {
                 var caller = callers[i];
                 caller?.Invoke(db);
+                if (i < callers.Count && callers[i] != caller)
+                {
+                    i--;
+                }
             }
 
 
