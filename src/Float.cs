@@ -523,6 +523,9 @@ public struct Float {
 			n.__value = ~n.__value + 1;
 			_neg = true;
 		}
+		if (_neg && n > New (20)) {
+			return zero;
+		}
 		long integer = __fixed_unit_number * 10;
 		Float __up = Float.unit;
 		// Exponents above 10 take out e^10 first, so the table lookup below only sees indices
