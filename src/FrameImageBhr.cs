@@ -88,6 +88,15 @@ public class FrameImageBhr : MonoBehaviour
         // than carried over, so at low frame rates the animation runs slower than frame_Second.
         if (deltaTime < frameDuration) return;
 
+        if (loop == false && spriteIndex >= sprites.Count)
+        {
+            Stop();
+
+            if (playComplete != null)
+                playComplete();
+            return;
+        }
+
         if (sprites != null && sprites.Count > 0)
         {
             var spr = sprites[spriteIndex];
@@ -102,16 +111,9 @@ public class FrameImageBhr : MonoBehaviour
         spriteIndex += 1;
         if (spriteIndex >= sprites.Count)
         {
-            // Without looping, the last frame is followed by Stop, which hides the image, and then
-            // the completion callback.
+            // Without looping, the last frame is shown for one frame duration, then followed by
+            // Stop, which hides the image, and then the completion callback.
             if (loop == true) spriteIndex = 0;
-            else
-            {
-                Stop();
-
-                if (playComplete != null)
-                    playComplete();
-            }
         }
 
         deltaTime = 0f;
