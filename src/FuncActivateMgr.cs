@@ -106,6 +106,8 @@ public class FuncActivateMgr
         foreach (KeyValuePair<GameObject, int> kv in DicCheckCells)
         {
             id = kv.Value;
+            if (kv.Key == null)
+                continue;
 
             if (oldVal.QueryInt(id.ToString()) > 0 && newVal.QueryInt(id.ToString()) == 0)
             {
