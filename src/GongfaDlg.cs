@@ -270,9 +270,9 @@ public class GongfaDlg : MonoBehaviour
       }
       NodeList[i].gameObject.SetActive(true);
       NodeList[i].SetData(gfid, nodeList[i]);
-      // Points up to the next point count as lit. For example, with point 104 on a floor holding
-      // 101..105, four of five are counted.
-      if (nodeList[i].id <= point)
+      // Points before the next point count as lit. For example, with point 104 on a floor holding
+      // 101..105, three of five are counted.
+      if (nodeList[i].id < point)
       {
         ++cntActive;
       }
