@@ -326,6 +326,7 @@ public class HeroRankUpDlg : MonoBehaviour
 				HeroItemCtrl ctrl = subHeroCtrls[i];
 				if (clickCtrl.Hero == ctrl.Hero)
 				{
+					ctrl.ShowHero_Tmp(mainCtrl.Hero.hInfo.camp, needRank, needType == 1 ? mainCtrl.Hero.hInfo.icon : -1);
 					ctrl.SetState(HeroItemState.PlusSign);
 					break;
 				}
