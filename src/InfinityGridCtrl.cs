@@ -113,7 +113,8 @@ public class InfinityGridCtrl : MonoBehaviour
     void InitAfterLoadItems()
     {
 
-        rectTransform.sizeDelta = new Vector2(viewPortX, childrenRows * (childY + spaceY) - spaceY);
+        int loadedRows = (children.Count + constraintCount - 1) / constraintCount;
+        rectTransform.sizeDelta = new Vector2(viewPortX, Math.Max(0f, loadedRows * (childY + spaceY) - spaceY));
         startPosition = rectTransform.anchoredPosition;
         // realIndex holds the data index of the last cell, with children in sibling order.
         realIndex = children.Count - 1;
