@@ -188,8 +188,8 @@ public class InitialDlg : MonoBehaviour
 		if (RpcResponseUtil.IsSuccessAll(db))
 		{
 			int nextQ = curQ + 1;
-			// After question index 2 succeeds the quiz closes. On failure the same question stays
-			// hidden and only an error message is shown.
+			// After question index 2 succeeds the quiz closes. On failure the same question is
+			// shown again along with an error message.
 			if (nextQ > 2)
 			{
 				Cancel();
@@ -202,6 +202,7 @@ public class InitialDlg : MonoBehaviour
 		else
 		{
 			SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(db));
+			SetQuestion(curQ);
 		}
 	}
 
