@@ -106,11 +106,11 @@ public class ItemComposeQuicklyDlg : MonoBehaviour
                 foreach (int id in lstItem)
                 {
                     ItemInfo it = ConfigMgr.Instance.GetItemInfo(id);
-                    // A missing or non-mergeable item anywhere in a group ends the whole scan with
-                    // false, even if later groups could merge.
+                    // A missing or non-mergeable item is skipped, so later items and groups are
+                    // still checked.
                     if (it == null || it.compose != 1)
                     {
-                        return false;
+                        continue;
                     }
                     ItemComposeInfo comInfo = ConfigMgr.Instance.GetItemComposeInfo(id);
                     if (comInfo == null)
