@@ -18,6 +18,8 @@ public static class JsonHelper
         // Keys are stored as strings and parsed to int here. A non-numeric key makes int.Parse
         // throw, and keys such as "1" and "01" parse to the same int, which makes Add throw.
         var o = SerializeUtil.BinaryDeserialize<Dictionary<string,T>>(ReadFile(GetCfgPath(fileName)));
+        if (null == o)
+            return null;
         var dic = new Dictionary<int,T>(o.Count);
         // With idBridge, each value also gets its string key written into a property named
         // "idBridge". That property must accept a string, and types without it are left untouched.
