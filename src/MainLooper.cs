@@ -20,17 +20,22 @@ public class MainLooper
     {
         if (actionList.Count != 0)
         {
+            int count;
             lock (actionList)
             {
-                while (actionList.Count > 0)
+                count = actionList.Count;
+            }
+            // Actions are run after the lock is released; actions queued while running
+            // are handled on the next Scan, as are those left when an action throws.
+            for (int i = 0; i < count; ++i)
+            {
+                Action action;
+                lock (actionList)
                 {
-                    // Actions are run while the lock is held, so an action that calls Execute
-                    // re-enters the same lock on the same thread.
-                    Action action = actionList.Dequeue();
-                    if (action != null)
-                        action();
+                    action = actionList.Dequeue();
                 }
-                actionList.Clear();
+                if (action != null)
+                    action();
             }
         }
     }
