@@ -22,9 +22,10 @@ public class MessageDispatcher {
     {
         List<MessageHook> list = null;
         if (hooks.TryGetValue (msgNo, out list)) {
-            for( int i = 0; i < list.Count; ++i ) {
+            MessageHook[] snapshot = list.ToArray ();
+            for( int i = 0; i < snapshot.Length; ++i ) {
                 try {
-                    list [i] (msgNo);
+                    snapshot [i] (msgNo);
                 } catch (Exception e) {
                     Swift.LogManager.Instance.Exception (e);
                 }
