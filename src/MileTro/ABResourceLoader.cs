@@ -56,11 +56,12 @@ namespace MileTro
         {
             if (abRequest != null)
             {
-                // A request that has finished has already created the bundle, so it is unloaded
-                // before the request is dropped to avoid leaking it.
-                if (abRequest.isDone)
+                // Reading assetBundle waits for a request still in progress to finish, so the
+                // bundle it creates is unloaded before the request is dropped to avoid leaking it.
+                AssetBundle pendingBundle = abRequest.assetBundle;
+                if (pendingBundle != null)
                 {
-                    abRequest.assetBundle.Unload(false);
+                    pendingBundle.Unload(false);
                 }
                 abRequest = null;
             }
