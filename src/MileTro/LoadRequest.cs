@@ -164,6 +164,10 @@ namespace MileTro
         public GameObject InstantiateObject()
         {
             CheckFinish();
+            if (AssetBundle == null)
+            {
+                return null;
+            }
             if (IsInstantiated)
             {
                 return InstantiatedObject;
