@@ -90,9 +90,9 @@ namespace MileTro
             while (!isFinished)
             {
                 float now = UnityEngine.Time.realtimeSinceStartup;
-                // This threshold is in seconds, so reportProgress fires only after 500 seconds of
+                // This threshold is in seconds, so reportProgress fires every 0.5 seconds of
                 // loading. Completion itself gives no report here.
-                if (now - start > 500f)  //每500秒报告一次进度
+                if (now - start > 0.5f)  //每0.5秒报告一次进度
                 {
                     if (reportProgress != null)
                     {
