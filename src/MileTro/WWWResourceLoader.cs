@@ -63,6 +63,10 @@ namespace MileTro
                             );
                     }
                 }
+                else if (null != WWW.error)
+                {
+                    WWWLoadError = string.Format("[WWW Load Exception] WWW.error={0}, file={1}", WWW.error, this.Info.assetBundleName);
+                }
                 if (WWWLoadError != null)
                 {
                     LogManager.Instance.Error(WWWLoadError);
