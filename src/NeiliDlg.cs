@@ -146,6 +146,7 @@ public class NeiliDlg : MonoBehaviour
     void OnDestroy()
     {
         IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        PlayerMgr.Instance.Player.Profile.RemoveListener("nlexp", OnExpChanged);
     }
 
     void OnEnable()
@@ -721,7 +722,7 @@ public class NeiliDlg : MonoBehaviour
             int exp = db.QueryInt("exp");
             // times is how many cycles' worth the server granted. Example: 150 exp with expOnce 50
             // gives 3. The tip shows expOnce × times, which drops any remainder.
-            int times = exp / expOnce;
+            int times = expOnce > 0 ? exp / expOnce : 0;
             if (exp > 0)
             {
                 MsgBoxMgr.Instance.ShowTipMessage(string.Format(LanguageMgr.Instance.GetText("NEILIDLG_479", "内力+{0}×<color=#ff696b>{1}</color>"), expOnce, times));
@@ -744,7 +745,7 @@ public class NeiliDlg : MonoBehaviour
         if (RpcResponseUtil.IsSuccessAll(db))
         {
             int exp = db.QueryInt("exp");
-            int times = exp / expOnce;
+            int times = expOnce > 0 ? exp / expOnce : 0;
             if (exp > 0)
             {
                 MsgBoxMgr.Instance.ShowTipMessage(string.Format(LanguageMgr.Instance.GetText("NEILIDLG_499", "内力+{0}×<color=#ff696b>{1}</color>"), expOnce, times));
