@@ -37,7 +37,14 @@ public class NetMessageHandler : MonoBehaviour
                         // The error branch pops the message itself and returns early, so the pop
                         // at the end is skipped. Popping twice would drop the next message.
                         Net_Message.MsgManager.Instance.PopUpMsg();
-                        HandleErrorMsg(outData);
+                        try
+                        {
+                            HandleErrorMsg(outData);
+                        }
+                        catch (Exception ex)
+                        {
+                            Debug.Log("NetMessageHandler- " + outData.head.msgtype + ex.Message + ex.StackTrace);
+                        }
                         return;
                     }
                     var listener = Net_Message.MsgManager.Instance.GetListener((Net_Message.eMsgHeadDefine)outData.head.msgtype);
