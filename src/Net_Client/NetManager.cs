@@ -63,14 +63,33 @@ namespace Net_Client
         /// </summary>
         public void ConnectToServer(string ip, Int32 port, Action<bool, string> cb)
         {
-            connCallback = cb;
-            tcpConnector.ConnectServer(ip, port, ConnectCallback, false);
+            lock (connLock)
+            {
+                connCallback += cb;
+                if (connecting)
+                {
+                    return;
+                }
+                connecting = true;
+            }
+            try
+            {
+                tcpConnector.ConnectServer(ip, port, ConnectCallback, false);
+            }
+            catch
+            {
+                lock (connLock)
+                {
+                    connCallback = null;
+                    connecting = false;
+                }
+                throw;
+            }
         }
 
         public void ConnectToServer(Action<bool, string> cb)
         {
-            connCallback = cb;
-            tcpConnector.ConnectServer(ServerIP, ServerPort, ConnectCallback, false);
+            ConnectToServer(ServerIP, ServerPort, cb);
         }
 
         /// <summary>
@@ -91,10 +110,21 @@ namespace Net_Client
             }
             // This is called on both outcomes; on failure, tcpSession and Connected keep their
             // previous values.
-            connCallback(result, result ? "Connect Successful!" : "Failed to connect server!");
+            Action<bool, string> callbacks;
+            lock (connLock)
+            {
+                callbacks = connCallback;
+                connCallback = null;
+                connecting = false;
+            }
+            callbacks?.Invoke(result, result ? "Connect Successful!" : "Failed to connect server!");
         }
 
         Action<bool, string> connCallback;
+
+        bool connecting;
+
+        readonly object connLock = new object();
 
         /// <summary>
         /// 服务器关闭的回调
