@@ -151,12 +151,15 @@ namespace Net_Message
         /// </summary>
         public MsgData ReadMsg()
         {
-            if (ReceiveQueue.Count > 0)
+            lock (Lock_obj)
             {
-                // Peek leaves the message queued, so the next PopUpMsg returns the same one.
-                return ReceiveQueue.Peek();
+                if (ReceiveQueue.Count > 0)
+                {
+                    // Peek leaves the message queued, so the next PopUpMsg returns the same one.
+                    return ReceiveQueue.Peek();
+                }
+                return null;
             }
-            return null;
         }
 
         #endregion
