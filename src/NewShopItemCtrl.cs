@@ -72,10 +72,14 @@ public class NewShopItemCtrl : MonoBehaviour
         ShowName();
         itemCtrl.SetData(data.Item);
         // Shows the "Understood" mark when the item's para maps to a skill the player already has;
-        // it is never hidden again in this code.
+        // it is hidden otherwise.
         if (bnCommonHelper.GetSkillByItemId(PlayerMgr.Instance.Player, data.Item.QueryInt("para")) != null)
         {
             transform.Find("Understood").gameObject.SetActive(true);
+        }
+        else
+        {
+            transform.Find("Understood").gameObject.SetActive(false);
         }
         icon.sprite = IconMgr.GetBonus(data.Info.cost_type.ToString());
         sellOutOb.SetActive(data.SellOut);
