@@ -99,7 +99,7 @@ public class RankUpFastItem : MonoBehaviour
     /// </summary>
     public Dbase GetDB()
     {
-        if (!State)
+        if (!State || heroLst == null || heroLst.Count == 0)
         {
             return null;
         }
