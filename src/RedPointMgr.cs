@@ -131,9 +131,9 @@ public class RedPointMgr : IRedPointMgr
         bool ret = false;
         foreach (var item in dicCheckList)
         {
-            // This throws when a config row has a null prefabs value. Perform(int) catches its own
+            // A config row with a null prefabs value does not match. Perform(int) catches its own
             // exceptions, but this loop is outside that try.
-            if (item.Value.info.prefabs.Equals(prefabName))
+            if (string.Equals(item.Value.info.prefabs, prefabName))
             {
                 if (Perform(item.Key, db))
                     ret = true;
