@@ -72,6 +72,7 @@ public class SectionCell : MonoBehaviour
         this.txtName.gameObject.SetActive(true);
         this.txtTip.gameObject.SetActive(true);
         this.goWorking.SetActive(false);
+        this.goDemand.SetActive(false);
         this.txtTip.text = LanguageMgr.Instance.GetText("SECTIONCELL_69", "已摆平");
     }
 
@@ -122,6 +123,7 @@ public class SectionCell : MonoBehaviour
         this.txtName.gameObject.SetActive(false);
         this.txtTip.gameObject.SetActive(false);
         this.goWorking.SetActive(false);
+        this.goDemand.SetActive(false);
     }
 
     void OnBtnClick()
