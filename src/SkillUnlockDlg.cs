@@ -70,9 +70,11 @@ public class SkillUnlockDlg : MonoBehaviour
         {
             return;
         }
-        // Condition 0 means no conditions; the unlock button keeps whatever state it had before.
+        // Condition 0 means no conditions; the unlock button is enabled and the tip hidden.
         if (floorInfo.condition == 0)
         {
+            unlockTip.SetActive(false);
+            SetUnlockBtnActive(true);
             return;
         }
 
