@@ -113,8 +113,11 @@ public class StageViewDlg : MonoBehaviour
                     goItem.transform.localScale = goItem.transform.localScale*1.2f;
                     ctrl.SetState(HeroItemState.Chief);
                 }
-                SetName(i, npcInfo.name);
-                SetSkillList(i, npcInfo);
+                if (i < npcLimit)
+                {
+                    SetName(i, npcInfo.name);
+                    SetSkillList(i, npcInfo);
+                }
             }
         }
 
