@@ -199,6 +199,7 @@ public class StuffItemCtrl : MonoBehaviour
         //这边根据装备item信息
         if (stuff.stInfo.type == 5 && txtTime != null)
         {
+            txtTime.gameObject.SetActive(true);
             if(stuff.stInfo.relation == 99)
             {
                 txtTime.text = string.Format(LanguageMgr.Instance.GetText("STUFFITEMCTRL_2", ""), stuff.stInfo.sub_type);
@@ -282,6 +283,7 @@ public class StuffItemCtrl : MonoBehaviour
         //这边根据装备item信息
         if (info.type == 5 && txtTime != null)
         {
+            txtTime.gameObject.SetActive(true);
             if (info.relation == 99)
             {
                 txtTime.text = string.Format(LanguageMgr.Instance.GetText("STUFFITEMCTRL_2", ""), info.sub_type);
