@@ -159,16 +159,16 @@ namespace Swift.Data.Log
             {
                 try
                 {
-                    // Values are written in quotes without escaping; only id is written as a
+                    // Values are written in quotes with JSON escaping; only id is written as a
                     // number.
                     LogFileWriter.WriteLine("{");
 
                     LogFileWriter.WriteLine($"\"id\" : {db.QueryInt("id")},");      
-                    LogFileWriter.WriteLine($"\"title\" : \"{db.QueryString("title")}\",");
-                    LogFileWriter.WriteLine($"\"content\" : \"{db.QueryString("content")}\",");
-                    LogFileWriter.WriteLine($"\"reward_type\" : \"{db.QueryString("reward_type")}\",");
-                    LogFileWriter.WriteLine($"\"reward_result_id\" : \"{db.QueryString("reward_result_id")}\",");
-                    LogFileWriter.WriteLine($"\"reward_count\" : \"{db.QueryString("reward_count")}\"");
+                    LogFileWriter.WriteLine($"\"title\" : \"{EscapeJson(db.QueryString("title"))}\",");
+                    LogFileWriter.WriteLine($"\"content\" : \"{EscapeJson(db.QueryString("content"))}\",");
+                    LogFileWriter.WriteLine($"\"reward_type\" : \"{EscapeJson(db.QueryString("reward_type"))}\",");
+                    LogFileWriter.WriteLine($"\"reward_result_id\" : \"{EscapeJson(db.QueryString("reward_result_id"))}\",");
+                    LogFileWriter.WriteLine($"\"reward_count\" : \"{EscapeJson(db.QueryString("reward_count"))}\"");
                     LogFileWriter.WriteLine("}");
                 }
                 catch (Exception)
@@ -181,6 +181,38 @@ namespace Swift.Data.Log
             // its own file.
             LogFileWriter.Close();
             LogFileWriter = null;
+        }
+
+        private static string EscapeJson(string s)
+        {
+            if (s == null)
+            {
+                return "";
+            }
+
+            var sb = new System.Text.StringBuilder(s.Length);
+            foreach (char c in s)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < 0x20)
+                        {
+                            sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        }
+                        else
+                        {
+                            sb.Append(c);
+                        }
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
         private static string ReadFileString(string path)
