@@ -172,19 +172,23 @@ namespace Swift.Lib {
             }
         }
         void Write(sbyte value) {
+            EnsureCapacity(1);
             this.stream[offset++] = (byte)value;
         }
         void Write(Int16 value) {
+            EnsureCapacity(2);
             this.stream[offset++] = (byte)value;
             this.stream[offset++] = (byte)(value >> 8);
         }
         void Write(Int32 value) {
+            EnsureCapacity(4);
             this.stream[offset++] = (byte)value;
             this.stream[offset++] = (byte)(value >> 8);
             this.stream[offset++] = (byte)(value >> 16);
             this.stream[offset++] = (byte)(value >> 24);
         }
         void Write(Int64 value) {
+            EnsureCapacity(8);
             this.stream[offset++] = (byte)value;
             this.stream[offset++] = (byte)(value >> 8);
             this.stream[offset++] = (byte)(value >> 16);
@@ -195,14 +199,17 @@ namespace Swift.Lib {
             this.stream[offset++] = (byte)(value >> 56);
         }
         void Write(byte value) {
+            EnsureCapacity(1);
             this.stream[offset++] = (byte)value;
         }
         void Write(UInt16 value) {
+            EnsureCapacity(2);
             this.stream[offset++] = (byte)value;
             this.stream[offset++] = (byte)(value >> 8);
         }
 
         void Write(UInt32 value) {
+            EnsureCapacity(4);
             this.stream[offset++] = (byte)value;
             this.stream[offset++] = (byte)(value >> 8);
             this.stream[offset++] = (byte)(value >> 16);
@@ -210,6 +217,7 @@ namespace Swift.Lib {
         }
 
         void Write(UInt64 value) {
+            EnsureCapacity(8);
             this.stream[offset++] = (byte)value;
             this.stream[offset++] = (byte)(value >> 8);
             this.stream[offset++] = (byte)(value >> 16);
@@ -264,8 +272,17 @@ namespace Swift.Lib {
         }
 
         public void WriteBytes(byte[] bytes) {
-            Array.Copy(bytes, 0, this.stream, this.offset, bytes.Length);   //may raise out of range exception
+            EnsureCapacity(bytes.Length);
+            Array.Copy(bytes, 0, this.stream, this.offset, bytes.Length);   //copy into stream buffer
             this.offset += bytes.Length;
+        }
+
+        private void EnsureCapacity(int extra) {
+            int required = this.offset + extra;
+            if (required > this.stream.Length) {
+                int newSize = Math.Max(this.stream.Length * 2, required);
+                Array.Resize(ref this.stream, newSize);
+            }
         }
     } //end class
 } //end namespace
