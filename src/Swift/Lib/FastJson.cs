@@ -342,6 +342,11 @@ public class FastJson {
         JSONType jType = JSONReader.ReadType();
         int len = JSONReader.ReadInt32();
         Type elemType = type.GetElementType();
+        Type listType = null;
+        if (elemType == null && type.IsGenericType && typeof(IList).IsAssignableFrom(type)) {
+            listType = type;
+            elemType = type.GetGenericArguments()[0];
+        }
         IList arr = null;
         if (elemType != null) {
             arr = new ArrayList();
@@ -419,6 +424,13 @@ public class FastJson {
             } else {
                 arr[i] = jsonOb;
             }
+        }
+        if (listType != null) {
+            IList list = Activator.CreateInstance(listType) as IList;
+            foreach (object item in arr) {
+                list.Add(item);
+            }
+            return list;
         }
         if (elemType != null) {
             return (arr as ArrayList).ToArray(elemType);
