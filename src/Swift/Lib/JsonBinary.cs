@@ -181,6 +181,7 @@ namespace Swift.Lib
 		private PacketReader reader;
 		private List<string> shareStringList;
 		private bool useShareString;
+		private int shareStringEndSeek;
 
 		public JsonBinaryReader(PacketReader reader)
 		{
@@ -190,7 +191,10 @@ namespace Swift.Lib
 		public object Decode()
 		{
 			this.InitShareStringEnv();	// 初始化共享字符串环境
-			return this.ReadValue();
+			object value = this.ReadValue();
+			if (this.useShareString)
+				this.reader.Seek = this.shareStringEndSeek;
+			return value;
 		}
 
 		private Dictionary<int, object> ReadIntDictionary()
@@ -529,6 +533,7 @@ namespace Swift.Lib
 				{
 					this.shareStringList.Add(this.reader.ReadString());
 				}
+				this.shareStringEndSeek = this.reader.Seek;
 				// Returns to the start of the root value after the table, which sits at the end of
 				// the data.
 				this.reader.Seek = fseek;
