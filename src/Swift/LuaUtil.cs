@@ -17,7 +17,13 @@ namespace Swift
                 string tmp = v.ToString();
                 tmp = tmp.Replace("\\", "\\\\");
                 tmp = tmp.Replace("\"", "\\\"");
+                tmp = tmp.Replace("\r", "\\r");
+                tmp = tmp.Replace("\n", "\\n");
                 return "\"" + tmp + "\"";
+            }
+            if (v is bool)
+            {
+                return (bool)v ? "true" : "false";
             }
             return v.ToString();
         }
