@@ -558,7 +558,8 @@ namespace Swift
 
                 if (!willRaiseEvent)
                 {
-                    OnReceived(this.socket, recvSAEA);
+                    Socket sock = this.socket;
+                    ThreadPool.QueueUserWorkItem(state => OnReceived(sock, recvSAEA));
                 }
             }
             catch (System.Exception ex)
@@ -1344,12 +1345,33 @@ namespace Swift
                 datas[i + 1] = pw.ToArray();
             }
 
+            if (!isConnected) return;
+
+            bool startSend = false;
             lock (this.toBeSendQueue)
             {
+                if (isSending)
+                {
+                    for (int k = 0, num = datas.Length; k < num; ++k)
+                    {
+                        toBeSendQueue.Enqueue(new ArraySegment<byte>(datas[k]));
+                    }
+                }
+                else
+                {
+                    isSending = true;
+                    startSend = true;
+                }
+            }
+
+            if (startSend)
+            {
+                ArraySegment<byte>[] sendingList = new ArraySegment<byte>[datas.Length];
                 for (int k = 0, num = datas.Length; k < num; ++k)
                 {
-                    Send(datas[k]);
+                    sendingList[k] = new ArraySegment<byte>(datas[k]);
                 }
+                SendToSocket(new SendingQueue(sendingList));
             }
         }
         #endregion
