@@ -233,7 +233,10 @@ namespace TalteBex
                 FileInfo finfo = new FileInfo(filePath);
 
                 if (finfo.Exists && !isHttp)
+                {
                     finfo.Delete();
+                    finfo.Refresh();
+                }
                 
                 if (finfo.Exists)
                 {
