@@ -157,7 +157,7 @@ namespace TalteBex
 
             newBuffer.WriteInt(uncmpBuf.Length);
             newBuffer.WriteInt(checksum);
-            newBuffer.WriteInt(unknow);
+            newBuffer.WriteByte(unknow);
             return uncmpBuf;
         }
     }
