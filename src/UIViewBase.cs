@@ -22,6 +22,11 @@ public class UIViewBase : MonoBehaviour
     private HashSet<EventTriggerListener> Listeners = new HashSet<EventTriggerListener>();
 
     /// <summary>
+    /// Click wrappers registered per object and action, so a handler can be removed again.
+    /// </summary>
+    private Dictionary<(GameObject, Action), List<UnityAction<PointerEventData>>> clickWrappers = new Dictionary<(GameObject, Action), List<UnityAction<PointerEventData>>>();
+
+    /// <summary>
     /// 显示
     /// </summary>
     public virtual void Show()
@@ -326,21 +331,32 @@ public class UIViewBase : MonoBehaviour
         EventTriggerListener eventTrigger = EventTriggerListener.Get(btn);
         // Each call adds another wrapper, so registering the same action twice runs it twice per
         // click.
-        eventTrigger.onPointerClick.AddListener(
-            (PointerEventData data) => {
+        UnityAction<PointerEventData> wrapper = (PointerEventData data) => {
                 action();
-            }
-        );
+            };
+        eventTrigger.onPointerClick.AddListener(wrapper);
+        if (!clickWrappers.TryGetValue((btn, action), out List<UnityAction<PointerEventData>> wrappers))
+        {
+            wrappers = new List<UnityAction<PointerEventData>>();
+            clickWrappers[(btn, action)] = wrappers;
+        }
+        wrappers.Add(wrapper);
         Listeners.Add(eventTrigger);
     }
 
     public void RemoveClickListener(GameObject btn, Action action)
     {
         EventTriggerListener eventTrigger = EventTriggerListener.Get(btn);
-        eventTrigger.onPointerClick.RemoveListener((PointerEventData data) => {
-            action();
+        if (clickWrappers.TryGetValue((btn, action), out List<UnityAction<PointerEventData>> wrappers) && wrappers.Count > 0)
+        {
+            UnityAction<PointerEventData> wrapper = wrappers[wrappers.Count - 1];
+            wrappers.RemoveAt(wrappers.Count - 1);
+            if (wrappers.Count == 0)
+            {
+                clickWrappers.Remove((btn, action));
+            }
+            eventTrigger.onPointerClick.RemoveListener(wrapper);
         }
-        );
     }
 
     public void AddBegDraginListener(GameObject obj, Action<PointerEventData, GameObject> action)
