@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DraroTia;
 using Swift;
@@ -70,9 +71,9 @@ namespace Game.Config
                 var dataArr = str.Split(spliter);
                 foreach (var value in dataArr)
                 {
-                    // float.TryParse uses the current culture, so the decimal separator follows
+                    // Parsed with the invariant culture, so '.' is the decimal separator whatever
                     // the device locale.
-                    if (float.TryParse(value, out tval))
+                    if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out tval))
                     {
                         rst.Add(tval);
                     }
