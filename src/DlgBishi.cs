@@ -68,6 +68,13 @@ public class DlgBishi : MonoBehaviour
 
         JumpRegister();
     }
+    private void OnDestroy()
+    {
+        PlayerMgr.Instance.Player.Profile.RemoveListener("mstage", OnMainStageChange);
+        PlayerMgr.Instance.Player.Profile.RemoveListener("tstage", OnTowerChange);
+        PlayerMgr.Instance.Player.Profile.RemoveListener("trial", OnTrialChange);
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("103", OnChallengeTimesChange);
+    }
     private void Start()
     {
     }

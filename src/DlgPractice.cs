@@ -151,6 +151,7 @@ public class DlgPractice : MonoBehaviour
     void OnDestroy()
     {
         IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        OnPracticeSelected(false);
     }
 
     public void Update()
@@ -1005,8 +1006,6 @@ public class DlgPractice : MonoBehaviour
     {
         if (isOn)
         {
-            // Added on the GrowProfile, while every removal below targets Profile, so the "cond"
-            // listener is added each time the tab is selected.
             PlayerMgr.Instance.Player.GrowProfile.AddListener("cond", OnConditionChanged);
             PlayerMgr.Instance.Player.Profile.AddListener("fatigue", OnFatigueChanged);
             PlayerMgr.Instance.Player.Profile.AddListener("fglmta", OnFatigueChanged);
@@ -1056,6 +1055,7 @@ public class DlgPractice : MonoBehaviour
             PlayerMgr.Instance.Player.Profile.RemoveListener("phase", OnPhaseChanged);
             PlayerMgr.Instance.Player.Profile.RemoveListener("age", OnAgeChanged);
             PlayerMgr.Instance.Player.Profile.RemoveListener("agecyc", OnAgeCycleChanged);
+            PlayerMgr.Instance.Player.GrowProfile.RemoveListener("cond", OnConditionChanged);
 
             // Leaving the tab stops any running GrowAnim and clears its partial ring fills.
             // Otherwise the coroutine would keep writing counters while the screen is hidden.

@@ -559,4 +559,9 @@ public class MapDlg : MonoBehaviour
             PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("103", OnTimesChanged);
         }
     }
+
+    void OnDestroy()
+    {
+        OnMapSelected(false);
+    }
 }

@@ -139,11 +139,11 @@ public class ShopDlg : MonoBehaviour
 
     void OnDestroy()
     {
-        // Mirrors the removals in OnShopSelected so a destroyed dialog is not called back; the
-        // "33" statistic listener is not removed here.
+        // Mirrors the removals in OnShopSelected so a destroyed dialog is not called back.
         PlayerMgr.Instance.Player.Profile.RemoveListener("money", OnMoneyChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("gem", OnGemChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("dCoin", OnDisbandChanged);
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("33", OnRefreshTimesChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("lmsrft", OnLastRefreshTimeChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("lmrt", OnLastRefreshTimeChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("lmonrt", OnLastRefreshTimeChanged);

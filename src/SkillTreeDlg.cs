@@ -42,14 +42,14 @@ public class SkillTreeDlg : MonoBehaviour
         // UnregisterSyncRoutine in OnDestroy.
         IDirtyObject.RegisterSyncRoutine(SyncConst.PLAYER, this.GetInstanceID().ToString(), OnSyncPlayerData);
 
-        // Rebuilds on any change to the "skf" value; no matching removal of this listener is
-        // shown.
+        // Rebuilds on any change to the "skf" value; the listener is removed in OnDestroy.
         PlayerMgr.Instance.Player.GrowProfile.AddListener("skf", OnSkillFloorChanged);
     }
 
     void OnDestroy()
     {
         IDirtyObject.UnregisterSyncRoutine(SyncConst.PLAYER, this.GetInstanceID().ToString());
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("skf", OnSkillFloorChanged);
     }
 
     /// <summary>

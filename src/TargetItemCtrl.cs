@@ -35,8 +35,7 @@ public class TargetItemCtrl : MonoBehaviour
 
         btnReceive.onClick.AddListener(OnItemClick);
 
-        // The listeners are added in Awake and never removed in the shown code, so they keep
-        // calling ShowInfo on this object.
+        // The listeners are added in Awake and removed in OnDestroy.
         PlayerMgr.Instance.Player.GrowProfile.AddListener("eplist", OnExpectChanged);
 
         PlayerMgr.Instance.Player.StatisticProfile.AddListener("45", OnExpectChanged);
@@ -52,6 +51,25 @@ public class TargetItemCtrl : MonoBehaviour
         PlayerMgr.Instance.Player.GrowProfile.AddListener("bdlvl", OnExpectChanged);
         PlayerMgr.Instance.Player.GrowProfile.AddListener("bgflvl", OnExpectChanged);
         PlayerMgr.Instance.Player.GrowProfile.AddListener("brdlvl", OnExpectChanged);
+    }
+
+    private void OnDestroy()
+    {
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("eplist", OnExpectChanged);
+
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("45", OnExpectChanged);
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("35", OnExpectChanged);
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("24", OnExpectChanged);
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("21", OnExpectChanged);
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("22", OnExpectChanged);
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("47", OnExpectChanged);
+        PlayerMgr.Instance.Player.StatisticProfile.RemoveListener("48", OnExpectChanged);
+
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("bmlvl", OnExpectChanged);
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("bglvl", OnExpectChanged);
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("bdlvl", OnExpectChanged);
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("bgflvl", OnExpectChanged);
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("brdlvl", OnExpectChanged);
     }
 
     private void OnEnable()

@@ -24,7 +24,17 @@ public class TowerDlg : MonoBehaviour
             gameObject.SetActive(false);
         });
         // A won tower fight moves the rows on.
-        PlayerMgr.Instance.Player.Profile.AddListener("tstage", (oldVal, newVal) => Refresh());
+        PlayerMgr.Instance.Player.Profile.AddListener("tstage", OnTowerChanged);
+    }
+
+    void OnDestroy()
+    {
+        PlayerMgr.Instance.Player.Profile.RemoveListener("tstage", OnTowerChanged);
+    }
+
+    void OnTowerChanged(object oldVal, object newVal)
+    {
+        Refresh();
     }
 
     void OnEnable()
