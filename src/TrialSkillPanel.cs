@@ -184,7 +184,7 @@ public class TrialSkillPanel : MonoBehaviour
         {
             // Only drops from another slot tagged "SkillSlot" swap. Dropping a slot onto itself is
             // ignored.
-            if (target != tss1 && target.tag == "SkillSlot")
+            if (target != tss1.gameObject && target.tag == "SkillSlot")
             {
                 Swap(target, tss1.gameObject);
             }
@@ -201,7 +201,7 @@ public class TrialSkillPanel : MonoBehaviour
         tss2.GetComponent<DragCtrl>().onEndDrag = SetPos;
         tss2.GetComponent<DropCtrl>().onBatHeroDrop = (target) =>
         {
-            if (target != tss2 && target.tag == "SkillSlot")
+            if (target != tss2.gameObject && target.tag == "SkillSlot")
             {
                 Swap(target, tss2.gameObject);
             }
@@ -218,7 +218,7 @@ public class TrialSkillPanel : MonoBehaviour
         tss3.GetComponent<DragCtrl>().onEndDrag = SetPos;
         tss3.GetComponent<DropCtrl>().onBatHeroDrop = (target) =>
         {
-            if (target != tss3 && target.tag == "SkillSlot")
+            if (target != tss3.gameObject && target.tag == "SkillSlot")
             {
                 Swap(target, tss3.gameObject);
             }
