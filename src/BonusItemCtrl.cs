@@ -61,6 +61,7 @@ public class BonusItemCtrl : MonoBehaviour
             case 5:
                 if (txtTime != null)
                 {
+                    txtTime.gameObject.SetActive(true);
                     if (info.relation == 99)
                     {
                         //已满
@@ -74,7 +75,7 @@ public class BonusItemCtrl : MonoBehaviour
 
                 break;
             default:
-                // The time line is hidden for other types and is never shown again by this class.
+                // The time line is hidden for other types; type 5 shows it again.
                 if (null != txtTime)
                 {
                     txtTime.gameObject.SetActive(false);
