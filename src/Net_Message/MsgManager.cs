@@ -39,7 +39,9 @@ namespace Net_Message
             }
 
             if (ReceiveQueue != null) {
-                ReceiveQueue.Clear();
+                lock (Lock_obj) {
+                    ReceiveQueue.Clear();
+                }
             }
         }
 
