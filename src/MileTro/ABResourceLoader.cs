@@ -21,6 +21,8 @@ namespace MileTro
             }
             if (abRequest != null)
             {
+                if (abRequest.assetBundle != null)
+                    abRequest.assetBundle.Unload(false);
                 abRequest = null;
             }
             base.Dispose();
