@@ -36,7 +36,7 @@ public static class CommonLayer
         // Records the local tick at sync so later reads add only the elapsed time, unaffected by
         // changes to the device clock.
         ClientStartTick = Convert.ToInt64(UnityEngine.Time.realtimeSinceStartup * 1000);
-        clientStartTime = System.DateTime.Now;
+        clientStartTime = System.DateTime.UtcNow;
     }
 
     public static int GetServerTimeInSec()
@@ -67,7 +67,7 @@ public static class CommonLayer
 
     public static bool CheckTimeisSync()
     {
-        int clienttime = (int)(DateTime.Now - clientStartTime).TotalSeconds;
+        int clienttime = (int)(DateTime.UtcNow - clientStartTime).TotalSeconds;
         // ClientStartTick / 1000 is integer division, so whole seconds are subtracted from a float
         // seconds value.
         int servertime = (int)(UnityEngine.Time.realtimeSinceStartup - ClientStartTick / 1000);
