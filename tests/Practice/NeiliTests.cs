@@ -129,6 +129,23 @@ namespace Tests.Practice
         }
 
         [Fact]
+        public void BreathingAtTheExpCapStillRefreshesTheCount()
+        {
+            using (Client g = Open(20000, 3, 0))
+            {
+                g.Reply = (id, a) => Client.Update("playerP", new Dbase("txtimes", 2));
+                GameObject dlg = Show();
+                string before = Get<Text>(dlg, "txtBreatheCnt").text;
+                Press(dlg, true);
+                g.Net.Run(2);
+                Press(dlg, false);
+                g.Sent(MsgID.CMD_NEILI_TIAOXI);
+                g.Net.Run(0.3);
+                Assert.NotEqual(before, Get<Text>(dlg, "txtBreatheCnt").text);
+            }
+        }
+
+        [Fact]
         public void QuickBreathingIsOfferedWithABreathPill()
         {
             using (Client g = Open(0, 3, 0))
