@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -30,6 +31,25 @@ namespace Tests.Start
                 Assert.Contains(cfg.GetShopInfo(9002), cfg.GetShopByStage(10, 0)[2]);
                 Assert.Equal(new[] { 1, 3 }, cfg.GetTrialInfo(1).Categories);
                 Assert.Equal(new[] { 3, 5, 3, 3, 3, 3 }, cfg.GetPhaseInfo(1).growthrates);
+            }
+        }
+
+        [Fact]
+        public void DecimalsReadTheSameUnderACommaDecimalCulture()
+        {
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (new Boot(false))
+                {
+                    Assert.Equal(1.5f, ConfigMgr.Instance.GetHeroInfo(1001).hp_grow);
+                    Assert.Equal(0.5f, ConfigMgr.Instance.GetPhaseInfo(1).convertrates[1]);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
             }
         }
 
