@@ -1,4 +1,5 @@
 using Swift.Lib;
+using Swift.Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -241,6 +242,20 @@ namespace Tests.UI
                     Assert.False(Get<Transform>(quiz, "tip").gameObject.activeSelf);
                 }
                 Assert.False(quiz.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void ARefusedQuizAnswerShowsTheSameQuestionAgain()
+        {
+            using (MainScreen m = new MainScreen())
+            {
+                m.Game.Reply = (id, a) => id == MsgID.CMD_INIT_CHOICE ? RpcResponseUtil.CommonError("bad") : null;
+                Transform question = Get<Transform>(DlgMgr.Instance.FindDlg("InitialDlg"), "Q1");
+                Tap(question.Find("option3/answer").gameObject);
+                Engine.Frame(4f);
+                m.Game.Sent(MsgID.CMD_INIT_CHOICE);
+                Assert.True(question.gameObject.activeSelf);
             }
         }
     }
