@@ -24,8 +24,11 @@ namespace Tests.Map
                 Click(dlg, "bg");
                 Assert.Equal("Tap the map to travel", Get<Text>(dlg, "desc").text);
                 Click(dlg, "bg");
+                Click(dlg, "bg");
+                Click(dlg, "bg");
 
                 Dbase sent = g.Sent(3750);
+                Assert.Single(g.Requests.FindAll(r => r.Key == 3750));
                 Assert.Equal(6201, sent.QueryInt("stage"));
                 Assert.Equal(StageType.Special, sent.QueryInt("type"));
                 Assert.Equal(10104, sent.QueryInt("cid"));
