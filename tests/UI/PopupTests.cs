@@ -92,6 +92,10 @@ namespace Tests.UI
                 box.btnConfirm.onClick.Invoke();
                 Assert.Equal(1, ok);
                 Assert.Equal(1, cancel);
+
+                SingleInstance<MsgBoxMgr>.Instance.ShowInputMessage("Key", s => { });
+                box.btnCancel.onClick.Invoke();
+                Assert.Equal(1, cancel);
             }
         }
 
