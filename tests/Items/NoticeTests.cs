@@ -61,9 +61,9 @@ namespace Tests.Items
             Get<Transform>(list, "tfContent").GetComponentInChildren<NoticeItemCtrl>().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
-        static Dbase Notice()
+        static Dbase Notice(string title = "Gift")
         {
-            return new Dbase("id", 7, "title", "Gift", "content", "For you", "reward_type", "3", "reward_result_id", "0", "reward_count", "100");
+            return new Dbase("id", 7, "title", title, "content", "For you", "reward_type", "3", "reward_result_id", "0", "reward_count", "100");
         }
 
         [Fact]
@@ -95,11 +95,11 @@ namespace Tests.Items
             using (Client g = Login(true))
             {
                 Open();
-                NoticeHelper.WriteNotice(Notice());
+                NoticeHelper.WriteNotice(Notice("Say \"hi\""));
                 TapNotice();
                 Assert.Equal(0, Screens.Count(g, 4501));
                 GameObject info = DlgMgr.Instance.FindDlg("NoticeInfoDlg");
-                Assert.Equal("Gift", Get<UnityEngine.UI.Text>(info, "txtTitle").text);
+                Assert.Equal("Say \"hi\"", Get<UnityEngine.UI.Text>(info, "txtTitle").text);
 
                 Click(info, "btnDelete");
                 Assert.Equal(7, g.Sent(4503).QueryInt("id"));
