@@ -138,6 +138,8 @@ namespace Tests.Practice
 
                 Click(FloorRow(tree, 3), "lockicon");
                 Assert.False(Get<Button>(unlock, "btnUnlock").gameObject.activeSelf);
+                // Floor 3 has no conditions: the tip left over from floor 2 is gone.
+                Assert.False(unlock.GetComponent<UICtrlPair>().GetCtrl("unlockTip").activeSelf);
             }
         }
 
