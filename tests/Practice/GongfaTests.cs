@@ -113,6 +113,8 @@ namespace Tests.Practice
                 dlg = ShowGongfa();
                 Assert.True(Shown(dlg, "btnUpgrade"));
                 Assert.Equal("<color=red>0</color> / 1", Get<Text>(dlg, "txtCount").text);
+                // Point 2 is next, so neither of floor 1's two points (2, 3) is reached yet.
+                Assert.Equal(string.Format(LanguageMgr.Instance.GetText("GONGFADLG_209"), 1, 0, 2), Get<Text>(dlg, "txtProgress").text);
 
                 g.Give("growP", new Dbase("gf", new Dbase("1", 3)));
                 dlg = ShowGongfa();
