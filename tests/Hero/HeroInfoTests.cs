@@ -47,6 +47,27 @@ namespace Tests.HeroScreens
         }
 
         [Fact]
+        public void TheHeroTabRebuiltByTheLanguageSwitchFollowsTheHealth()
+        {
+            using (Client g = Screens.Login())
+            {
+                // A fresh game has no tab listeners yet (earlier tests' hero tabs leave theirs).
+                DlgStateMgr.Instance.Init();
+                Screens.ShowHeroInfo();
+                DlgStateMgr.Instance.SetDlgState(DlgStateMgr.enumWinType.Select, MainDlgState.hero, true);
+                // The language switch destroys every screen while the tab is selected; the tab is then opened again.
+                DlgMgr.Instance.DestroyAllDlg();
+                Engine.Frame();
+                GameObject info = Screens.ShowHeroInfo();
+                DlgStateMgr.Instance.SetDlgState(DlgStateMgr.enumWinType.Select, MainDlgState.hero, true);
+
+                g.Give("playerP", new Dbase("qx", 5000));
+                Assert.Equal("5000", Prop(info, "hp"));
+                Assert.Empty(g.Errors);
+            }
+        }
+
+        [Fact]
         public void LevelUpShowsItsCostSendsUpLevelAndTheTipAfter()
         {
             using (Client g = ToLevelUp(1000))
