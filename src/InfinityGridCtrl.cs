@@ -24,7 +24,7 @@ public class InfinityGridCtrl : MonoBehaviour
     private int constraintCount; //每行个数
     private float childX; //子集x
     private float childY; //子集y
-    private float cybeLia; //间隔X
+    private float spaceX; //间隔X
     private float spaceY; //间隔Y
     private float rectUp; //上边界
     private float rectDown; //下边界
@@ -50,7 +50,7 @@ public class InfinityGridCtrl : MonoBehaviour
         childY = gridLayoutGroup.cellSize.y;
         viewPortX = scrollRect.GetComponent<RectTransform>().sizeDelta.x;
         viewPortY = scrollRect.GetComponent<RectTransform>().sizeDelta.y;
-        cybeLia = gridLayoutGroup.spacing.x;
+        spaceX = gridLayoutGroup.spacing.x;
         spaceY = gridLayoutGroup.spacing.y;
 
         // Two spare rows cover partly visible rows at both edges, e.g. a 600 high viewport with
@@ -103,7 +103,7 @@ public class InfinityGridCtrl : MonoBehaviour
             UpdateChildrenInfoCallback(i, cs);
             // Cells are placed by hand: column index times the cell pitch along x, row times the
             // pitch down y, offset by pivots so the grid starts at the content's top left.
-            cs.anchoredPosition = new Vector2(childX * cs.pivot.x + ((i % constraintCount) * (childX + cybeLia)) - rectTransform.sizeDelta.x * rectTransform.pivot.x, -childY * cs.pivot.y - ((i / constraintCount) * (childY + spaceY)));
+            cs.anchoredPosition = new Vector2(childX * cs.pivot.x + ((i % constraintCount) * (childX + spaceX)) - rectTransform.sizeDelta.x * rectTransform.pivot.x, -childY * cs.pivot.y - ((i / constraintCount) * (childY + spaceY)));
             children.Add(cs);
         }
 
