@@ -184,13 +184,13 @@ public class DlgEquipInfo : MonoBehaviour {
     string equipScore = string.Empty;
     //强化增幅比例
     float raito = ConfigHelper.GetEquipEnhanceRatio(itemId, level);
-    int bangderlt = bnCommonHelper.ForceScoreCalc_Equip(itemId);
+    int baseScore = bnCommonHelper.ForceScoreCalc_Equip(itemId);
     if (level == 0) {
-      equipScore = bangderlt.ToString();
+      equipScore = baseScore.ToString();
     } else {
-      int daderlt = (int)Math.Round(bangderlt * raito / 100f);
-      equipScore = string.Format("{0} <color=#cefbde>+ {1}</color>", bangderlt,
-      daderlt);
+      int enhanceBonus = (int)Math.Round(baseScore * raito / 100f);
+      equipScore = string.Format("{0} <color=#cefbde>+ {1}</color>", baseScore,
+      enhanceBonus);
     }
 
     txtScore.text = string.Format(LanguageMgr.Instance.GetText("DLGEQUIPINFO_131", "战斗力：{0}"), equipScore);
@@ -236,16 +236,16 @@ public class DlgEquipInfo : MonoBehaviour {
       } else {
         // The bonus is rounded in stored units before scaling. For example, val 350 at ratio 10
         // gives 35, shown as +0.35%.
-        int dader = (int)Math.Round(val * raito / 100f);
+        int bonus = (int)Math.Round(val * raito / 100f);
         pro = string.Format("{0}：{1:F2}% <color=#cefbde>+ {2:F2}%</color>", title, val / 100f,
-          dader / 100f);
+          bonus / 100f);
       }
     } else {
       if (level == 0) {
         pro = string.Format("{0}：{1}", title, val);
       } else {
-        int dader = (int)Math.Round(val * raito / 100f);
-        pro = string.Format("{0}：{1} <color=#cefbde>+ {2}</color>", title, val, dader);
+        int bonus = (int)Math.Round(val * raito / 100f);
+        pro = string.Format("{0}：{1} <color=#cefbde>+ {2}</color>", title, val, bonus);
       }
     }
     var go = GameObjectUtil.CreateItem(goPropItem, tsPropList);
