@@ -194,8 +194,8 @@ public class ChallengeDlg : MonoBehaviour {
 
     private void ShowRedPoint()
     {
-        var stepood = PlayerMgr.Instance.Player.Profile.MainStage;
-        autoRedP.SetActive(stepood >= GlobalConst.AutoBatStage && !ConfigHelper.IsLastStage(stepood, 1) && !RedPointHelper.Instance.CheckKnown("AutoBat"));
+        var mainStage = PlayerMgr.Instance.Player.Profile.MainStage;
+        autoRedP.SetActive(mainStage >= GlobalConst.AutoBatStage && !ConfigHelper.IsLastStage(mainStage, 1) && !RedPointHelper.Instance.CheckKnown("AutoBat"));
         batRedP.SetActive(false);
     }
 
