@@ -238,8 +238,8 @@ public class TrialSkillPanel : MonoBehaviour
 
     void SelectSkill(int gid, int index)
     {
-        DlgSelectSkill dissk = DlgMgr.Instance.ShowDlg("Hero/DlgSelectSkill", DlgGroup.Middle).GetComponent<DlgSelectSkill>();
-        if (dissk != null)
+        DlgSelectSkill selectSkillDlg = DlgMgr.Instance.ShowDlg("Hero/DlgSelectSkill", DlgGroup.Middle).GetComponent<DlgSelectSkill>();
+        if (selectSkillDlg != null)
         {
             //设置存在技能
             int existGid = 0;
@@ -258,7 +258,7 @@ public class TrialSkillPanel : MonoBehaviour
                     break;
             }
             // A copy of skills is passed, so the dialog cannot change this panel's array.
-            dissk.SetData_Normal(index, existGid, gid, new List<int>(skills), (slot, token) =>
+            selectSkillDlg.SetData_Normal(index, existGid, gid, new List<int>(skills), (slot, token) =>
             {
                 // The returned token is resolved to a skill. An unknown token leaves the slots
                 // unchanged and raises no event.
