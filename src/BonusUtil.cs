@@ -91,12 +91,12 @@ public class BonusUtil
         foreach (var item in tempLst)
         {
             int id = item.QueryInt("para");
-            var compost = ConfigMgr.Instance.GetItemComposeInfo(id);
+            var composeInfo = ConfigMgr.Instance.GetItemComposeInfo(id);
             // Items without compose info are not grouped and always stay.
-            if (compost == null)
+            if (composeInfo == null)
                 continue;
 
-            int group = compost.group;
+            int group = composeInfo.group;
             if (!cleanDic.ContainsKey(group))
             {
                 cleanDic.Add(group, item);
