@@ -13,8 +13,8 @@ public class GridCell : MonoBehaviour
     private const int StateCompleted = 3;
     private const int CategoryBattling = 1;
     private const int CategoryTower = 2;
-    private const int CategoryKunen = 3;
-    private const int CategoryTrial = 4;
+    private const int CategoryTrial = 3;
+    private const int CategoryDialogue = 4;
     private const int BossFlag = 2;
 
     private Image imgIcon;
@@ -101,13 +101,13 @@ public class GridCell : MonoBehaviour
         ChangeColor(txtName, "#FFF773"); 
         switch (info.category)
         {
-            case CategoryKunen:
+            case CategoryTrial:
                 ChangeColor(imgBg, "#743D04");
                 break;
             case CategoryTower:
                 ChangeColor(imgBg, "#551964");
                 break;
-            case CategoryTrial:
+            case CategoryDialogue:
                 ChangeColor(imgBg, "#095817");
                 break;
             case CategoryBattling:

@@ -22,7 +22,7 @@ public class MapDlg : MonoBehaviour
     private const int StateUnlocked = 2;
     private const int StateCompleted = 3;
     private const int CategoryTower = 2;
-    private const int CategoryKunen = 3;
+    private const int CategoryTrial = 3;
     private const int FuncEnter = 407;
     private const int JumpGet = 404;
     private const int JumpSectionMap = 405;
@@ -132,11 +132,11 @@ public class MapDlg : MonoBehaviour
                     RedPointHelper.Instance.SetKnown("FirstTower");
                 }
             }
-            if(info.category == CategoryKunen && !RedPointHelper.Instance.CheckKnown("FirstTrial"))
+            if(info.category == CategoryTrial && !RedPointHelper.Instance.CheckKnown("FirstTrial"))
             {
                 RedPointHelper.Instance.SetKnown("FirstTrial");
             }
-            if (info.category == CategoryTower || info.category == CategoryKunen)
+            if (info.category == CategoryTower || info.category == CategoryTrial)
             {
                 LoadLastTimes();
             }
