@@ -43,7 +43,7 @@ namespace Swift{
         } 
 
         //时间计算（返回ms）
-        public double TasteTime
+        public double ElapsedMilliseconds
         {
             get
             {

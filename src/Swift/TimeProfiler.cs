@@ -56,7 +56,7 @@ namespace Swift
                 return;
             }
             ProfileData data = tMap[name];
-            float time = (float)data.timer.TasteTime;
+            float time = (float)data.timer.ElapsedMilliseconds;
             data.timer.Stop();
             data.time += time;
             data.count++;
