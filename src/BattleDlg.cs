@@ -217,7 +217,6 @@ public class BattleDlg : MonoBehaviour
 
     private void SetAmp()
     {
-        int stg = data.QueryInt("stageId"); // not used
         showAmp2 = FuncActivateMgr.Instance.CheckFuncActive(1015, false);
         showAmp4 = FuncActivateMgr.Instance.CheckFuncActive(1016, false);
         showSkip = FuncActivateMgr.Instance.CheckFuncActive(1018, false);
