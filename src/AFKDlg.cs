@@ -153,7 +153,7 @@ public class AFKDlg : MonoBehaviour
     void OnGetBtn()
     {
         Swift.Lib.Dbase para = new Swift.Lib.Dbase();
-        GameSession.Instance.SendAsyn(3500, para, (res) => {
+        GameSession.Instance.SendAsyn(MsgID.CMD_AFK_GET, para, (res) => {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {
                 SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));

@@ -74,7 +74,7 @@ public class ActivityItemCtrl : MonoBehaviour {
             args.Add("para", item.para);
             // Only an unclaimed, reached milestone is claimed, through the locking send; the panel
             // is redrawn after success so the node shows as received.
-            GameSession.Instance.SendAsyn_Lock(3301, args, delegate (Dbase res) {
+            GameSession.Instance.SendAsyn_Lock(MsgID.CMD_ACTIVITY_RECEIVE, args, delegate (Dbase res) {
                 if (!RpcResponseUtil.IsSuccessAll(res)) {
                     SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
                     return;

@@ -130,7 +130,7 @@ public class AsynLoginRequest
 	{
 		this.CurClient = new RpcClient();
 		this.CurClient.OnConectionLost += _OnConnectionLost;
-		MessageDispatcher.RegisterCallback( 1005, OnBeKicked );
+		MessageDispatcher.RegisterCallback( MsgID.MSG_KICK_PLAYER, OnBeKicked );
 		this.CurState = WAIT_CONNECT_LS;
 		this.CurClient.TryToConnect( this.LSIp, this.LSPort, delegate ( bool succ, RpcConnection conn, string errDesc )
 			{

@@ -571,7 +571,7 @@ public class BattleDlg : MonoBehaviour
 
             // The win is reported before the summary opens, and the summary uses the bonus list
             // from the reply. If the request fails, only a tip is shown and no summary appears.
-            GameSession.Instance.SendAsyn(3750, info,
+            GameSession.Instance.SendAsyn(MsgID.CMD_EXPLORE, info,
                 (Dbase res) =>
                 {
                     if (!RpcResponseUtil.IsSuccessAll(res))

@@ -123,7 +123,7 @@ public class CourseLearnDlg : MonoBehaviour
 
         // The request is asynchronous; the list is refreshed only in the callback after the server
         // confirms.
-        GameSession.Instance.SendAsyn(3910, db, OnLearnCallback, true);
+        GameSession.Instance.SendAsyn(MsgID.CMD_COURSE_LEARN, db, OnLearnCallback, true);
     }
 
     void OnLearnCallback(Dbase db)

@@ -176,7 +176,7 @@ public class DlgConversation : MonoBehaviour
         data.Add("cid", cellid);
         // Request 3750 marks the stage as passed. On failure the dialogue closes with no reward.
         // On success the last line's route is followed and the reward dialog is shown.
-        GameSession.Instance.SendAsyn(3750, data, delegate (Dbase res)
+        GameSession.Instance.SendAsyn(MsgID.CMD_EXPLORE, data, delegate (Dbase res)
         {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {

@@ -545,7 +545,7 @@ public class DlgEnhance : MonoBehaviour {
         args.Add("etoken", st.Token);
         args.Add("mat", mat.ToString());
 
-        GameSession.Instance.SendAsyn(3200, args, Enchance_Callback, true, 4000, false);
+        GameSession.Instance.SendAsyn(MsgID.CMD_EQUIP_ENHANCE, args, Enchance_Callback, true, 4000, false);
     }
 
     /// <summary>

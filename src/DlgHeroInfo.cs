@@ -338,7 +338,7 @@ public class DlgHeroInfo : MonoBehaviour
         {
             Dbase args = new Dbase();
             args.Add("token", token);
-            GameSession.Instance.SendAsyn(3100, args, UpLevel_Callback);
+            GameSession.Instance.SendAsyn(MsgID.CMD_HERO_UPLEVEL, args, UpLevel_Callback);
         });
     }
 
@@ -378,7 +378,7 @@ public class DlgHeroInfo : MonoBehaviour
             }
             Dbase args = new Dbase();
             args.Add("key", key);
-            GameSession.Instance.SendAsyn(3000, args, (Dbase res) =>
+            GameSession.Instance.SendAsyn(MsgID.CMD_CDKEY, args, (Dbase res) =>
             {
                 if (!RpcResponseUtil.IsSuccessAll(res))
                 {

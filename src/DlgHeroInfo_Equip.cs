@@ -304,7 +304,7 @@ public class DlgHeroInfo_Equip : MonoBehaviour
         Dbase args = new Dbase();
         args.Add("token", hero.Token);
         args.Add("index", index);
-        GameSession.Instance.SendAsyn(3105, args, new RpcRequestCallback(TakeOff_Callback));
+        GameSession.Instance.SendAsyn(MsgID.CMD_HERO_TAKEOFFEQUIP, args, new RpcRequestCallback(TakeOff_Callback));
     }
 
     /// <summary>
@@ -343,7 +343,7 @@ public class DlgHeroInfo_Equip : MonoBehaviour
         args.Add("htoken",hero.Token);
         args.Add("index",index);
         args.Add("etoken",etoken);
-        GameSession.Instance.SendAsyn(3102, args, new RpcRequestCallback(SetEquip_Callback));
+        GameSession.Instance.SendAsyn(MsgID.CMD_HERO_SETEQUIP, args, new RpcRequestCallback(SetEquip_Callback));
     }
 
     private void SetEquip_Callback(Dbase args)

@@ -351,7 +351,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         reqdb.Add("index", index);
         // Request 3104 takes hero token and slot index and waits 4000 ms. The panel is redrawn
         // only on success; a failure shows the server's message.
-        GameSession.Instance.SendAsyn(3104, reqdb, TakeOff_Callback, true, 4000, false);
+        GameSession.Instance.SendAsyn(MsgID.CMD_HERO_TAKEOFFSKILL, reqdb, TakeOff_Callback, true, 4000, false);
     }
 
     private void TakeOff_Callback(Dbase db)
@@ -406,7 +406,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         reqdb.Add("stoken", stoken);
         // Request 3103 equips stoken into slot index; the slot changes only after the success
         // reply.
-        GameSession.Instance.SendAsyn(3103, reqdb, SetSkill_Callback, true, 4000, false);
+        GameSession.Instance.SendAsyn(MsgID.CMD_HERO_SETSKILL, reqdb, SetSkill_Callback, true, 4000, false);
     }
 
     private void SetSkill_Callback(Dbase db)
@@ -437,7 +437,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         reqdb.Add("t", to);
         // Request 3108 swaps slots f and t on the server; the local display is updated only after
         // ShowInfo on success.
-        GameSession.Instance.SendAsyn(3108, reqdb, ExchageSkill_Callback, true, 4000, false);
+        GameSession.Instance.SendAsyn(MsgID.CMD_HERO_EXCHANGESKILL, reqdb, ExchageSkill_Callback, true, 4000, false);
     }
 
     private void ExchageSkill_Callback(Dbase db)

@@ -262,7 +262,7 @@ public class DlgOtherHeroInfo : MonoBehaviour
         req.Add("guid", pguid);
         req.Add("type", 1);
 
-        GameSession.Instance.SendAsyn((ushort)3751, req, delegate(Dbase res)
+        GameSession.Instance.SendAsyn(MsgID.CMD_PVP, req, delegate(Dbase res)
         {
             //我方数据
             Dbase me = bnCommonHelper.GetBattleDbase(PlayerMgr.Instance.Player);

@@ -647,7 +647,7 @@ public class DlgPractice : MonoBehaviour
             return;
         // The notice list opens only after request 4500 succeeds. On failure, the server's
         // description is shown in a message box.
-        GameSession.Instance.SendAsyn((ushort)4500, null, (args) =>
+        GameSession.Instance.SendAsyn(MsgID.CMD_NOTICE_UPDATE, null, (args) =>
         {
             if (Swift.Server.RpcResponseUtil.IsSuccessAll(args))
             {

@@ -135,7 +135,7 @@ public class ExpectDlg : MonoBehaviour
         Dbase data = new Dbase();
         data.Add("id", curepid);
         // Request 3920 claims the goal, with a 4000 ms timeout.
-        GameSession.Instance.SendAsyn(3920, data, OnReceiveCallback, true, 4000L, false);
+        GameSession.Instance.SendAsyn(MsgID.CMD_EXPECT_RECEIVE, data, OnReceiveCallback, true, 4000L, false);
     }
 
     void OnReceiveCallback(Dbase db)

@@ -200,7 +200,7 @@ public class GMDlg : MonoBehaviour
 
     // Message 2002 carries type, id and num; the callback shows the server's error text on failure
     // and a short confirmation on success.
-    GameSession.Instance.SendAsyn((ushort)2002, db, delegate (Dbase res)
+    GameSession.Instance.SendAsyn(MsgID.CMD_SHOWMEMONEY, db, delegate (Dbase res)
     {
       if (!RpcResponseUtil.IsSuccessAll(res))
       {

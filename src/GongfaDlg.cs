@@ -392,7 +392,7 @@ public class GongfaDlg : MonoBehaviour
     //请求心法突破/升级
     Dbase db = new Dbase();
     db.Add(@"gfid", gfid);
-    GameSession.Instance.SendAsyn(3930, db, OnUpgradeCallback, true, 4000L, false);
+    GameSession.Instance.SendAsyn(MsgID.CMD_GONGFA_ACTIVATE, db, OnUpgradeCallback, true, 4000L, false);
   }
 
   /// <summary>

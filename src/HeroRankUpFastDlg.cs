@@ -50,7 +50,7 @@ public class HeroRankUpFastDlg : MonoBehaviour
 			
 			Dbase req = new Dbase();
 			req.Add("lst", lst);
-			GameSession.Instance.SendAsyn((ushort)3110, req, (res) =>
+			GameSession.Instance.SendAsyn(MsgID.CMD_HERO_BATCHUPGRADE, req, (res) =>
 			{
 				if (!RpcResponseUtil.IsSuccessAll(res))
 				{

@@ -188,7 +188,7 @@ public class HeroRankUpTipDlg : MonoBehaviour
 	/// </summary>
 	private void Send2Server(Dbase db, DraroTia.Hero tarHero, HeroInfo oldInfo)
 	{
-		GameSession.Instance.SendAsyn(3101, db, delegate(Dbase res)
+		GameSession.Instance.SendAsyn(MsgID.CMD_HERO_UPGRADE, db, delegate(Dbase res)
 		{
 			if (!RpcResponseUtil.IsSuccessAll(res))
 			{

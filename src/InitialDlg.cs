@@ -180,7 +180,7 @@ public class InitialDlg : MonoBehaviour
 		Dbase dbase = new Dbase();
 		dbase.Add("index", curQ);
 		dbase.Add("answer", answer);
-		GameSession.Instance.SendAsyn(3940, dbase, OnAnswerCallback);
+		GameSession.Instance.SendAsyn(MsgID.CMD_INIT_CHOICE, dbase, OnAnswerCallback);
 	}
 
 	private void OnAnswerCallback(Dbase db)

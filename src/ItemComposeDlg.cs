@@ -66,7 +66,7 @@ public class ItemComposeDlg : MonoBehaviour
 		Dbase dbase = new Dbase();
 		dbase.Add("id", eid);
 		dbase.Add("num", costNum);
-		GameSession.Instance.SendAsyn(3201, dbase, delegate(Dbase res)
+		GameSession.Instance.SendAsyn(MsgID.CMD_EQUIP_UPCOMBINE, dbase, delegate(Dbase res)
 		{
 			if (!RpcResponseUtil.IsSuccessAll(res))
 			{

@@ -473,7 +473,7 @@ public class ItemRankUpDlg : MonoBehaviour
 
         dbase.Add("mainToken", mainStuff.Token);
         dbase.Add("matToken", sb.ToString());
-        GameSession.Instance.SendAsyn(3203, dbase, ComposeCallback, true, 4000L, false);
+        GameSession.Instance.SendAsyn(MsgID.CMD_EQUIP_COMBINE, dbase, ComposeCallback, true, 4000L, false);
         // The main id is kept so the success dialog can show what was upgraded, since the panel
         // reloads afterward.
         oldID = mainStuff.id;

@@ -75,7 +75,7 @@ public class ItemRankUpQuickDlg : MonoBehaviour
         req.Add("cate", subTypes);
         // Request 3202 with a 4000 timeout. On failure the screen hides itself without invoking
         // closeEvent.
-        GameSession.Instance.SendAsyn(3202, req, delegate(Dbase res)
+        GameSession.Instance.SendAsyn(MsgID.CMD_ITEM_BATCHCOMBINE, req, delegate(Dbase res)
         {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {

@@ -283,7 +283,7 @@ public class LotteryDlg : MonoBehaviour
         dbase.Add("type", campType);
         dbase.Add("times", times);
         dbase.Add("costType", costType);
-        GameSession.Instance.SendAsyn(3001, dbase, delegate (Dbase res)
+        GameSession.Instance.SendAsyn(MsgID.CMD_LOTTERY, dbase, delegate (Dbase res)
         {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {
@@ -315,7 +315,7 @@ public class LotteryDlg : MonoBehaviour
     void GetBonus()
     {
         Dbase dbase = new Dbase();
-        GameSession.Instance.SendAsyn(3003, dbase, delegate (Dbase res)
+        GameSession.Instance.SendAsyn(MsgID.CMD_LOTTERY_FBONUS, dbase, delegate (Dbase res)
         {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {

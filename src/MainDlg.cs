@@ -133,7 +133,7 @@ public class MainDlg : MonoBehaviour
         // that arrive before the session exists.
         if (focus && GameSession.Instance != null)
         {
-            GameSession.Instance.SendAsyn(2006, null, null, true, 4000, false);
+            GameSession.Instance.SendAsyn(MsgID.CMD_CLIENT_ACTIVATE, null, null, true, 4000, false);
         }
     }
 
@@ -524,7 +524,7 @@ public class MainDlg : MonoBehaviour
             send.Add("key", key);
             // Request 3000 with a 4000 timeout. A failed reply shows the server's description. The
             // bonus dialog opens only when the reply carries a non-empty bonusLst.
-            GameSession.Instance.SendAsyn(3000, send, (res) =>
+            GameSession.Instance.SendAsyn(MsgID.CMD_CDKEY, send, (res) =>
             {
                 if (!RpcResponseUtil.IsSuccessAll(res))
                 {
@@ -557,7 +557,7 @@ public class MainDlg : MonoBehaviour
 
     void OnPlusBtn()
     {
-        GameSession.Instance.SendAsyn(2002, null, null, true, 4000, false);
+        GameSession.Instance.SendAsyn(MsgID.CMD_SHOWMEMONEY, null, null, true, 4000, false);
     }
 
     void OnQQBtn(PointerEventData data)
@@ -647,7 +647,7 @@ LanguageMgr.Instance.GetText("MAINDLG_463", "  练虚合道                     
     {
         // Request 3505. An empty or null reply means there is no tip to show, so nothing happens
         // and no error appears.
-        GameSession.Instance.SendAsyn((ushort)3505, null, (Dbase res) =>
+        GameSession.Instance.SendAsyn(MsgID.CMD_GROW, null, (Dbase res) =>
         {
             if (res!=null&&res.Count>0)
             {

@@ -132,7 +132,7 @@ public class NewShopItemCtrl : MonoBehaviour
         List<Dbase> lst = new List<Dbase>();
         lst.Add(data.Item);
 
-        GameSession.Instance.SendAsyn(3501, para, (res) => {
+        GameSession.Instance.SendAsyn(MsgID.CMD_SHOP_BUY, para, (res) => {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {
                 SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));

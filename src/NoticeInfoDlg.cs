@@ -252,7 +252,7 @@ public class NoticeInfoDlg : MonoBehaviour
 
         // Request 4502 claims the attachments; on success the notice is shown again so the claimed
         // masks and buttons appear.
-        GameSession.Instance.SendAsyn(4502, dbArgs, (args) =>
+        GameSession.Instance.SendAsyn(MsgID.CMD_NOTICE_GETREWARD, dbArgs, (args) =>
         {
             // 领取成功
             if (RpcResponseUtil.IsSuccessAll(args))
@@ -279,7 +279,7 @@ public class NoticeInfoDlg : MonoBehaviour
         dbArgs.Add("id", nid);
 
         // Request 4503 deletes the notice; on success the dialog closes.
-        GameSession.Instance.SendAsyn(4503, dbArgs, (args) =>
+        GameSession.Instance.SendAsyn(MsgID.CMD_NOTICE_DELETE, dbArgs, (args) =>
         {
             // 删除成功
             if (RpcResponseUtil.IsSuccessAll(args))

@@ -153,7 +153,7 @@ public class NoticeListDlg : MonoBehaviour
 
         Dbase req = new Dbase();
         req.Add("id", id);
-        GameSession.Instance.SendAsyn(4501, req, OnReadCallBack);
+        GameSession.Instance.SendAsyn(MsgID.CMD_NOTICE_READ, req, OnReadCallBack);
     }
 
     /// <summary>
@@ -181,7 +181,7 @@ public class NoticeListDlg : MonoBehaviour
     {
         // Claim-all needs no arguments; the reply lists every reward granted, and an empty list
         // means there was nothing to claim.
-        GameSession.Instance.SendAsyn(4504, null, (Dbase args) =>
+        GameSession.Instance.SendAsyn(MsgID.CMD_NOTICE_GETALLREWARDS, null, (Dbase args) =>
         {
             if (RpcResponseUtil.IsSuccessAll(args))
             {
@@ -208,7 +208,7 @@ public class NoticeListDlg : MonoBehaviour
     /// </summary>
     private void OnBtnDelete()
     {
-        GameSession.Instance.SendAsyn(4505, null, (Dbase args) =>
+        GameSession.Instance.SendAsyn(MsgID.CMD_NOTICE_DELETEALL, null, (Dbase args) =>
         {
             if (RpcResponseUtil.IsSuccessAll(args))
             {

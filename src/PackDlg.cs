@@ -228,7 +228,7 @@ public class PackDlg : MonoBehaviour
         Dbase req = new Dbase();
         req.Add("token", itemtag);
         // 3350 uses once and 3351 uses in batch; both share one result handler.
-        GameSession.Instance.SendAsyn(3350, req, OnUse_Callback);
+        GameSession.Instance.SendAsyn(MsgID.CMD_ITEM_USE, req, OnUse_Callback);
     }
     private void OnBatchUseItem(int id, string itemtag)
     {
@@ -244,7 +244,7 @@ public class PackDlg : MonoBehaviour
         }
         Dbase req = new Dbase();
         req.Add("token", itemtag);
-        GameSession.Instance.SendAsyn(3351, req, OnUse_Callback);
+        GameSession.Instance.SendAsyn(MsgID.CMD_ITEM_BATCHUSE, req, OnUse_Callback);
     }
 
     /// <summary>
@@ -354,7 +354,7 @@ public class PackDlg : MonoBehaviour
     {
         Dbase req = new Dbase();
         req.Add("token", itemtag);
-        GameSession.Instance.SendAsyn(3352, req, OnDrop_Callback);
+        GameSession.Instance.SendAsyn(MsgID.CMD_ITEM_DROP, req, OnDrop_Callback);
     }
 
     private void OnDrop_Callback(Dbase args)

@@ -396,7 +396,7 @@ public class ShopDlg : MonoBehaviour
         para.Add("type", this.type);
         // The server request carries the current tab type; on success the whole screen is rebuilt
         // to show the new goods and counts.
-        GameSession.Instance.SendAsyn_Lock(3502, para,
+        GameSession.Instance.SendAsyn_Lock(MsgID.CMD_SHOP_FEFRESH, para,
             delegate (Dbase res)
             {
                 if (!RpcResponseUtil.IsSuccessAll(res))

@@ -66,7 +66,7 @@ public class ShopItemCtrl : MonoBehaviour
         // Only the shop entry id is sent; the server decides price and item.
         Dbase req = new Dbase();
         req.Add("id", data.Info.id);
-        GameSession.Instance.SendAsyn(3501, req, (res) =>
+        GameSession.Instance.SendAsyn(MsgID.CMD_SHOP_BUY, req, (res) =>
         {
             if(!Swift.Server.RpcResponseUtil.IsSuccessAll(res))
             {

@@ -43,7 +43,7 @@ public class SignItemCtrl : MonoBehaviour
             Dbase req = new Dbase();
             // Sends the day index this tile was last given through SetData.
             req.Add("sign", this.sign);
-            GameSession.Instance.SendAsyn((ushort)3504, req, res =>
+            GameSession.Instance.SendAsyn(MsgID.CMD_SIGN, req, res =>
             {
                 if (!RpcResponseUtil.IsSuccessAll(res))
                 {

@@ -159,7 +159,7 @@ public class SkillTreeItem : MonoBehaviour
         Swift.Lib.Dbase req = new Swift.Lib.Dbase();
         req.Add("sk", gid);
         // 4010 is the learn-skill request; "sk" carries the skill group id.
-        GameSession.Instance.SendAsyn(4010, req, OnLearnCallback);
+        GameSession.Instance.SendAsyn(MsgID.CMD_SKILL_LEARN, req, OnLearnCallback);
     }
 
     private void OnLearnCallback(Swift.Lib.Dbase db)

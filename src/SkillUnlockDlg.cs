@@ -146,7 +146,7 @@ public class SkillUnlockDlg : MonoBehaviour
         Swift.Lib.Dbase req = new Swift.Lib.Dbase();
         // 4000 is the floor-unlock request; "fr" carries the floor index.
         req.Add("fr", floor);
-        GameSession.Instance.SendAsyn(4000, req, OnUnlockCallback);
+        GameSession.Instance.SendAsyn(MsgID.CMD_SKILL_ACTIVATEFLOOR, req, OnUnlockCallback);
     }
 
     void OnBtnCancel()

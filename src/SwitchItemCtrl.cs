@@ -86,7 +86,7 @@ public class SwitchItemCtrl : MonoBehaviour
         {
             Dbase req = new Dbase();
             req.Add("type", this.type);
-            GameSession.Instance.SendAsyn((ushort)3002, req, res =>
+            GameSession.Instance.SendAsyn(MsgID.CMD_LOTTERY_SWITCH, req, res =>
             {
                 if (!RpcResponseUtil.IsSuccessAll(res))
                 {

@@ -154,7 +154,7 @@ public class TargetItemCtrl : MonoBehaviour
             int id = this.epid;
             // Request 3920 collects the target's reward. The id is copied first so the tip uses
             // the target that was clicked, even if ShowInfo changes epid in the meantime.
-            GameSession.Instance.SendAsyn(3920, db, delegate (Dbase res)
+            GameSession.Instance.SendAsyn(MsgID.CMD_EXPECT_RECEIVE, db, delegate (Dbase res)
             {
                 if (Swift.Server.RpcResponseUtil.IsSuccessAll(res)) {
                     ShowRewardTip(id);

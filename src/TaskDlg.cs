@@ -309,7 +309,7 @@ public class TaskDlg : MonoBehaviour
         int taskid = ctrl.TaskID;
         Dbase requestParam = new Dbase();
         requestParam.Add("taskid", taskid);
-        GameSession.Instance.SendAsyn(3300, requestParam, (args) =>
+        GameSession.Instance.SendAsyn(MsgID.CMD_TASK_RECEIVE, requestParam, (args) =>
         {
             if (RpcResponseUtil.IsSuccessAll(args))
             {

@@ -65,7 +65,7 @@ public class TrialDlg : MonoBehaviour
             data.Add("tid", trialId);
             data.Add("skills", skillPanel.Skills);
 
-            GameSession.Instance.SendAsyn(3750, data, delegate (Dbase res) {
+            GameSession.Instance.SendAsyn(MsgID.CMD_EXPLORE, data, delegate (Dbase res) {
                 if (!RpcResponseUtil.IsSuccessAll(res))
                 {
                     SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
