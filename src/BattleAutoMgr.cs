@@ -79,7 +79,7 @@ public class BattleAutoMgr
         List<string> lstLeft = new List<string>();
         // The hero lineup is captured once and reused for all ten battles.
         lstLeft.Add(PlayerMgr.Instance.Player.HeroMgr.GetHeroToken());
-        GameSession.Instance.SendAsyn((ushort)MsgID.CMD_AUTO_BATTLE, new Dbase(), delegate (Dbase res)
+        GameSession.Instance.SendAsyn(MsgID.CMD_AUTO_BATTLE, new Dbase(), delegate (Dbase res)
         {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {
@@ -123,7 +123,7 @@ public class BattleAutoMgr
             {
                 Dbase args = new Dbase();
                 args.Add("stage", mainNextStage);
-                GameSession.Instance.SendAsyn((ushort)MsgID.CMD_STAGE_PASS, args, delegate (Dbase res)
+                GameSession.Instance.SendAsyn(MsgID.CMD_STAGE_PASS, args, delegate (Dbase res)
                 {
                     if (RpcResponseUtil.IsSuccessAll(res))
                     {

@@ -13,7 +13,7 @@ public class CDKeyMgr : SingleInstance<CDKeyMgr>
         Dbase args = new Dbase();
         // The key text is sent as-is, and the result is only logged.
         args.Add("key", "XXXX-XXXX-XXXX-XXXX");
-        GameSession.Instance.SendAsyn((ushort)MsgID.CMD_CDKEY, args, delegate (Dbase res)
+        GameSession.Instance.SendAsyn(MsgID.CMD_CDKEY, args, delegate (Dbase res)
         {
             if (RpcResponseUtil.IsSuccessAll(res))
             {
