@@ -341,7 +341,8 @@ public class MapDlg : MonoBehaviour
 
     private void OnSectionBtnDown(int id, int state)
     {
-        // Clicking an unlocked region does nothing; other states go on to the power check.
+        // Clicking a locked region does nothing: a region's state 2 (the value of StateUnlocked) means
+        // locked. Other states go on to the power check.
         if(state == StateUnlocked){
             return;
         }
