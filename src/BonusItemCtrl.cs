@@ -94,7 +94,7 @@ public class BonusItemCtrl : MonoBehaviour
         }
 
         // Stars show only for type 100 items; otherwise the control is hidden.
-        if (null != info && info.type == 100)
+        if (null != info && info.type == ItemTypeDefine.Equip)
         {
             var ctrl = this.goStar.GetComponent<ComposeStarCtrl>();
             RankItemInfo rankItemInfo = ConfigMgr.Instance.GetRankItemInfo(info.level_id);

@@ -115,7 +115,7 @@ public class DlgItemInfo : MonoBehaviour
         btnUse.gameObject.SetActive(canUse);
         btnBatchUse.gameObject.SetActive(canUse);
         // Destroy shows only for item types 6 and 3, and only when a drop callback was given.
-        btnDrop.gameObject.SetActive((ins.stInfo.type == 6 || ins.stInfo.type == 3) && OnDropEvent != null);//临时解决方案
+        btnDrop.gameObject.SetActive((ins.stInfo.type == ItemTypeDefine.Drug || ins.stInfo.type == ItemTypeDefine.Spirit) && OnDropEvent != null);//临时解决方案
 
         LoadConditionList();
     }

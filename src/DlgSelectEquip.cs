@@ -109,7 +109,7 @@ public class DlgSelectEquip : MonoBehaviour
         foreach (DraroTia.Stuff st in PlayerMgr.Instance.Player.StuffMgr.Values)
         {
             // With a null exceptoken, Equals never matches, so nothing is left out.
-            if (!st.Token.Equals(exceptoken) && st.stInfo.type == 100 && st.stInfo.sub_type == subtype)
+            if (!st.Token.Equals(exceptoken) && st.stInfo.type == ItemTypeDefine.Equip && st.stInfo.sub_type == subtype)
             {
                 list.Add(st);
             }

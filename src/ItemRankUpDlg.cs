@@ -229,7 +229,7 @@ public class ItemRankUpDlg : MonoBehaviour
         {
             // Only type 100 items marked mergeable are listed; dicMatStufs counts copies per item
             // id for the can-merge check.
-            if (stuff.stInfo.type != 100 || stuff.stInfo.compose == 0)
+            if (stuff.stInfo.type != ItemTypeDefine.Equip || stuff.stInfo.compose == 0)
             {
                 continue;
             }

@@ -92,7 +92,7 @@ public class PackDlg : MonoBehaviour
         {
             // Used items, zero-count items and type 101 never appear in the bag, whatever filter
             // is active.
-            if(st.Used == false && st.Count != 0 && st.stInfo.type != 101)
+            if(st.Used == false && st.Count != 0 && st.stInfo.type != ItemTypeDefine.RTool)
             {
                 lst.Add(st);
             }
@@ -189,7 +189,7 @@ public class PackDlg : MonoBehaviour
         ItemInfo cfg = ConfigMgr.Instance.GetItemInfo(ctrl.stuffID);
         // Type 100 items open the equipment panel with compose; all others open the item panel
         // with use, batch use and drop.
-        if(cfg.type == 100)
+        if(cfg.type == ItemTypeDefine.Equip)
         {
             DlgEquipInfo eqip = DlgMgr.Instance.ShowDlg("CommonInfo/DlgEquipInfo", DlgGroup.Middle).GetComponent<DlgEquipInfo>();
             if (eqip != null)

@@ -178,7 +178,7 @@ public class RankUpItemCtrl : MonoBehaviour
             goStar = DlgMgr.Instance.LoadDlg("Ctrl/ComposeStarCtrl", transform);
         }
 
-        if (info != null && info.type == 100)
+        if (info != null && info.type == ItemTypeDefine.Equip)
         {
             var goStarM = goStar.GetComponent<ComposeStarCtrl>();
             RankItemInfo rankItemInfo = ConfigMgr.Instance.GetRankItemInfo(info.level_id);

@@ -587,7 +587,7 @@ public class RedPointChecker3013 : RedPointChecker
             Game.Config.NeiliInfo curInfo = Game.Config.ConfigMgr.Instance.GetNeiliInfo(PlayerMgr.Instance.Player.Profile.NeiliID);
             foreach(Stuff s in player.StuffMgr.Values)
             {
-                if (s.stInfo.type == 6 && s.stInfo.level_id <= curInfo.level_id)
+                if (s.stInfo.type == Game.Config.ItemTypeDefine.Drug && s.stInfo.level_id <= curInfo.level_id)
                     return true;
             }
         }

@@ -90,7 +90,7 @@ public class ShopItemCtrl : MonoBehaviour
         {
             int itemID = data.Item.QueryInt("para");
             ItemInfo info = ConfigMgr.Instance.GetItemInfo(itemID);
-            if (info.type == 100)
+            if (info.type == ItemTypeDefine.Equip)
             {
                 DlgEquipInfo ctrl = DlgMgr.Instance.ShowDlg("CommonInfo/DlgEquipInfo", DlgGroup.Middle).GetComponent<DlgEquipInfo>();
                 ctrl.SetData_Tmp(data.Item.QueryInt("para"), string.Empty, true, (i, s) =>

@@ -197,7 +197,7 @@ public class StuffItemCtrl : MonoBehaviour
         SetCompStar(stuff.stInfo);
 
         //这边根据装备item信息
-        if (stuff.stInfo.type == 5 && txtTime != null)
+        if (stuff.stInfo.type == ItemTypeDefine.TimeItem && txtTime != null)
         {
             txtTime.gameObject.SetActive(true);
             if(stuff.stInfo.relation == 99)
@@ -281,7 +281,7 @@ public class StuffItemCtrl : MonoBehaviour
         }
         SetCompStar(info);
         //这边根据装备item信息
-        if (info.type == 5 && txtTime != null)
+        if (info.type == ItemTypeDefine.TimeItem && txtTime != null)
         {
             txtTime.gameObject.SetActive(true);
             if (info.relation == 99)
@@ -311,7 +311,7 @@ public class StuffItemCtrl : MonoBehaviour
         {
             goCompStars = DlgMgr.Instance.LoadDlg("Ctrl/ComposeStarCtrl", transform);
         }
-        if (null != info && info.type == 100)
+        if (null != info && info.type == ItemTypeDefine.Equip)
         {
             ComposeStarCtrl starCtrl = goCompStars.GetComponent<ComposeStarCtrl>();
             RankItemInfo rankItemInfo = ConfigMgr.Instance.GetRankItemInfo(info.level_id);

@@ -588,7 +588,7 @@ namespace DraroTia
                 if (FreeOnly && stuff.Used)
                     continue;
                 // Type 100 is the equipment type that this method filters on.
-                if (stuff.stInfo.type == 100)
+                if (stuff.stInfo.type == Game.Config.ItemTypeDefine.Equip)
                 {
                     stuffs.Add(stuff);
                 }
@@ -641,7 +641,7 @@ namespace DraroTia
             {
                 //背包里不算 正在使用的，数量为0的 材料物品类型的
                 if (stuff.Used || stuff.Count == 0
-                    || stuff.stInfo.type == 101)
+                    || stuff.stInfo.type == Game.Config.ItemTypeDefine.RTool)
                 {
                     count--;
                 }
@@ -660,7 +660,7 @@ namespace DraroTia
             {
                 //不算 正在使用的，数量为0的 材料物品类型的
                 if (stuff.Used || stuff.Count == 0
-                    || stuff.stInfo.type == 101)
+                    || stuff.stInfo.type == Game.Config.ItemTypeDefine.RTool)
                 {
                     count--;
                 }

@@ -229,7 +229,7 @@ namespace DraroTia.Business
             ItemInfo stInfo = ConfigMgr.Instance.GetItemInfo(eid);
             // Type 100 is equipment. Anything else scores 0, so it never counts as better in
             // HasBetterEquipForHero.
-            if (stInfo.type != 100)
+            if (stInfo.type != ItemTypeDefine.Equip)
             {
                 return 0;
             }
@@ -543,7 +543,7 @@ namespace DraroTia.Business
             {
                 // Only unworn equipment (type 100) of the given sub_type counts.
                 if (item.Used == false
-                    && item.stInfo.type == 100
+                    && item.stInfo.type == ItemTypeDefine.Equip
                     && item.stInfo.sub_type == subtype)
                     return true;
             }
@@ -558,7 +558,7 @@ namespace DraroTia.Business
             foreach (Stuff item in player.StuffMgr.Values)
             {
                 if (item.Used == false
-                    && item.stInfo.type == 100
+                    && item.stInfo.type == ItemTypeDefine.Equip
                     && item.stInfo.sub_type == subtype
                     && bnCommonHelper.ForceScoreCalc_Equip(item.id) > oldforce)
                     return true;
@@ -578,7 +578,7 @@ namespace DraroTia.Business
                 {
                     return true;
                 }
-                if (item.stInfo.type == 100 && !item.Used)
+                if (item.stInfo.type == ItemTypeDefine.Equip && !item.Used)
                 {
                     return true;
                 }
