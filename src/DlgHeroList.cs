@@ -100,7 +100,7 @@ public class DlgHeroList : MonoBehaviour
     {
         // HeroMgr.Count includes the role entry, hence the minus one. The capacity 200 is fixed
         // here.
-        txtCount.text = string.Format(LanguageMgr.Instance.GetText("DLGHEROLIST_83", "容量：{0}/{1}"), PlayerMgr.Instance.Player.HeroMgr.Count - 1, 200);
+        txtCount.text = string.Format(LanguageMgr.Instance.GetText("DLGHEROLIST_83", "容量：{0}/{1}"), PlayerMgr.Instance.Player.HeroMgr.Count - 1, GlobalConst.MaxHeroCount);
 
         ItemList.Clear();
         // Items are fully rebuilt on every show, so state set on old items, such as filter

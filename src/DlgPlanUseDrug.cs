@@ -62,11 +62,11 @@ public class DlgPlanUseDrug : MonoBehaviour
         // The value is the fatigue one item of this id restores. The order they are added is the
         // order SetData searches, largest first.
         DicDrug = new Dictionary<int, int>();
-        DicDrug.Add(3034, 30);
-        DicDrug.Add(3033, 20);
-        DicDrug.Add(3032, 10);
-        DicDrug.Add(3031, 5);        //体力卷
-        DicDrug.Add(3030, 1);
+        DicDrug.Add(GlobalConst.Soup_1, GlobalConst.Soup_1_Val);
+        DicDrug.Add(GlobalConst.Soup_2, GlobalConst.Soup_2_Val);
+        DicDrug.Add(GlobalConst.Soup_3, GlobalConst.Soup_3_Val);
+        DicDrug.Add(GlobalConst.Soup_4, GlobalConst.Soup_4_Val);        //体力卷
+        DicDrug.Add(GlobalConst.Soup_5, GlobalConst.Soup_5_Val);
     }
 
     void Start()

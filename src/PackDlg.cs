@@ -123,13 +123,13 @@ public class PackDlg : MonoBehaviour
     {
         int count = PlayerMgr.Instance.Player.StuffMgr.BagCount();
          // The bag holds up to 300; at or above that the count turns red.
-         if (count < 300)
+         if (count < GlobalConst.BagCapacity)
         {
-            txtCapacity.text = string.Format("{0}/{1}", count, 300);
+            txtCapacity.text = string.Format("{0}/{1}", count, GlobalConst.BagCapacity);
         }
         else
         {
-            txtCapacity.text = string.Format("<color=red>{0}/{1}</color>", count, 300);
+            txtCapacity.text = string.Format("<color=red>{0}/{1}</color>", count, GlobalConst.BagCapacity);
         }
     }
 

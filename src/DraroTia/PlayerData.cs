@@ -635,7 +635,7 @@ namespace DraroTia
             // The quick check skips counting when there are fewer than 300 entries; 300 is the
             // limit in both places.
             int count = Values.Count;
-            if (count < 300)
+            if (count < GlobalConst.BagCapacity)
                 return false;
             foreach (Stuff stuff in Values)
             {
@@ -646,7 +646,7 @@ namespace DraroTia
                     count--;
                 }
             }
-            if (count >= 300)
+            if (count >= GlobalConst.BagCapacity)
                 return true;
             return false;
         }
