@@ -420,12 +420,12 @@ public class NeiliDlg : MonoBehaviour
                 this.btnUpSubLevel.gameObject.SetActive(next.level_id == ninfo.level_id);
                 // The level button label depends on break_type: 2 gives one caption, 1 another.
                 // Any other value leaves the caption as it was.
-                if (next.break_type == 2)
+                if (next.break_type == NeiliBreakType.big)
                 {
                     string breakLevel = LanguageMgr.Instance.GetText("NeiliDlg_1", "升\n阶");
                     this.btnUpLevel.GetComponentInChildren<Text>().text = breakLevel;
                 }
-                else if (next.break_type == 1)
+                else if (next.break_type == NeiliBreakType.small)
                 {
                     string breakLevel = LanguageMgr.Instance.GetText("NeiliDlg_7", "升\n段");
                     this.btnUpLevel.GetComponentInChildren<Text>().text = breakLevel;
@@ -671,7 +671,7 @@ public class NeiliDlg : MonoBehaviour
             MsgBoxMgr.Instance.ShowOKCancelMessage(LanguageMgr.Instance.GetText("NEILIDLG_483", "提示"), LanguageMgr.Instance.GetText("NEILIDLG_492", "服药次数尚未用完，是否继续？"), new System.Action(BreakOut));
         }
         else if (FuncActivateMgr.Instance.CheckFuncActive(DlgID.DlgMoney, false) &&
-                 (player.Profile.MoneyShopRefreshTimes > 0) && next.break_type == 2)
+                 (player.Profile.MoneyShopRefreshTimes > 0) && next.break_type == NeiliBreakType.big)
         {
             MsgBoxMgr.Instance.ShowOKCancelMessage(LanguageMgr.Instance.GetText("NEILIDLG_483", "提示"), LanguageMgr.Instance.GetText("NEILIDLG_553", "商店进货次数尚未用完，是否继续？\n（内力升阶后重置商店进货次数）"), new System.Action(BreakOut),
                 delegate ()

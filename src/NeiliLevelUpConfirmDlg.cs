@@ -133,13 +133,13 @@ public class NeiliLevelUpConfirmDlg : MonoBehaviour
     {
         var tNeiliInfo = ConfigMgr.Instance.GetNeiliInfo(nextNeili);
 
-        if (tNeiliInfo.break_type == 2) // 升阶
+        if (tNeiliInfo.break_type == NeiliBreakType.big) // 升阶
         {
             txtTitle.text = LanguageMgr.Instance.GetText("NeiliLevelUpConfirmDlg_1", "阶位提升");
             txtTip.text = LanguageMgr.Instance.GetText("NeiliLevelUpConfirmDlg_2", "升阶可刷新金币商店、银币商店\n并重置冥想、药物服用、银币商店进货次数");
             btnBreakOut.GetComponentInChildren<Text>().text = LanguageMgr.Instance.GetText("NeiliLevelUpConfirmDlg_3", "升  阶");
         }
-        else if (tNeiliInfo.break_type == 1) // 升段
+        else if (tNeiliInfo.break_type == NeiliBreakType.small) // 升段
         {
             txtTitle.text = LanguageMgr.Instance.GetText("NeiliLevelUpConfirmDlg_5", "段位提升");
             txtTip.text = LanguageMgr.Instance.GetText("NeiliLevelUpConfirmDlg_6", "升段可刷新银币商店");
