@@ -1590,7 +1590,7 @@ namespace Game.Config
             var mInfo = ConfigMgr.Instance.GetMapGridInfo(cellid);
             // Cells with category 3 yield no stages even if level_id is set. A stage id missing
             // from the config adds a null to the list.
-            if (mInfo != null && mInfo.category != 3)
+            if (mInfo != null && mInfo.category != GridCataDefine.Trial)
             {
                 var lst = SplitToIntList(mInfo.level_id);//all the stages' ids
                 for (int i = 0; i < lst.Count; i++)
@@ -1616,7 +1616,7 @@ namespace Game.Config
             int maxVal = 0;
             // Only categories 1 and 2 get a value: the strongest single stage in the cell, as the
             // largest NPC neili total. Every other category gives 0.
-            if (mInfo.category == 1 || mInfo.category == 2)
+            if (mInfo.category == GridCataDefine.Challenge || mInfo.category == GridCataDefine.Tower)
             {
                 var sInfos = GetCellLevelInfos(cellid);
                 int tVal = 0;
