@@ -140,7 +140,7 @@ public class AFKDlg : MonoBehaviour
             if(value > 0)
             {
                 BonusCtrl bo = GameObjectUtil.CreateItem(bonusPrefab, bonusContent).GetComponent<BonusCtrl>();
-                if(type==30)
+                if(type==BonusType.Bread)
                     bo.SetData(type, value, 3030,"",HeroItemState.Normal);
                 else
                     bo.SetData(type, value, 0,"", HeroItemState.Normal);

@@ -51,7 +51,7 @@ public class LotteryOnePanel : MonoBehaviour
         bool isHighlight = false;
         // Type 21 is the only bonus type whose para is looked up as a hero gid. Other types are
         // never highlighted.
-        if (type == 21)
+        if (type == BonusType.Hero)
         {
             HeroInfo heroInfo = ConfigMgr.Instance.GetHeroInfo(heroGid);
             // A gid missing from the hero config falls back to normal display and does not throw.
