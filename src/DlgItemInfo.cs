@@ -166,7 +166,7 @@ public class DlgItemInfo : MonoBehaviour
         {
             // Usable items show owned / needed per use, in red while short. For example, owning 2
             // with once = 5 shows "2 / 5" with the 5 in red.
-            if (total < (int)iteminfo.once)
+            if (total < iteminfo.once)
             {
                 txtNum.text = string.Format("{0} / <color=red>{1}</color>", total, iteminfo.once);
             }
@@ -260,7 +260,7 @@ public class DlgItemInfo : MonoBehaviour
             return;
         }
         ItemInfo stInfo = ins.stInfo;
-        RankInfo rankInfo = ConfigMgr.Instance.GetRankInfo((int)stInfo.rank);
+        RankInfo rankInfo = ConfigMgr.Instance.GetRankInfo(stInfo.rank);
         // The confirmation names the whole stack count, ins.Count, of this instance.
         string strTip = string.Format(LanguageMgr.Instance.GetText("DLGITEMINFO_208", "是否销毁<color=#{0}>{1}</color> X {2}？\n\n（行囊无容量限制并且销毁道具无任何收益）"), rankInfo.color, stInfo.name, ins.Count);
         SingleInstance<MsgBoxMgr>.Instance.ShowOKCancelMessage(LanguageMgr.Instance.GetText("DLGITEMINFO_209", "提示"), strTip, delegate ()

@@ -113,7 +113,7 @@ public class DlgMgr
             return null;
         }
 
-        GameObject newObj = GameObject.Instantiate(obj) as GameObject;
+        GameObject newObj = GameObject.Instantiate(obj);
         newObj.name = name;
         newObj.SetActive(true);
         Normalize(newObj, parent);

@@ -97,7 +97,7 @@ public class InfinityGridCtrl : MonoBehaviour
         int num = Math.Min(childrenNum, allNum);
         for (int i = 0; i < num; i++)
         {
-            GameObject go = DlgMgr.Instance.LoadDlg("Ctrl/ItemRankUp", transform) as GameObject;
+            GameObject go = DlgMgr.Instance.LoadDlg("Ctrl/ItemRankUp", transform);
             RectTransform cs = go.GetComponent<RectTransform>();
 
             UpdateChildrenInfoCallback(i, cs);

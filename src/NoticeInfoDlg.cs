@@ -100,7 +100,7 @@ public class NoticeInfoDlg : MonoBehaviour
         // shown.
         if (db != null)
         {
-            nid = (int)db.QueryInt("id");
+            nid = db.QueryInt("id");
             noticeDb = db;
         }
 

@@ -252,7 +252,7 @@ public class ShopDlg : MonoBehaviour
         }
         // Refresh items (id 3204) are used before gems; the confirmation shows the remaining
         // count.
-        int cnt = (int)player.StuffMgr.GetStuffTotalCount(3204, true);
+        int cnt = player.StuffMgr.GetStuffTotalCount(3204, true);
 
         if (cnt > 0)
         {

@@ -309,8 +309,8 @@ namespace DraroTia.Battle
 
 			// Combo chances are computed from adjacent skill pairs, with the second link scaled by
 			// 0.8 against 1 for the first.
-			skillcombo_2 = (int)BattleCalc.CalcSkillProb(skillid_1, skillid_2, 1f);
-			skillcombo_3 = (int)BattleCalc.CalcSkillProb(skillid_2, skillid_3, 0.8f);
+			skillcombo_2 = BattleCalc.CalcSkillProb(skillid_1, skillid_2, 1f);
+			skillcombo_3 = BattleCalc.CalcSkillProb(skillid_2, skillid_3, 0.8f);
 			if (skillid_1 > 0)
 			{
 				skillcost_1 = sInfo1.vitality;
@@ -366,8 +366,8 @@ namespace DraroTia.Battle
 			skillid_3 = db.QueryInt("s3");
 			// Combo chances are recomputed from skill ids rather than read from the record's
 			// "combo12"/"combo23".
-			skillcombo_2 = (int)BattleCalc.CalcSkillProb(skillid_1, skillid_2, 1f);
-			skillcombo_3 = (int)BattleCalc.CalcSkillProb(skillid_2, skillid_3, 0.8f);
+			skillcombo_2 = BattleCalc.CalcSkillProb(skillid_1, skillid_2, 1f);
+			skillcombo_3 = BattleCalc.CalcSkillProb(skillid_2, skillid_3, 0.8f);
 			if (skillid_1 > 0)
 			{
 				skillcost_1 = sInfo1.vitality;
