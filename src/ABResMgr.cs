@@ -37,7 +37,10 @@ public class ABResMgr
 
     public static T Load<T>(string assetPath, string assetName) where T : Object
     {
-        return Load(assetPath, assetName) as T;
+        ABResRef resRef = Create(assetPath);
+        T t = resRef.Load<T>(assetName);
+        resRef.Dispose();
+        return t;
     }
 
     /// <summary>
@@ -67,7 +70,9 @@ public class ABResMgr
 
     public static T LoadPermanent<T>(string assetPath, string assetName) where T : Object
     {
-        return LoadPermanent(assetPath, assetName) as T; 
+        ABResRef resRef = Create(assetPath);
+        T t = resRef.Load<T>(assetName);
+        return t;
     }
 
     public static AsyncOperation UnloadUnusedAssets()

@@ -102,6 +102,7 @@ public class DlgHeroInfo : MonoBehaviour
         PlayerData _player = PlayerMgr.Instance.Player;
         _player.Profile.RemoveListener("nlexp", OnExpChanged);
         _player.Profile.RemoveListener("qx", OnPropChanged);
+        DlgStateMgr.Instance.RemoveListener(0, 1, OnHeroInfoSelected);
     }
 
     void Start()

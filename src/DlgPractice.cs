@@ -152,6 +152,7 @@ public class DlgPractice : MonoBehaviour
     {
         IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
         OnPracticeSelected(false);
+        DlgStateMgr.Instance.RemoveListener(0, 3, OnPracticeSelected);
     }
 
     public void Update()

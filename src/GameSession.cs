@@ -260,6 +260,8 @@ public class GameSession
                 }
             } catch (Exception e) {
                 Swift.LogManager.Instance.Exception (e);
+                sendRoutine = null;
+                isInSend = false;
                 yield break;
             }
 
@@ -302,6 +304,8 @@ public class GameSession
             } catch (Exception e) {
                 LogHelper.LogError (string.Format("Exception:[Info]{0}\n[StackTrace]:{1}", e.Message, e.StackTrace));
                 Swift.SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage ("", LanguageMgr.Instance.GetText ("GAMESESSION_352","网络处理异常2"), null);//352
+                sendRoutine = null;
+                isInSend = false;
                 yield break;
             }
 
@@ -398,6 +402,8 @@ public class GameSession
             } catch (Exception e) {
                 LogHelper.LogError (string.Format("Exception:[Info]{0}\n[StackTrace]:{1}", e.Message, e.StackTrace));
                 Swift.SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage ("", LanguageMgr.Instance.GetText ("GAMESESSION_483", "网络处理异常3"), null);//483
+                sendRoutine = null;
+                isInSend = false;
                 yield break;
             }
         }

@@ -97,8 +97,8 @@ public class GongfaListDlg : MonoBehaviour
     {
         ClearContainers();
 
-        // Tier 1 is always shown. Each active skill marks its own tier and the next one, e.g. an
-        // active tier-3 skill sets indices 2 and 3 and so shows tiers 3 and 4.
+        // Tier 1 is always shown. Each owned skill marks its own tier and an active one the next
+        // too, e.g. an active tier-3 skill sets indices 2 and 3 and so shows tiers 3 and 4.
         int[] Occurs = { 1, 0, 0, 0, 0, 0, 0, 0 }; // 每个阶次是否存在，初始1层功法都存在，无以为继状态也算存在
         int score = 0; // 功法总分
         ConfigMgr cfgMgr = ConfigMgr.Instance;
@@ -118,10 +118,9 @@ public class GongfaListDlg : MonoBehaviour
 
             // 特别判断进度
             gf_jindu = (int)gf.Value;
+            Occurs[gfInfo.grade - 1] = 1;
             if (bnCommonHelper.IsGongfaActive(gf_jindu))
             {
-                Occurs[gfInfo.grade - 1] = 1;
-
                 // 存储下一阶的入口
                 if (gfInfo.grade < Occurs.Length) Occurs[gfInfo.grade] = 1;
             }

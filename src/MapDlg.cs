@@ -564,5 +564,6 @@ public class MapDlg : MonoBehaviour
     void OnDestroy()
     {
         OnMapSelected(false);
+        DlgStateMgr.Instance.RemoveListener(MapDlgState, ExploreTabID, OnMapSelected);
     }
 }

@@ -147,6 +147,7 @@ public class ShopDlg : MonoBehaviour
         PlayerMgr.Instance.Player.Profile.RemoveListener("lmsrft", OnLastRefreshTimeChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("lmrt", OnLastRefreshTimeChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("lmonrt", OnLastRefreshTimeChanged);
+        DlgStateMgr.Instance.RemoveListener(DlgStateMgr.enumWinType.Select, MainDlgState.shop, OnShopSelected);
     }
 
     public void SetData()
@@ -315,7 +316,7 @@ public class ShopDlg : MonoBehaviour
 
     /// <summary>
     /// Goods whose item maps to a skill the player already has sort after the others; ties fall
-    /// back to ascending goods id. When both a and b match, the result is 1 rather than 0.
+    /// back to ascending goods id.
     /// </summary>
     int Sort(DraroTia.ShopData a, DraroTia.ShopData b)
     {
@@ -325,12 +326,9 @@ public class ShopDlg : MonoBehaviour
         {
             result += 1;
         }
-        else
-        {
-            Skill stB = bnCommonHelper.GetSkillByItemId(PlayerMgr.Instance.Player, b.Item.QueryInt("para"));
-            if (stB != null)
-                result -= 1;
-        }
+        Skill stB = bnCommonHelper.GetSkillByItemId(PlayerMgr.Instance.Player, b.Item.QueryInt("para"));
+        if (stB != null)
+            result -= 1;
         if (result == 0)
         {
                 result = a.Info.goods - b.Info.goods;

@@ -36,6 +36,9 @@ namespace Tests.Map
                 GameObject dlg = Open().gameObject;
                 // Two slots are open after the first stage; the role hero is not listed.
                 Assert.Equal(2, Get<Transform>(dlg, "Left").childCount);
+                // The enemy side shows each stage NPC by name.
+                int npc = global::Game.Config.ConfigMgr.Instance.GetStageInfo(6002).Npcs[0];
+                Assert.Equal(global::Game.Config.ConfigMgr.Instance.GetNpcInfo(npc).name, Get<Text>(Get<Transform>(dlg, "Right").GetChild(0).gameObject, "RNameTxt").text);
                 Transform all = Get<Transform>(dlg, "AllLst");
                 Assert.Equal(1, all.childCount);
                 Get<Button>(all.GetChild(0).gameObject, "frame").onClick.Invoke();

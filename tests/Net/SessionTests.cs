@@ -94,6 +94,20 @@ namespace Tests.Net
         }
 
         [Fact]
+        public void AThrowingResponseHandlerShowsTheErrorAndLaterRequestsAreStillSent()
+        {
+            using (Client c = new Client())
+            {
+                GameSession.onReceivedResponse = r => { GameSession.onReceivedResponse = null; throw new System.InvalidOperationException("handler"); };
+                GameSession.Instance.SendAsyn(MsgID.CMD_AFK_GET, new Dbase(), r => { });
+                c.Net.Pump(() => c.Box != null);
+                Dbase next = null;
+                GameSession.Instance.SendAsyn(MsgID.CMD_SIGN, new Dbase(), r => next = r);
+                c.Net.Pump(() => next != null);
+            }
+        }
+
+        [Fact]
         public void ADroppedConnectionRunsTheReloginAndSendsTheQueuedRequestAgain()
         {
             using (NetHarness h = new NetHarness())

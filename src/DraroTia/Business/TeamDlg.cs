@@ -190,9 +190,10 @@ namespace DraroTia.Business {
         void ShowNpc() {
             GameObjectUtil.ClearChildren(npcContent);
             stageTxt.text = stageInfo.process_desc;
-            // Enemy slots are created blank, one per stage NPC; power comes from RefreshPower.
+            // One enemy slot per stage NPC, on the right camp; power comes from RefreshPower.
             for (int i = 0; i < stageInfo.Npcs.Count; i++) {
                 BatHeroItemCtrl ctrl = GameObjectUtil.CreateItem(batHeroPrefab, npcContent).GetComponent<BatHeroItemCtrl>();
+                ctrl.SetActor(stageInfo.Npcs[i], i + 1, 0, true, 2, "");
             }
         }
 
